@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FloorplanerDoor: FloorplanerWallOpening
+{
+    public FloorplanerDoor()
+    {
+
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class Orientation : MonoBehaviour
+{
+    public Text TypeText;
+    
+    void Start()
+    {
+        
+    }
+
+    
+    void Update()
+    {
+        
+    }
+
+    void OnRectTransformDimensionsChange()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ITC_MaterialBtn : MonoBehaviour
+{
+    public FloorData BtnFloorData;
+}
