@@ -68,7 +68,7 @@ public class Design_LandscapeController : Controller
 
                 if (type == "Paint")
                 {
-                    materialBtn2.GetComponent<MaterialBtn>().MaterialBtnSetup(transform, dlv.MaterialBtnConent, m);
+                    materialBtn2.GetComponent<MaterialBtn>().MaterialBtnSetup(transform, dlv.MaterialBtnConent, m, false);
                 }
                 else
                 {

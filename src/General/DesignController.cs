@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using i5.Toolkit.Core.VerboseLogging;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using LeTai.Asset.TranslucentImage;
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
@@ -6,7 +5,6 @@ using System.Collections;
 using System.Linq;
 using System;
 using UnityEngine.UI;
-using LitJson;
 using System.Security.Cryptography;
 using UnityEngine.Rendering;
 

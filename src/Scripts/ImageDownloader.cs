@@ -7,7 +7,6 @@ using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
-using TangibleFramework;
 
 public class ImageDownloader : MonoBehaviour
 {

@@ -9,6 +9,9 @@ public class ServerData
     readonly Dictionary<string, JsonNode> files = new();
     readonly ConcurrentDictionary<string, byte[]> pngs = new();
 
+    // Every request answered, as "METHOD /host/path".
+    public readonly ConcurrentQueue<string> Requests = new();
+
     // Layout service: bearer token -> expiry (UTC).
     public readonly ConcurrentDictionary<string, DateTime> LayoutTokens = new();
 

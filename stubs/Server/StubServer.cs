@@ -1,6 +1,9 @@
 // Stand-in server: starts the local HTTP stand-in for every web host the app calls, routed by /<host>/<path>.
 public static class StubServer
 {
+    // The state of the server started last (tests read it, e.g. the requests it answered).
+    public static ServerData Current { get; private set; }
+
     // Starts the server on url (non-blocking) and returns the started app; app.StopAsync() stops it.
     // dataDir defaults to the data/ folder beside Server.dll. With port 0, app.Urls holds the bound address.
     public static WebApplication Start(string url = "http://127.0.0.1:5080", string dataDir = null)
@@ -16,7 +19,8 @@ public static class StubServer
         app.Urls.Clear();
         app.Urls.Add(url);
 
-        var data = new ServerData(dataDir);
+        var data = Current = new ServerData(dataDir);
+        app.Use(async (ctx, next) => { data.Requests.Enqueue(ctx.Request.Method + " " + ctx.Request.Path); await next(); });
         CatalogueService.Map(app, data);
         LayoutService.Map(app, data);
         TimeService.Map(app, data);

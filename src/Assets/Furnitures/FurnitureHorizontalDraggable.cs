@@ -1,4 +1,3 @@
-using Assets.Plugins.UnitHelper;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -196,7 +195,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
 
     public void OnTouchDown(TouchObject touchRaycastHit)
     {
-        _touchScreenOffset = cam2D.WorldToScreenPoint(transform.position) - touchRaycastHit.Touch.position; // set offset
+        _touchScreenOffset = (Vector2)cam2D.WorldToScreenPoint(transform.position) - touchRaycastHit.Touch.position; // set offset
         oldPos = transform.position; // set old position
     }
 

@@ -128,7 +128,7 @@ public class FlatStructureStylePanel : MonoBehaviour
 
 
         List<string[]> catList = new List<string[]>();
-        DesignModle dm = dc.GetDesignModle();
+        DesignModel dm = dc.GetDesignModle();
         if (dc.SelectedFlatStructure is Floor)
         {
             Container.Find("title").GetComponent<TextMeshProUGUI>().text = VersionSelect.Instance.GetLangContext()[136][VersionSelect.Instance.GetLangIndex()];

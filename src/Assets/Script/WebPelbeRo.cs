@@ -8,13 +8,10 @@ using Newtonsoft.Json;
 using System;
 using TMPro;
 using System.Net;
-using Parabox.CSG;
 using UnityEngine.Rendering.Universal;
 using System.Security.Cryptography.X509Certificates;
-using NativeGalleryNamespace;
 using Unity.Services.CloudSave;
 using Unity.Services.CloudSave.Models;
-using JetBrains.Annotations;
 using UnityEngine.SceneManagement;
 using Unity.Services.Analytics;
 using SimpleJSON;
@@ -85,12 +82,6 @@ public partial class WebPelbeRo : MonoBehaviour
             StartCoroutine(action);
     }
     
-    IEnumerator AIGenerateComfyNew(bool useFree = false, bool useSub = false)
-    {
-        if (!isGenerating)
-            StartCoroutine(AIGenerateComfy(useFree, useSub));
-        yield return null;
-    }
     public enum AIStep
     {
         SelectPlan,
@@ -125,7 +116,7 @@ public partial class WebPelbeRo : MonoBehaviour
 
         }
     }
-    IEnumerator AIGenerateComfy(bool useFree, bool useSub)
+    IEnumerator AIGenerate(bool useFree, bool useSub)
     {
 
         string styleImage = Convert.ToBase64String(SelectedStyleTexture.EncodeToPNG());
@@ -146,7 +137,6 @@ public partial class WebPelbeRo : MonoBehaviour
             "\"HasWindow\":" + hasWindow + "," +
             "\"HasDoor\":" + hasDoor + "," +
             "\"ExtraPrompt\":\"" + additionPrompt + "," + GetCustomPrompt() + "\"}";
-        OrientationMode = GetDenoisingValue() < DepthMaskLimit ? true : false;
         Debug.LogError(data);
 
         var thing = UnityWebRequest.Post(ServerIP + "/API/GetAI", new WWWForm());
@@ -154,7 +144,7 @@ public partial class WebPelbeRo : MonoBehaviour
         uploadHandler.contentType = "application/json";
         thing.uploadHandler = uploadHandler;
         thing.SetRequestHeader("Content-Type", "application/json");
-        var itemRequest = thing.SendWebRequest();
+        var itemRequest = thing.SendWebRequest().webRequest;
 
         yield return StartCoroutine(GetStyleControlNetMask()); 
         StartCoroutine(AIGenerateComfy(false, false));
@@ -206,8 +196,8 @@ public partial class WebPelbeRo : MonoBehaviour
                         tex.LoadImage(bytes);
 
                         MainUIController.AIInstance.gameObject.transform.Find("Canvas/Panel/AILayout/RawImage").GetComponent<RawImage>().texture = tex;
-                        MainUIController.AIInstance.OutputImage.texture = tex;
-                        MainUIController.AIInstance.SetRawImageRatio(OutputImage);
+                        OutputImage.texture = tex;
+                        SetRawImageRatio(OutputImage);
                     }
                 }
             }

@@ -160,6 +160,7 @@ public static class AppConfig
             return "https://backend-uat.shop.example";
         }
     }
+    public static string CalnotiaAPIRoot { get { return HomeybeAPIRoot; } }
     public static string DecoAIAWSAPIRoot
     {
         get

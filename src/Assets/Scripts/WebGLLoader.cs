@@ -1,13 +1,10 @@
-using Dummiesman;
 using UnityEngine;
 using UnityEngine.Networking;
 using Newtonsoft.Json;
 using System.Linq;
 using System;
-using Parabox.CSG;
 using Assets.Scripts.CameraControl;
 
-using GracesGames.SimpleFileBrowser.Scripts;
 
 public class WebGLLoader : MonoBehaviour {
     public enum LoadOption

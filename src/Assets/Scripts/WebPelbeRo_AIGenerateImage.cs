@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using System.Text;
-using NativeGalleryNamespace;
 using SimpleJSON;
 using System.Linq;
 
@@ -301,7 +300,7 @@ public partial class WebPelbeRo : MonoBehaviour {
 	private void ActionDeletePanel(Action deleteaction, int deletecount = 0, bool deleteAll = false) {
 		GameObject deletePanel = Instantiate(Resources.Load<GameObject>("UIPrefabs/YesNoPopup"), this.transform);
 		deletePanel.GetComponent<YesNoPopup>().SetPopup(VersionSelect.Instance.GetLocalizedString(deleteAll ? "ConfirmDeleteAll" : "ConfirmDelete", "Common"),
-			VersionSelect.Instance.GetLocalizedString("Confirm", "Common"), VersionSelect.Instance.GetLocalizedString("Cancel", "Common"), deleteaction);
+			VersionSelect.Instance.GetLocalizedString("Confirm", "Common"), VersionSelect.Instance.GetLocalizedString("Cancel", "Common"), deleteaction, null, null);
 	}
 	private void SetupOutputImageBtn(GameObject OutputRoombtn, string filepath) {
 		if (SelectedAIImage != null) {

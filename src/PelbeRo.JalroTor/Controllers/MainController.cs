@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using NativeGalleryNamespace;
 using Newtonsoft.Json.Linq;
 using SimpleJSON;
 using Unity.Services.Authentication;
@@ -19,7 +18,6 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
 using UnityEngine.Scripting;
-using UnityEscapeApp.MQTT;
 
 
 public class MainController : Controller

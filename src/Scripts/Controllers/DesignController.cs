@@ -10,8 +10,6 @@ using UnityEngine.SceneManagement;
 using SimpleJSON;
 using Assets.Scripts;
 using Newtonsoft.Json;
-using Parabox.CSG;
-using LeTai.Asset.TranslucentImage;
 using Assets.Scripts.CameraControl;
 
 public partial class DesignController : Controller
@@ -24,7 +22,7 @@ public partial class DesignController : Controller
         Camera frameCamera = CameraArray.GetComponentInChildren<Camera>();
         Camera FrameMovementCamera = MovementAniCameraArray.GetComponentInChildren<Camera>();
 
-        SetPopupWindow();
+        SetPopupWindow(false);
 
         if (frameCamera.GetComponent<CameraAerialController>())
         {
@@ -548,7 +546,7 @@ public partial class DesignController : Controller
             dv.WallBtn.transform.Find("highlight").gameObject.SetActive(false);
             dv.FloorBtn.transform.Find("highlight").gameObject.SetActive(true);
 
-            if (!(SelectedFlatStructure as Floor))
+            if ((SelectedFlatStructure as Floor) == null)
             {
                 SelectedFlatStructure.SetHightlight(false);
                 SelectedFlatStructure = CurrentRoom.GetFloorList()[0];
@@ -568,7 +566,7 @@ public partial class DesignController : Controller
             dv.WallBtn.transform.Find("highlight").gameObject.SetActive(true);
             dv.FloorBtn.transform.Find("highlight").gameObject.SetActive(false);
 
-            if (!(SelectedFlatStructure as Wall))
+            if ((SelectedFlatStructure as Wall) == null)
             {
                 foreach (Wall w in CurrentRoom.GetWallList())
                 {

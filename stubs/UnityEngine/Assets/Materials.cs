@@ -17,6 +17,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> _props = new Dictionary<string, object>();
         readonly HashSet<string> _keywords = new HashSet<string>();
+        /// <summary>The renderer whose own copy this is (Renderer.material clones a shared material once).</summary>
+        internal Renderer _owner;
         internal Material() { shader = Shader.Find("Standard"); }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Texture, Texture2D (real pixels, PNG/JPG through the Stb packages), ImageConversion and Sprite.
+// Stand-in for Unity's Texture, Texture2D (real pixels, PNG/JPG through the Stb packages, ReadPixels from RenderTexture.active), ImageConversion and Sprite.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -81,6 +81,10 @@ namespace UnityEngine
         public Color32[] GetPixels32(int miplevel) => GetPixels32();
         public void SetPixels32(Color32[] colors) { Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length)); }
         public void SetPixels32(Color32[] colors, int miplevel) => SetPixels32(colors);
+        public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
         public byte[] GetRawTextureData()
         {
             var b = new byte[_pixels.Length * 4];
@@ -95,9 +99,23 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public void Compress(bool highQuality) { }
-        /// <summary>Reads the pixels of the active render target: the renderer is a stand-in, so they stay as they are (blank).</summary>
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+        /// <summary>Copies a block of RenderTexture.active's pixels (what was blitted into it) here; with no active target
+        /// (the screen, which the stand-in does not draw) the pixels stay as they are.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            var rt = RenderTexture.active;
+            if (rt == null) return;
+            var src = rt.Pixels;
+            int sx0 = (int)source.x, sy0 = (int)source.y, w = (int)source.width, h = (int)source.height;
+            for (int j = 0; j < h; j++)
+                for (int i = 0; i < w; i++)
+                {
+                    int sx = sx0 + i, sy = sy0 + j, dx = destX + i, dy = destY + j;
+                    if (sx < 0 || sy < 0 || sx >= rt.width || sy >= rt.height || dx < 0 || dy < 0 || dx >= _w || dy >= _h) continue;
+                    _pixels[dy * _w + dx] = src[sy * rt.width + sx];
+                }
+        }
 
         /// <summary>Decodes PNG or JPG bytes into this texture.</summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);

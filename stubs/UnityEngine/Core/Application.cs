@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -35,8 +36,9 @@ namespace UnityEngine
     public static class Debug
     {
         static readonly object _lock = new object();
-        /// <summary>Where Debug output goes (stdout; tests may redirect it).</summary>
-        public static TextWriter Output { get; set; } = Console.Out;
+        static TextWriter _output;
+        /// <summary>Where Debug output goes (the current Console.Out unless set).</summary>
+        public static TextWriter Output { get => _output ?? Console.Out; set => _output = value; }
         public static bool isDebugBuild => true;
         static void Write(LogType type, object message, string stack = "")
         {
@@ -57,7 +59,11 @@ namespace UnityEngine
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void LogException(Exception exception) => Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "");
+        public static void LogException(Exception exception)
+        {
+            var frame = (exception.StackTrace ?? "").Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0) ?? "";
+            Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message} ({frame})", exception.StackTrace ?? "");
+        }
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }

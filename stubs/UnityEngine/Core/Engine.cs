@@ -69,7 +69,7 @@ namespace UnityEngine
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (t != null && !t.IsAbstract && go.FindOwn(t) == null) AddComponent(go, t, fromPlaceholder);
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = Create(type);
             c._gameObject = go;
             go._components.Add(c);
             if (fromPlaceholder) Placeholders.FillFields(c);
@@ -77,6 +77,12 @@ namespace UnityEngine
             else if (c is Behaviour b && !(c is MonoBehaviour) && go.activeInHierarchy && !go._isAsset) b._awoken = true;
             return c;
         }
+
+        /// <summary>Creates a component as the engine does: through its parameterless constructor, or without one when it has none.</summary>
+        internal static Component Create(Type type)
+            => type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? (Component)Activator.CreateInstance(type, true)
+                : (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 
         /// <summary>Awake (once) and OnEnable for a behaviour that is now active in the scene.</summary>
         static void Activate(MonoBehaviour mb)
@@ -338,6 +344,8 @@ namespace UnityEngine
             _lastFrameAt = now;
             Time.Advance(dt);
             Input.BeginFrame();
+            MainThreadContext.Install();
+            MainThreadContext.RunPending();
 
             foreach (var a in _nextFrame.ToArray()) { _nextFrame.Remove(a); Safe(a); }
             RunStarts();
@@ -437,6 +445,7 @@ namespace UnityEngine
             _roots.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroyQueue.Clear(); _invokes.Clear(); _asyncOps.Clear(); _nextFrame.Clear();
             _fixedAccumulator = 0;
             CurrentSceneHandle = 1;
+            MainThreadContext.Clear();
             ResetHooks?.Invoke();
         }
         /// <summary>Other parts of the stand-in clear their caches here on Reset.</summary>

@@ -146,9 +146,11 @@ namespace UnityEngine
         static LayerMask()
         {
             Names[0] = "Default"; Names[1] = "TransparentFX"; Names[2] = "Ignore Raycast"; Names[4] = "Water"; Names[5] = "UI";
-            // the project's layers (src/Sample_Codes/Layers.cs and the other names it looks up)
-            var user = new[] { "PageOverlay", "Page2D", "SceneOverlay", "Scene2D", "Wall", "Node", "WallOpening", "Window", "FlatBase", "Ceiling", "Door", "Floor", "Furniture", "Ground", "TempPlane" };
-            for (int i = 0; i < user.Length; i++) Names[8 + i] = user[i];
+            // the project's layers (src/Sample_Codes/Layers.cs); Floor, Wall and Ceiling keep the numbers the code also
+            // uses directly (1 << 8, 1 << 10, 1 << 11); 6 (room tags) and 7 (AR planes) are used by number only
+            Names[8] = "Floor"; Names[10] = "Wall"; Names[11] = "Ceiling";
+            var user = new[] { "PageOverlay", "Page2D", "SceneOverlay", "Scene2D", "Node", "WallOpening", "Window", "FlatBase", "Door", "Furniture", "Ground", "TempPlane" };
+            for (int i = 0; i < user.Length; i++) Names[12 + i] = user[i];
         }
         int _mask;
         public int value { get => _mask; set => _mask = value; }

@@ -19,7 +19,8 @@ namespace UnityEngine
     {
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         /// <summary>Where print, tree and the script's own messages go.</summary>
-        public static TextWriter Output { get; set; } = Console.Out;
+        public static TextWriter Output { get => _output ?? Console.Out; set => _output = value; }
+        static TextWriter _output;
         /// <summary>Folder against which `pick FILE` paths are resolved.</summary>
         public static string BaseFolder { get; set; } = Directory.GetCurrentDirectory();
 

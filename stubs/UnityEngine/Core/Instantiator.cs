@@ -82,7 +82,7 @@ namespace UnityEngine
             foreach (var comp in o._components)
             {
                 if (comp is Transform || comp._destroyed) continue;
-                var nc = (Component)Activator.CreateInstance(comp.GetType(), true);
+                var nc = Engine.Create(comp.GetType());
                 nc._gameObject = c;
                 if (comp is Behaviour ob) ((Behaviour)nc)._enabled = ob._enabled;
                 c._components.Add(nc);

@@ -35,7 +35,7 @@ namespace UnityEngine.EventSystems
         public GameObject selectedObject { get; set; }
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public enum FramePressState { Pressed = 0, Released = 1, PressedAndReleased = 2, NotChanged = 3 }
@@ -79,8 +79,14 @@ namespace UnityEngine.EventSystems
         public void Clear() => this = default;
     }
 
+    /// <summary>Base of the UI components; the engine calls these messages by name, so overrides run.</summary>
     public class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
         public bool IsDestroyed() => this == null;
     }
@@ -96,13 +102,21 @@ namespace UnityEngine.EventSystems
         public bool sendNavigationEvents { get; set; } = true;
         public int pixelDragThreshold { get; set; } = 10;
         public bool alreadySelecting => false;
-        protected virtual void OnEnable() { if (_current == null) _current = this; }
-        protected virtual void OnDisable() { if (_current == this) _current = null; }
+        protected override void OnEnable() { if (_current == null) _current = this; }
+        protected override void OnDisable() { if (_current == this) _current = null; }
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+        /// <summary>Moves the selection: the old object gets OnDeselect, the new one OnSelect.</summary>
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (currentSelectedGameObject == selected) return;
+            var old = currentSelectedGameObject;
+            currentSelectedGameObject = selected;
+            ExecuteEvents.Execute(old, pointer, ExecuteEvents.deselectHandler);
+            ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
+        }
     }
 
     public static class ExecuteEvents
@@ -119,6 +133,8 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag => (h, e) => h.OnInitializePotentialDrag((PointerEventData)e);
         public static EventFunction<IScrollHandler> scrollHandler => (h, e) => h.OnScroll((PointerEventData)e);
         public static EventFunction<ISubmitHandler> submitHandler => (h, e) => h.OnSubmit(e);
+        public static EventFunction<ISelectHandler> selectHandler => (h, e) => h.OnSelect(e);
+        public static EventFunction<IDeselectHandler> deselectHandler => (h, e) => h.OnDeselect(e);
 
         /// <summary>Sends the event to every enabled handler on the object; returns whether one handled it.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

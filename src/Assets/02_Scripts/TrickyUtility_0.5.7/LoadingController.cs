@@ -37,7 +37,7 @@ public class LoadingController : Controller
     void InitProgress() {
         smoothValue = 0;
         if (GetComponent<WebGLLoader>().ProjectOption ==
-            WebGLLoader.ProjectOptions.新北市CSR3) {
+            WebGLLoader.LoadOption.CityOneShatin) {
             lv.Message.text = "讀取場景中";
             lv.Message_land.text = "讀取場景中";
         }

@@ -1,6 +1,5 @@
 using SimpleJSON;
 using UnityEngine;
-using CW.Common;
 public class UserData 
 {
     private string _accountID,_companyID,_companyName,_parentId,_userName,_email,_status,_token,_awstoken,_refreshtoken;

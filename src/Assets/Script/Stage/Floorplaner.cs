@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.ProBuilder;
-using LTF;
 using System.Linq;
 using UnityEngine.Networking;
 using UnityEngine.ProBuilder.MeshOperations;
 using System.Collections;
 using SimpleJSON;
-using MaterialUI;
 
 public class Floorplaner : MonoBehaviour
 {

@@ -446,9 +446,9 @@ public class FurniturePlaceDesigner
         {
             if (Physics.Raycast(wall.HitData.point, wall.HitData.normal, out Hit, 5f, wallLayer))
             {
-                LinedWalls linedWall = SreachLinedWallByWall(walllines, Hit.transform.gameObject, true, true);
+                LinedWalls hitLinedWall = SreachLinedWallByWall(walllines, Hit.transform.gameObject, true, true);
 
-                if (Hit.distance > sofaCastDist && linedWall != null)
+                if (Hit.distance > sofaCastDist && hitLinedWall != null)
                 {
                     sofaCastDist = Hit.distance;
                     pickedWall = wall;
@@ -488,9 +488,9 @@ public class FurniturePlaceDesigner
         {
             if (Physics.Raycast(pickedWall.HitData.point, pickedWall.HitData.normal, out Hit, 5f, wallLayer))
             {
-                LinedWalls linedWall = SreachLinedWallByWall(walllines, Hit.transform.gameObject, false, false);
+                LinedWalls hitLinedWall = SreachLinedWallByWall(walllines, Hit.transform.gameObject, false, false);
 
-                if (Hit.distance > sofaCastDist && linedWall != null)
+                if (Hit.distance > sofaCastDist && hitLinedWall != null)
                 {
                    
                     wallObj = Hit.transform.gameObject;

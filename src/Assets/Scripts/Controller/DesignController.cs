@@ -1,9 +1,4 @@
-using Anonym.Isometric;
 using Assets.Scripts.CameraControl;
-using Assets.Scripts.Controller.Design_sub.Camera_script;
-using Assets.Scripts.FurnitureGenerate;
-using Assets.Scripts.Utilities;
-using NativeCameraNamespace;
 using System;
 using System.Linq;
 using TMPro;
@@ -233,7 +228,7 @@ public partial class DesignController : Controller
             }
             return;
         }
-        GameObject go = Instantiate(_myData.WallShingPrefab);
+        GameObject go = Instantiate(((DesignModel)_myData).WallShingPrefab);
         go.name = "FloorHighlight";
         go.transform.position = floor.GetComponent<MeshRenderer>().bounds.center;
         go.transform.localScale = (floor.GetComponent<MeshRenderer>().bounds.size + new Vector3(.1f, .4f, .1f));
@@ -310,7 +305,7 @@ public partial class DesignController : Controller
             if (furnitureInAssetBundle.CategoryId == category.ID)
             {
                 Debug.LogError(furnitureInAssetBundle.FurnitureName);
-                FurnitureBtn btn = Instantiate(_myData.FurnitureBtn, Content).GetComponent<FurnitureBtn>();
+                FurnitureBtn btn = Instantiate(((DesignModel)_myData).FurnitureBtn, Content).GetComponent<FurnitureBtn>();
                 btn.Type = button.name;
                 btn.BtnFurntirueData = furnitureInAssetBundle;
                 if (i++ < 5)
@@ -367,7 +362,7 @@ public partial class DesignController : Controller
         {
             if (furnitureInAssetBundle.CategoryId == category.ID)
             {
-                FurnitureBtn btn = Instantiate(_myData.FurnitureBtn, Content).GetComponent<FurnitureBtn>();
+                FurnitureBtn btn = Instantiate(((DesignModel)_myData).FurnitureBtn, Content).GetComponent<FurnitureBtn>();
                 btn.BtnFurntirueData = furnitureInAssetBundle;
                 if (i++ < 5)
                 {

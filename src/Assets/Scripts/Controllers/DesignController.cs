@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.XR.ARFoundation;
 
 public partial class DesignController : Controller

@@ -8,6 +8,7 @@ using Parabox.CSG;
 using SimpleJSON;
 using TMPro;
 using UnityEngine;
+using static UnityEngine.Object;
 using UnityEngine.Networking;
 
 public class Wall : FlatStructure

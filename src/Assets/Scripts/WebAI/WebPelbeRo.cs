@@ -509,6 +509,12 @@ public partial class WebPelbeRo : MonoBehaviour
         SavedImageHint.gameObject.SetActive(false);
     }
 
+    private IEnumerator AutoTurnoffReuploadSelect()
+    {
+        yield return new WaitForSeconds(3.5f);
+        ReuploadMethodSelectPanel.gameObject.SetActive(false);
+    }
+
     private void AddWatermark(Texture2D target, bool bigpic = false)
     {
         if (bigpic)

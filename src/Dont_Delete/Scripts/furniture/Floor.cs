@@ -393,12 +393,12 @@ public class Floor : FlatStructure
 
                                 model.GetComponent<MeshFilter>().sharedMesh.RecalculateTangents();
 
-                                Material[] mats = new Material[cSG_Model.materials.Count];
-                                for (int m = 0; m < mats.Length; m++)
+                                Material[] csgMats = new Material[cSG_Model.materials.Count];
+                                for (int m = 0; m < csgMats.Length; m++)
                                 {
-                                    mats[m] = floor.GetComponent<MeshRenderer>().material;
+                                    csgMats[m] = floor.GetComponent<MeshRenderer>().material;
                                 }
-                                model.AddComponent<MeshRenderer>().sharedMaterials = mats;
+                                model.AddComponent<MeshRenderer>().sharedMaterials = csgMats;
 
                                 GenerateBarycentric(model, floor.GetComponent<MeshRenderer>().material);
 

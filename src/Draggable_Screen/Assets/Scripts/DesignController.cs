@@ -112,7 +112,7 @@ public partial class DesignController : Controller
                 Destroy(element.gameObject);
             }
 
-            GameObject DefaultBtn = Instantiate(_myData.MaterialBtn);
+            GameObject DefaultBtn = Instantiate(((DesignModel)_myData).MaterialBtn);
             DefaultBtn.transform.Find("Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("Graphics/MatDefaultIcon");
             DefaultBtn.transform.SetParent(dv.MaterialBtnConent);
             DefaultBtn.transform.localScale = Vector3.one;
@@ -154,7 +154,7 @@ public partial class DesignController : Controller
                 {
                     if (item.type == type)
                     {
-                        GameObject BtnInstence = Instantiate(_myData.MaterialBtn);
+                        GameObject BtnInstence = Instantiate(((DesignModel)_myData).MaterialBtn);
                         if (type == "Paint")
                         {
                             BtnInstence.GetComponent<MaterialBtn>().MaterialBtnSetup(transform, dv.MaterialBtnConent, item, false);
@@ -185,7 +185,7 @@ public partial class DesignController : Controller
                 {
                     if (item.pattern.Contains(type))
                     {
-                        GameObject BtnInstence = Instantiate(_myData.MaterialBtn);
+                        GameObject BtnInstence = Instantiate(((DesignModel)_myData).MaterialBtn);
                         BtnInstence.GetComponent<MaterialBtn>().MaterialBtnSetup(transform, dv.MaterialBtnConent, item);
 
                         //adjust pattern floordata btns to the first five
@@ -231,7 +231,7 @@ public partial class DesignController : Controller
         for (int i = 0; i < 15; i++)
         {
             Color buttonColor = new Color(r0, g0, b0, 255);
-            GameObject BtnInstence = Instantiate(_myData.MaterialBtn);
+            GameObject BtnInstence = Instantiate(((DesignModel)_myData).MaterialBtn);
             BtnInstence.transform.Find("Image").GetComponent<Image>().sprite = null;
             BtnInstence.transform.Find("Image").GetComponent<Image>().color = buttonColor;
             BtnInstence.GetComponent<MaterialBtn>().MaterialBtnSetup(transform, dv.ColorBtnConent, md, buttonColor);
@@ -332,7 +332,7 @@ public partial class DesignController : Controller
         
         int seeDuoWindowNum = 0;
 
-        foreach (var item in _myData.WindowList)
+        foreach (var item in ((DesignModel)_myData).WindowList)
         {
             var compareWorldPos = new Vector3(item.transform.position.x, item.transform.position.y + 1, item.transform.position.z);
             Vector3 viewPos = CameraArray.GetComponentInChildren<Camera>().WorldToViewportPoint(compareWorldPos);
@@ -350,7 +350,7 @@ public partial class DesignController : Controller
                 }
             }
         }
-        foreach (var item in _myData.DoorList)
+        foreach (var item in ((DesignModel)_myData).DoorList)
         {
             var compareWorldPos = new Vector3(item.transform.position.x, item.transform.position.y + 1, item.transform.position.z);
             Vector3 viewPos = CameraArray.GetComponentInChildren<Camera>().WorldToViewportPoint(compareWorldPos);

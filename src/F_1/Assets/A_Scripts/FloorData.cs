@@ -7,7 +7,6 @@ using System.IO;
 using Newtonsoft.Json;
 using SimpleJSON;
 using TMPro;
-using NativeGalleryNamespace;
 using UnityEngine.UI;
 
 public class FloorData

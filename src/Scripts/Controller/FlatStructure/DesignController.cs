@@ -31,7 +31,7 @@ public partial class DesignController : Controller
 					if (furnitureBtn.name != "remove") {
 						furnitureBtn.transform.Find("highlight").gameObject.SetActive(value: true);
 					}
-					this.ToggleGroundLine(isActive: true);
+					this.ToggleGroundLine(show: true);
 					this.UpdateGroudLineMaterial(furnitureBtn.name);
 				});
 				if (original == null) {
@@ -78,7 +78,7 @@ public partial class DesignController : Controller
 					item2.Find("highlight").gameObject.SetActive(value: false);
 				}
 				catbtn.transform.Find("highlight").gameObject.SetActive(value: true);
-				ActiveFurnitureCat(catbtn.transform, isChangeCameraState: false);
+				ActiveFurnitureCat(catbtn.transform, isFirstSetup: false);
 			});
 		}
 		popupFurniContent = this.dlc.dlv.PopupMenu_Furniture_Full.Find("FunitureBG");
@@ -94,7 +94,7 @@ public partial class DesignController : Controller
 					item4.Find("highlight").gameObject.SetActive(value: false);
 				}
 				catbtn2.transform.Find("highlight").gameObject.SetActive(value: true);
-				ActiveFurnitureCat(catbtn2.transform, isChangeCameraState: false);
+				ActiveFurnitureCat(catbtn2.transform, isFirstSetup: false);
 			});
 		}
 	}
@@ -121,7 +121,7 @@ public partial class DesignController : Controller
 						item2.Find("highlight").gameObject.SetActive(value: false);
 					}
 					catbtn.transform.Find("highlight").gameObject.SetActive(value: true);
-					ActiveFurnitureCat(catbtn.transform, isChangeCameraState: false);
+					ActiveFurnitureCat(catbtn.transform, isFirstSetup: false);
 				});
 			}
 		}
@@ -145,7 +145,7 @@ public partial class DesignController : Controller
 						item4.Find("highlight").gameObject.SetActive(value: false);
 					}
 					catbtn2.transform.Find("highlight").gameObject.SetActive(value: true);
-					ActiveFurnitureCat(catbtn2.transform, isChangeCameraState: false);
+					ActiveFurnitureCat(catbtn2.transform, isFirstSetup: false);
 				});
 			}
 		}
@@ -165,7 +165,7 @@ public partial class DesignController : Controller
 						item6.Find("highlight").gameObject.SetActive(value: false);
 					}
 					catbtn3.transform.Find("highlight").gameObject.SetActive(value: true);
-					ActiveFurnitureCat(catbtn3.transform, isChangeCameraState: false);
+					ActiveFurnitureCat(catbtn3.transform, isFirstSetup: false);
 				});
 			}
 		}
@@ -205,7 +205,7 @@ public partial class DesignController : Controller
 			GameObject catbtn = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(((DesignModel)(object)_myData).MaterailCatResources + str), this.dv.MaterialCatConent);
 			catbtn.name = str;
 			catbtn.GetComponent<Button>().onClick.AddListener(delegate {
-				ActiveMaterialCat(catbtn.transform, isChangeCameraState: false);
+				ActiveMaterialCat(catbtn.transform, isFirstSetup: false);
 			});
 			if (firstBtn == null) {
 				firstBtn = catbtn;
@@ -216,7 +216,7 @@ public partial class DesignController : Controller
 			item2.transform.gameObject.AddComponent<ITouchableUI>();
 		}
 		dlc.UpdateMaterialCat(list);
-		ActiveMaterialCat(firstBtn.transform, isChangeCameraState: true);
+		ActiveMaterialCat(firstBtn.transform, isFirstSetup: true);
 		foreach (Transform obj2 in this.dv.MaterialCatConent) {
 			if (obj2.name == "Z") {
 				UnityEngine.Object.Destroy(obj2.gameObject);
@@ -309,9 +309,9 @@ public partial class DesignController : Controller
 					movingRange.Encapsulate(floor2.ByObject.GetComponent<MeshRenderer>().bounds);
 				}
 				foreach (Room sam2 in CurrentFlat.GetRooms()) {
-					sam2.SetAllWalls(wallStat: false);
-					sam2.SetAllFloors(floorStat: false);
-					sam2.SetAllDoors(doorState: false);
+					sam2.SetAllWalls(state: false);
+					sam2.SetAllFloors(state: false);
+					sam2.SetAllDoors(state: false);
 					sam2.SetAllWindows(state: false);
 					sam2.SetAllFurniture(state: false);
 				}
@@ -327,9 +327,9 @@ public partial class DesignController : Controller
 					}
 				}
 				foreach (Room sam5 in CurrentFlat.GetRooms()) {
-					sam5.SetAllWalls(wallStat: true);
-					sam5.SetAllFloors(floorStat: true);
-					sam5.SetAllDoors(doorState: true);
+					sam5.SetAllWalls(state: true);
+					sam5.SetAllFloors(state: true);
+					sam5.SetAllDoors(state: true);
 					sam5.SetAllWindows(state: true);
 					sam5.SetAllFurniture(state: true);
 					foreach (GameObject sam6 in uselessPart) {
@@ -337,9 +337,9 @@ public partial class DesignController : Controller
 					}
 				}
 			}
-			CurrentRoom.SetAllWalls(wallStat: true);
-			CurrentRoom.SetAllFloors(floorStat: true);
-			CurrentRoom.SetAllDoors(doorState: true);
+			CurrentRoom.SetAllWalls(state: true);
+			CurrentRoom.SetAllFloors(state: true);
+			CurrentRoom.SetAllDoors(state: true);
 			CurrentRoom.SetAllWindows(state: true);
 			CurrentRoom.SetAllFurniture(state: true);
 			if (!isChangeState)

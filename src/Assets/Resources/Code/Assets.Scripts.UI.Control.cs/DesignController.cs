@@ -1,39 +1,23 @@
 #define ENABLE_LOGS
 using System;
-using Assets.Scripts.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Text.RegularExpressions;
-using I2.Loc;
 using Assets.Scripts.CameraControl;
-using UnityEngine.Profiling;
 using TMPro;
-using RenderHeads.Media.AVProVideo;
 using UnityEngine.Networking;
 using static UnityEngine.UI.GridLayoutGroup;
 using static UnityEngine.UI.Dropdown;
-using NativeGalleryNamespace;
-using NativeCameraNamespace;
 using static Room;
-using ImageCropper;
 using UnityEngine.EventSystems;
-using UnityEngine.Sprites;
-using SFB;
-using GLTFast;
-using DanielLochner.Assets.SimpleScrollSnap;
 using static Door;
-using Doozy.Runtime.UIManager.Containers;
 using ScreenOrientation = UnityEngine.ScreenOrientation;
 using static Ceiling;
-using ES3Internal;
-using LeTai.Asset.TranslucentImage;
 using Unity.Services.Analytics;
 using UnityEngine.Rendering;
-using RenderPipeline = UnityEngine.Rendering.RenderPipeline;
 using UnityEngine.Rendering.Universal;
 using static Design_LandscapeController;
-using Sketching;
 
 public partial class DesignController : Controller
 {
@@ -74,7 +58,7 @@ public partial class DesignController : Controller
         CeilingTouchPoint = new Vector3(0, 0, 0);
         if (touchObject.RaycastHit.transform.GetComponent<Curtain>())
         {
-            touchObject.RaycastHit.transform.GetComponentInParent<Window>().OnTouchDown();
+            touchObject.RaycastHit.transform.GetComponentInParent<Window>().OnTouchDown(touchObject);
             SwitchDesignElement("curtain", false);
 
             dv.PopupMenu_Window.gameObject.SetActive(true);
@@ -92,9 +76,9 @@ public partial class DesignController : Controller
             SwitchDesignElement("door", false);
 
             if (touchObject.RaycastHit.transform.GetComponent<Door>())
-                touchObject.RaycastHit.transform.GetComponent<Door>().OnTouchDown();
+                touchObject.RaycastHit.transform.GetComponent<Door>().OnTouchDown(touchObject);
             else if (touchObject.RaycastHit.transform.GetComponentInParent<Door>())
-                touchObject.RaycastHit.transform.GetComponentInParent<Door>().OnTouchDown();
+                touchObject.RaycastHit.transform.GetComponentInParent<Door>().OnTouchDown(touchObject);
         }
 
         //牆壁雙擊的Popup控制

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ParaboxStudio.Utilities;
 public class Bathroom : Room
 {
     public GameObject Tub;

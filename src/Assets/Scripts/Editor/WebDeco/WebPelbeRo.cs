@@ -4,10 +4,7 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Networking;
 using Newtonsoft.Json.Linq;
-using Parabox.CSG;
 using Newtonsoft.Json;
-using UnityEngine.Localization.Settings;
-using NativeGalleryNamespace;
 
 public partial class WebPelbeRo : MonoBehaviour
 {
@@ -78,7 +75,7 @@ public partial class WebPelbeRo : MonoBehaviour
 
     GameObject SelectRoomBtn;
 
-    AIStep NowStep = AIStep.Upload;
+    AIStep NowStep = AIStep.UploadRoomImage;
 
     //generating img
     bool isGenerating;

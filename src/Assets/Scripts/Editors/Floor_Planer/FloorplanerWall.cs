@@ -670,7 +670,7 @@ public class FloorplanerWall : MonoBehaviour, ITouchable, ITouchHandler
 
 		if(Selected == this)
 		{
-			((InputField)FloorplanerController.Instance.MyView.FoatingWallPanel.Find("Width").GetComponent<InputField>()).text = (WallWidth * 1000).ToString(); // m > mm 변환
+			((InputField)((FloorplanerView)FloorplanerController.Instance.MyView).FoatingWallPanel.Find("Width").GetComponent<InputField>()).text = (WallWidth * 1000).ToString(); // m > mm 변환
 		}
 	}
 

@@ -1,5 +1,4 @@
 using Assets.Plugins.Math3D;
-using Parabox.CSG;
 using System;
 using System.Collections.Generic;
 using System.Linq;

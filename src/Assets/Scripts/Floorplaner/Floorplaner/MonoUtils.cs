@@ -1,5 +1,3 @@
-using Assets.Plugins.Math3D;
-using Parabox.CSG;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

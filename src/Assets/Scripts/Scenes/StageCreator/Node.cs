@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Script;
 using Assets.Plugins.UnitHelper;
 using Assets.Plugins.Math3D;
 using UnityEngine;

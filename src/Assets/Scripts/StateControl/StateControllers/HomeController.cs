@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
-using entity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

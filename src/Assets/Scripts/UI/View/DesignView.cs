@@ -665,7 +665,7 @@ public class DesignView : View
             }
             else
             {
-                dc.HideUI();
+                dc.HideUI(false);
             }
         });
         ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ProjectNameField").GetComponent<InputField>().onValueChanged.AddListener((string a) =>

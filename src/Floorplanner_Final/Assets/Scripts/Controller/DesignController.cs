@@ -2,13 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
 using TMPro;
-using Assets.SimpleGoogleSheetsDB;
 using Newtonsoft.Json.Linq;
 using UnityEngine.Networking;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Settings;
-using Parabox.CSG;
-using JetBrains.Annotations;
 using LeTai.Asset.TranslucentImage;
 
 public partial class DesignController : Controller

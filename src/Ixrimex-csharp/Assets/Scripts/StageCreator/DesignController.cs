@@ -5,7 +5,6 @@ using System.Text;
 
 using EPOOutline;
 
-using LeTai.TranslucentImage;
 
 using SimpleJSON;
 
@@ -14,10 +13,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
-using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public partial class DesignController : Controller {
     public void SetApplyMatToOtherRoomPanel(bool state, bool isConfirm = false, bool updateCam = true, bool copyFunitureTemp = false) {

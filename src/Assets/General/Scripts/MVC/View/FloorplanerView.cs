@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Parabox.CSG;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using Assets.Scripts.CameraControl;
 using Newtonsoft.Json;
-using SFB;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using System;
 using System.Text;
 using System.IO;
-using UnityEngine.Video;
 using TMPro;
 using SK.FileBrowserWebGL;
 using UnityEngine.Networking;
@@ -278,7 +277,7 @@ public partial class WebPelbeRo : MonoBehaviour
             strAPI = strAPI + "/pelbero/changefloor";
             if (bplugin)
             {
-                int tmpseed = GenerateSeed();
+                string tmpseed = GenerateSeed();
                 formData.AddField("seed", tmpseed);
             }
         }
@@ -287,7 +286,7 @@ public partial class WebPelbeRo : MonoBehaviour
             strAPI = strAPI + "/pelbero/changewall";
             if (bplugin)
             {
-                int tmpseed = GenerateSeed();
+                string tmpseed = GenerateSeed();
                 formData.AddField("seed", tmpseed);
             }
         }
@@ -312,7 +311,7 @@ public partial class WebPelbeRo : MonoBehaviour
             formData.AddField("prompt", SelectedTime);
             if (bplugin)
             {
-                int tmpseed = GenerateSeed();
+                string tmpseed = GenerateSeed();
                 formData.AddField("seed", tmpseed);
             }
         }

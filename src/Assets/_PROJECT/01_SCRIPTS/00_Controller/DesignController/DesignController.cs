@@ -1,5 +1,3 @@
-using LTUnityUtil;
-using NativeGalleryNamespace;
 using System;
 using System.IO;
 using System.Collections;
@@ -18,7 +16,7 @@ public partial class DesignController : Controller
     public enum RoomStepEnum { Pattern = 1, Floor =2, Wall = 3, FeatureWall = 4, Style = 5, Furniture = 6, Window = 7, Door = 8, FalseCeiling = 9, GroudLine = 10 }
     public enum ApplyWayEnum { None = 1, This= 2, All = 3, Group = 4}
 
-    public IEnumerator CorSaveAndLoadMoveScene(System.Action Callback, bool finished = false)
+    public IEnumerator SaveDesign(System.Action Callback, bool finished = false, bool quickSave = false)
     {
 
         ((Component)dv.BlockPanel).gameObject.SetActive(true);

@@ -1,4 +1,3 @@
-using RalvavoTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,9 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
-using HSVPicker;
-using UnityStandardAssets.ImageEffects; 
-using CameraSizes;
 
 public class Design_LandscapeView: View
 {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
 using SimpleJSON;
-using TILINGWORK;
 using UnityEngine.Networking;
 
 public class ITC_FloorSelector : MonoBehaviour
@@ -124,7 +123,7 @@ public class ITC_FloorSelector : MonoBehaviour
             {
                 foreach (var item in json["data"].AsArray)
                 {
-                    FloorData fd = new FloorData(item, useOnlyInside: true);
+                    FloorData fd = new FloorData((JSONObject)item.Value, true);
                     fd.downloadedAll = false;
 
                     Tilings.Add(fd);

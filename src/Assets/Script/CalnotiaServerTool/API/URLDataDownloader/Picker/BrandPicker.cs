@@ -4,7 +4,6 @@ using UnityEngine;
 using SimpleJSON;
 using Newtonsoft.Json;
 using UnityEngine.Networking;
-using AWSAccessClient.Models;
 public class BrandPicker : MonoBehaviour
 {
     List<Brand> brandList = new List<Brand>();

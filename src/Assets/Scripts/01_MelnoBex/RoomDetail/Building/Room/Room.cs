@@ -1,4 +1,3 @@
-using LeTai.Asset.TranslucentImage;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;

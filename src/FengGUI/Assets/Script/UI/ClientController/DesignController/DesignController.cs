@@ -10,34 +10,6 @@ using EPOOutline;
 
 public partial class DesignController : Controller
 {
-    public enum DesignStepEnum
-    {
-        LivingRoom,
-        Publictoilet,
-        Officeroom,
-        Meetingroom,
-        Bathroom,
-        Kitchen,
-        Bedroom,
-        Style,
-        Serverroom,
-        Camera,
-        Render
-    }
-    public enum RoomStepEnum
-    {
-        Pattern,
-        Floor,
-        Wall,
-        Furniture,
-        Window,
-        Door,
-        Style,
-        FalseCeiling,
-        GroudLine
-
-    }
-
     public void UpdateUIPattern(bool keepFlatStructureUI = false, bool dontclosepopup=false)
     {
         SetConfirmQuitMeg(false);
