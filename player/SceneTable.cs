@@ -1,74 +1,48 @@
 // The scene table: the root objects of each scene that the code finds by name, with the project's components on them
 // (the scenes themselves are Unity data that is not written; placeholders stand for their content).
+// Each scene's builder lives in its own file (SceneTable.<Scene>.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 
 namespace Player
 {
-    public static class SceneTable
+    public static partial class SceneTable
     {
-        public const int Main = 0;
+        public const int Main = 0, Stage = 1, AR = 2;
+
+        /// <summary>The scenes by build index: name and builder (the tool scenes that the player starts with --scene come last).</summary>
+        static readonly Dictionary<int, (string name, Action build)> Scenes = new Dictionary<int, (string, Action)>
+        {
+            [Main] = ("Main", BuildMain),
+            [Stage] = ("StageCreator", BuildStage),
+            [AR] = ("AR", BuildAR),
+        };
 
         /// <summary>Registers the table with the engine's SceneManager.</summary>
         public static void Install()
         {
             SceneManager.BuildScenes.Clear();
-            SceneManager.BuildScenes[Main] = "Main";
+            foreach (var kv in Scenes) SceneManager.BuildScenes[kv.Key] = kv.Value.name;
             SceneManager.HostBuildScene = Build;
         }
 
-        public static int IndexOf(string name) => SceneManager.BuildScenes.First(kv => kv.Value == name).Key;
+        public static int IndexOf(string name) => Scenes.First(kv => kv.Value.name == name).Key;
 
         public static void Build(int index, string name)
         {
-            switch (index)
-            {
-                case Main: BuildMain(); break;
-                default: Debug.LogError($"scene table: no scene {index} '{name}'"); break;
-            }
+            if (Scenes.TryGetValue(index, out var scene)) scene.build();
+            else BuildBundleScene(name);
         }
 
         static T Add<T>(GameObject go) where T : Component => Placeholders.AddComponent<T>(go);
 
-        /// <summary>Scene 0: the app's canvas with its pages and views, the controller container, the camera and the event system.</summary>
-        static void BuildMain()
-        {
-            var app = Placeholders.Create("App");
-            var container = Placeholders.Create("ControllerContainer", app.transform);
-            Add<WebGLLoader>(container);
-            Add<SoundManager>(container);
-            Add<VersionSelect>(container);
-            Add<Volume>(Placeholders.Create("Global Volume", app.transform));
+        /// <summary>A scene that an asset bundle brings (a template design): not in the table.</summary>
+        static void BuildBundleScene(string name) => Debug.LogError($"scene table: no scene '{name}'");
 
-            var rig = Placeholders.Create("CameraRig");
-            // a plain object: the code tests it for camera controllers with GetComponent (DESIGN.md, rule 5)
-            var cam = new GameObject("Main Camera") { tag = "MainCamera" };
-            cam.transform.SetParent(rig.transform, false);
-            cam.AddComponent<Camera>();
-
-            Add<EventSystem>(Placeholders.Create("EventSystem"));
-
-            var canvas = Placeholders.Create("MainCanvas");
-            var saveArea = Placeholders.Create("SaveArea", canvas.transform);
-            Add<InitializationView>(Placeholders.Create("InitializationPage", saveArea.transform));
-            Add<LoginView>(Placeholders.Create("LoginPage", saveArea.transform));
-            Add<HomeView>(Placeholders.Create("HomePage", saveArea.transform));
-            Add<ProjectView>(Placeholders.Create("ProjectPage", saveArea.transform));
-            var design = Placeholders.Create("DesignPage", saveArea.transform);
-            Add<DesignView>(design);
-            Add<Design_LandscapeView>(design);
-            Add<LoadingView>(Placeholders.Create("LoadingPage", saveArea.transform));
-            Add<FloorplanerView>(Placeholders.Create("FloorplanerPage", saveArea.transform));
-            var ar = Placeholders.Create("ARScenePage", saveArea.transform);
-            ar.SetActive(false); // not among MainController's pages: the scene keeps it hidden until GoARPage
-            Add<ARSceneView>(ar);
-            Placeholders.Create("BlockPanel", saveArea.transform);
-            Add<MainView>(canvas);
-        }
+        static void BuildStage() { }
+        static void BuildAR() { }
     }
 }

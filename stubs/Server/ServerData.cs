@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Text.Json.Nodes;
 using StbImageWriteSharp;
 
-public class ServerData
+public partial class ServerData
 {
     public string Dir { get; }
     readonly Dictionary<string, JsonNode> files = new();

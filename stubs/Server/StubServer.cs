@@ -21,10 +21,9 @@ public static class StubServer
 
         var data = Current = new ServerData(dataDir);
         app.Use(async (ctx, next) => { data.Requests.Enqueue(ctx.Request.Method + " " + ctx.Request.Path); await next(); });
-        CatalogueService.Map(app, data);
-        LayoutService.Map(app, data);
-        TimeService.Map(app, data);
-        VersionService.Map(app, data);
+        // every service is a static class with Map(WebApplication, ServerData) in its own file
+        foreach (var service in typeof(StubServer).Assembly.GetTypes().Where(t => t.IsAbstract && t.IsSealed).OrderBy(t => t.Name))
+            service.GetMethod("Map", new[] { typeof(WebApplication), typeof(ServerData) })?.Invoke(null, new object[] { app, data });
 
         app.MapFallback("{**path}", (HttpContext ctx) =>
         {
