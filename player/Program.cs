@@ -12,7 +12,7 @@ namespace Player
     {
         public static int Main(string[] args)
         {
-            string scriptPath = args.FirstOrDefault(a => !a.StartsWith("--"));
+            string scriptPath = args.Where((a, i) => !a.StartsWith("--") && (i == 0 || args[i - 1] != "--scene")).FirstOrDefault();
             string scene = args.SkipWhile(a => a != "--scene").Skip(1).FirstOrDefault();
             var lines = scriptPath != null ? File.ReadAllLines(scriptPath).ToList() : ReadStdin();
             if (scriptPath != null) InputScript.BaseFolder = Path.GetDirectoryName(Path.GetFullPath(scriptPath));

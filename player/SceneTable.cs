@@ -19,6 +19,7 @@ namespace Player
             [Main] = ("Main", BuildMain),
             [Stage] = ("StageCreator", BuildStage),
             [AR] = ("AR", BuildAR),
+            [3] = ("TilingMaster", BuildTiling),
         };
 
         /// <summary>Registers the table with the engine's SceneManager.</summary>
@@ -27,6 +28,10 @@ namespace Player
             SceneManager.BuildScenes.Clear();
             foreach (var kv in Scenes) SceneManager.BuildScenes[kv.Key] = kv.Value.name;
             SceneManager.HostBuildScene = Build;
+            // prefabs' own components that nothing asks for by GetComponent: the touch ripple that AppConfig.PointPointEffect
+            // instantiates, and the step title that DesignController.SetStepFadeEffect instantiates
+            Add<PointEffect>(Resources.Load<GameObject>("UIPrefabs/PointEffect"));
+            Add<FadeEffect>(Resources.Load<GameObject>("UIPrefabs/FadeTitle"));
         }
 
         public static int IndexOf(string name) => Scenes.First(kv => kv.Value.name == name).Key;
@@ -42,7 +47,6 @@ namespace Player
         /// <summary>A scene that an asset bundle brings (a template design): not in the table.</summary>
         static void BuildBundleScene(string name) => Debug.LogError($"scene table: no scene '{name}'");
 
-        static void BuildStage() { }
         static void BuildAR() { }
     }
 }

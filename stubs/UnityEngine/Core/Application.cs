@@ -10,7 +10,10 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; } = 1f / 60f;
+        static float _deltaTime = 1f / 60f;
+        /// <summary>The frame's time step; inside FixedUpdate (and the physics step), as in Unity, the fixed step.</summary>
+        public static float deltaTime { get => InFixedStep ? fixedDeltaTime : _deltaTime; private set => _deltaTime = value; }
+        internal static bool InFixedStep;
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; } = 1f / 60f;
         public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -355,9 +355,11 @@ namespace UnityEngine
             while (_fixedAccumulator >= Time.fixedDeltaTime && steps++ < 3)
             {
                 _fixedAccumulator -= Time.fixedDeltaTime;
+                Time.InFixedStep = true;
                 ForEachLive("FixedUpdate");
                 PhysicsStep?.Invoke();
                 ResumeCoroutines(co => co._waitingOn is WaitForFixedUpdate);
+                Time.InFixedStep = false;
             }
             if (steps > 3) _fixedAccumulator = 0;
 

@@ -21,6 +21,10 @@ namespace UnityEngine
         /// <summary>A prefab-like placeholder asset: not in the scene until instantiated.</summary>
         public static GameObject Prefab(string name) => new GameObject(name, true) { _placeholder = true };
 
+        /// <summary>Prefab or scene content that the start writes out because the code asks its objects which components they hold
+        /// (DESIGN.md, rule 5): the object and its children become plain objects (Find and GetComponent create nothing).</summary>
+        public static GameObject Plain(GameObject go) { foreach (var g in go.Walk(true)) g._placeholder = false; return go; }
+
         /// <summary>Adds a component as the scene would hold it: its null engine-typed fields are filled with placeholders first.</summary>
         public static T AddComponent<T>(GameObject go) where T : Component => (T)Engine.AddComponent(go, typeof(T), true);
         public static Component AddComponent(GameObject go, Type type) => Engine.AddComponent(go, type, true);

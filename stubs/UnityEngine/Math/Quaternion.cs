@@ -204,7 +204,9 @@ namespace UnityEngine
             float d = Vector3.Dot(a, b);
             if (d < -0.999999f)
             {
-                Vector3 axis = Vector3.OrthogonalTo(a);
+                // a half turn about x × from, x the axis least along from, as Unity's (Möller–Hughes): right → left turns about up
+                Vector3 x = Math.Abs(a.x) < Math.Abs(a.y) ? (Math.Abs(a.x) < Math.Abs(a.z) ? Vector3.right : Vector3.forward) : (Math.Abs(a.y) < Math.Abs(a.z) ? Vector3.up : Vector3.forward);
+                Vector3 axis = Vector3.Cross(x, a).normalized;
                 return new Quaternion(axis.x, axis.y, axis.z, 0f);
             }
             Vector3 c = Vector3.Cross(a, b);

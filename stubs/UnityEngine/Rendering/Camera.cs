@@ -56,11 +56,11 @@ namespace UnityEngine
         public int targetDisplay { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
 
-        // Physical camera: the focal length and the sensor's height set the vertical field of view.
+        // Physical camera: the focal length and the sensor's height set the vertical field of view (a new sensor keeps the focal length).
         public bool usePhysicalProperties { get; set; }
         public GateFitMode gateFit { get; set; } = GateFitMode.Horizontal;
         public Vector2 lensShift { get; set; }
-        public Vector2 sensorSize { get => _sensorSize; set => _sensorSize = value; }
+        public Vector2 sensorSize { get => _sensorSize; set { float f = focalLength; _sensorSize = value; if (usePhysicalProperties) focalLength = f; } }
         public float focalLength
         {
             get => FieldOfViewToFocalLength(_fieldOfView, _sensorSize.y);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems: event data, handler interfaces, ExecuteEvents and the EventSystem (no UI raycasting).
+// Stand-in for Unity's UnityEngine.EventSystems: event data, handler interfaces, ExecuteEvents and the EventSystem (UI raycasts only through a canvas's GraphicRaycaster).
 using System;
 using System.Collections.Generic;
 
@@ -90,9 +90,13 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => isActiveAndEnabled;
         public bool IsDestroyed() => this == null;
     }
-    public abstract class BaseRaycaster : UIBehaviour { }
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+    }
 
-    /// <summary>The scene's event system. The stand-in does no UI raycasting: RaycastAll finds nothing, so taps reach the 3D scene.</summary>
+    /// <summary>The scene's event system. RaycastAll asks the scene's active raycasters (a canvas's GraphicRaycaster); with none
+    /// (placeholder canvases have none) it finds nothing, so taps reach the 3D scene.</summary>
     public class EventSystem : UIBehaviour
     {
         static EventSystem _current;
@@ -104,7 +108,11 @@ namespace UnityEngine.EventSystems
         public bool alreadySelecting => false;
         protected override void OnEnable() { if (_current == null) _current = this; }
         protected override void OnDisable() { if (_current == this) _current = null; }
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var r in FindObjectsOfType<BaseRaycaster>()) if (r.isActiveAndEnabled) r.Raycast(eventData, raycastResults);
+        }
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
