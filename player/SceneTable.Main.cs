@@ -34,7 +34,7 @@ namespace Player
             Add<InAppBrowserBridge>(Placeholders.Create("InAppBrowserBridge")).onJSCallback.AddListener(login.SSOLog);
             foreach (var panel in new[] { "PhoneLogin", "Register", "VerifyEmail", "ForgetPassword", "LoadingBlockPanel" })
                 login.transform.Find("Landscape/" + panel).gameObject.SetActive(false); // the scene keeps them hidden until opened
-            Add<HomeView>(Placeholders.Create("HomePage", saveArea.transform));
+            BuildHomePage(Placeholders.Create("HomePage", saveArea.transform));
             Add<ProjectView>(Placeholders.Create("ProjectPage", saveArea.transform));
             var design = Placeholders.Create("DesignPage", saveArea.transform);
             Add<DesignView>(design);
@@ -48,6 +48,7 @@ namespace Player
             Add<ARSceneView>(ar);
             Placeholders.Create("BlockPanel", saveArea.transform);
             Add<MainView>(canvas);
+            BuildAICanvas(); // the AI page (SceneTable.AI.cs)
         }
     }
 }

@@ -27,6 +27,10 @@ namespace Player
         static void BuildFloorplanerPage(GameObject page)
         {
             Add<FloorplanerView>(page);
+            Add<InputField>(Placeholders.Create("InputField", page.transform.Find("Landscape/FoatingScalerPanel"))); // the ruler's length in mm
+            var opacity = Add<Slider>(Placeholders.Create("Slider", page.transform.Find("Landscape/Opacity"))); // the picture's opacity in %
+            opacity.maxValue = 100;
+            opacity.value = 100;
             var panel = page.transform.Find("Landscape/FoatingRoomPanel");
             foreach (var (type, label) in new[] { ("livingroom", "客飯廳"), ("bedroom", "睡房"), ("bathroom", "浴室"), ("kitchen", "廚房") })
             {
@@ -45,7 +49,9 @@ namespace Player
             if (!node.IsPlaceholder) return; // built already (prefabs live until the next start)
 
             Shape(node.transform, "Node", Layers.Node).gameObject.AddComponent<Node>();
-            node.AddComponent<SphereCollider>().radius = 0.12f;
+            var pillar = node.AddComponent<BoxCollider>(); // above the walls' tops, down to the floor where nodes merge
+            pillar.center = new Vector3(0, 0.6f, 0);
+            pillar.size = new Vector3(0.25f, 1.2f, 0.25f);
             Part(node.transform, "Pillar_Mesh/PillarGizmo", Vector3.zero, Vector3.one).gameObject.AddComponent<SpriteRenderer>();
             Placeholders.Plain(node);
 
@@ -76,9 +82,11 @@ namespace Player
             scaler.AddComponent<BoxCollider>().size = ruler.Root.localScale;
             foreach (var x in new[] { -1f, 1f })
             {
-                var end = Part(scaler.transform, x < 0 ? "Node0" : "Node1", new Vector3(x, 0.2f, 0), Vector3.one).gameObject.AddComponent<ObjectNode>();
+                var end = Part(scaler.transform, x < 0 ? "Node0" : "Node1", new Vector3(x, 0, 0), Vector3.one).gameObject.AddComponent<ObjectNode>();
                 end.ParentObject = ruler;
-                end.gameObject.AddComponent<SphereCollider>().radius = 0.2f;
+                var handle = end.gameObject.AddComponent<SphereCollider>(); // above the ruler
+                handle.center = new Vector3(0, 0.2f, 0);
+                handle.radius = 0.2f;
                 ruler.AdjacentNodes.Add(end);
             }
             Part(scaler.transform, "refpos", new Vector3(0, 0, -0.5f), Vector3.one);

@@ -22,7 +22,7 @@ namespace Player
             camera.targetTexture = new RenderTexture(768, 768, 16);
             var floor = GameObject.CreatePrimitive(PrimitiveType.Plane);
             floor.name = "Floor";
-            floor.transform.localScale = new Vector3(0.06f, 1f, 0.06f); // 0.6 m square
+            floor.transform.localScale = new Vector3(0.3f, 1f, 0.3f); // 3 m square
             Add<AddOutline>(Resources.Load<GameObject>("Prefabs/3DModels/Floor_ITC")); // the tile prefab: each tile outlined (MonoOutput)
             Add<EventSystem>(Placeholders.Create("EventSystem"));
             Add<InputManager>(Placeholders.Create("InputManager"));

@@ -44,9 +44,6 @@ namespace Player
 
         static T Add<T>(GameObject go) where T : Component => Placeholders.AddComponent<T>(go);
 
-        /// <summary>A scene that an asset bundle brings (a template design): not in the table.</summary>
-        static void BuildBundleScene(string name) => Debug.LogError($"scene table: no scene '{name}'");
-
         static void BuildAR() { }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in server: the catalogue API (backend-uat.shop.example): lists, item files (asset bundles) and images.
+// Stand-in server: the catalogue API (backend-uat.shop.example): lists, item files (asset bundles), images and the user's saved designs.
 using System.Text.Json.Nodes;
 
 public static class CatalogueService
@@ -48,6 +48,38 @@ public static class CatalogueService
                     ["image"] = Convert.ToBase64String(data.Png((string)estate["imageColor"], 64)),
                 });
             return ServerData.JsonReply(new JsonObject { ["data"] = list });
+        });
+
+        // My projects (Authorization: Bearer <account access token>): the list {"data":[{saveId, name, targetSceneId, isDesignFinished,
+        // doneRender}]}, one design {"data":{…, saveJson: the saved design as a JSON string}}, and removing one.
+        IResult Refuse(int status, string message) => ServerData.JsonReply(new JsonObject { ["success"] = false, ["message"] = message }, status);
+        // the designs of data/designs.json that the account has not removed; null for a bad token
+        List<JsonNode> Designs(HttpRequest req, out string owner)
+        {
+            string id = owner = data.Bearer(req)?.Id;
+            return id == null ? null : data.Json("designs").AsArray().Where(d => !data.RemovedDesigns.ContainsKey(id + "/" + (string)d["saveId"])).ToList();
+        }
+        g.MapGet("/Actions/ListDesign", (HttpRequest req) =>
+        {
+            var designs = Designs(req, out _);
+            if (designs == null) return Refuse(401, "unauthorized");
+            designs.ForEach(d => d.AsObject().Remove("saveJson"));
+            return ServerData.JsonReply(new JsonObject { ["data"] = new JsonArray(designs.Select(d => d.DeepClone()).ToArray()) });
+        });
+        g.MapGet("/Actions/GetDesign/{id}", (HttpRequest req, string id) =>
+        {
+            var designs = Designs(req, out _);
+            var design = designs?.FirstOrDefault(d => (string)d["saveId"] == id)?.DeepClone();
+            if (design == null) return Refuse(designs == null ? 401 : 404, "no design " + id);
+            design["saveJson"] = design["saveJson"].ToJsonString();
+            return ServerData.JsonReply(new JsonObject { ["data"] = design });
+        });
+        g.MapDelete("/Actions/RemoveDesign/{id}", (HttpRequest req, string id) =>
+        {
+            var designs = Designs(req, out var owner);
+            if (designs?.Any(d => (string)d["saveId"] == id) != true) return Refuse(designs == null ? 401 : 404, "no design " + id);
+            data.RemovedDesigns[owner + "/" + id] = true;
+            return ServerData.JsonReply(new JsonObject { ["success"] = true });
         });
     }
 

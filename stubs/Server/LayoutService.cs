@@ -1,11 +1,12 @@
-// Stand-in server: the layout service (layoutservice.example): service-account login and the flat address search.
+// Stand-in server: the layout service (layoutservice.example): service-account login and the flat address search; its floor-plan
+// host (floorplan-api.example) serves a flat's floor plan to the same service token.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 
 public static class LayoutService
 {
-    public const string Host = "layoutservice.example";
+    public const string Host = "layoutservice.example", PlanHost = "floorplan-api.example";
     public static readonly TimeSpan TokenLifetime = TimeSpan.FromHours(1);
 
     public static void Map(WebApplication app, ServerData data)
@@ -31,9 +32,7 @@ public static class LayoutService
         // POST {region,district,estatename} with Authorization: Bearer <token> -> {"data":[one item per flat]}.
         g.MapPost("/Actions/BusinessCrossOver/address/all", async (HttpRequest req) =>
         {
-            string auth = req.Headers.Authorization;
-            string token = auth != null && auth.StartsWith("Bearer ") ? auth.Substring(7).Trim() : "";
-            if (!data.LayoutTokens.TryGetValue(token, out var expiry) || expiry < DateTime.UtcNow)
+            if (!Authorized(req, data))
                 return Fail("invalid or expired token");
             var body = await ServerData.ReadBody(req);
             string region = (string)body?["region"] ?? "", district = (string)body?["district"] ?? "", estateName = (string)body?["estatename"] ?? "";
@@ -59,6 +58,33 @@ public static class LayoutService
             }
             return ServerData.JsonReply(new JsonObject { ["data"] = list });
         });
+
+        // GET with Authorization: Bearer <token> -> {"data":{the flat's address, floorPlanJson: its plan (data/floorplans.json) as a JSON string}}.
+        app.MapGet("/" + PlanHost + "/Actions/BusinessCrossOver/GetAddress/{id}", (HttpRequest req, string id) =>
+        {
+            if (!Authorized(req, data))
+                return Fail("invalid or expired token");
+            foreach (var estate in data.Json("estates").AsArray())
+                foreach (var flat in estate["flats"].AsArray().Where(f => (string)f["addressId"] == id))
+                    return ServerData.JsonReply(new JsonObject
+                    {
+                        ["data"] = new JsonObject
+                        {
+                            ["addressId"] = id, ["region"] = (string)estate["region"], ["district"] = (string)estate["district"],
+                            ["estateName"] = (string)estate["estateName"], ["phase"] = (string)flat["phase"], ["tower"] = (string)flat["tower"],
+                            ["floor"] = (string)flat["floor"], ["room"] = (string)flat["room"],
+                            ["floorPlanJson"] = data.Json("floorplans")[(string)flat["plan"]]?.ToJsonString() ?? "",
+                        }
+                    });
+            return ServerData.JsonReply(new JsonObject { ["success"] = false, ["message"] = "no address " + id }, 404);
+        });
+    }
+
+    static bool Authorized(HttpRequest req, ServerData data)
+    {
+        string auth = req.Headers.Authorization;
+        string token = auth != null && auth.StartsWith("Bearer ") ? auth.Substring(7).Trim() : "";
+        return data.LayoutTokens.TryGetValue(token, out var expiry) && expiry >= DateTime.UtcNow;
     }
 
     static IResult Fail(string message) =>

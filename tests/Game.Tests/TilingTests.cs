@@ -20,7 +20,6 @@ namespace Game.Tests
         {
             var app = new TestApp(scene: "TilingMaster");
             var photo = new Texture2D(300, 200);
-            photo.SetPixels(Enumerable.Repeat(new Color(0.8f, 0.5f, 0.2f), 300 * 200).ToArray());
             var path = Path.Combine(app.DataPath, "room.png");
             File.WriteAllBytes(path, photo.EncodeToPNG());
             app.Run("wait 0.2", $"pick \"{path}\"", "click " + Panel + "Upload/uploadBtn", "wait 0.2");
@@ -106,23 +105,21 @@ namespace Game.Tests
             var selector = app.Get<ITC_FloorSelector>("Canvas/FloorSelector");
             app.Run("click " + Panel + "FloorPanel/selectBtn");
             app.WaitFor(() => selector.Tilings.Count == 4, 10, "tile list");
-            app.Run("click " + Selector + "FloorList/Viewport/Content/ITC_MaterialBtn_prefab(Clone)",
-                "click \"" + Selector + "Arrangement/Scroll/Viewport/Content/staggered_horizontal 6-8\"",
+            // the fourth tile (the brick, 200 mm wide), laid at random: each row starts at another offset
+            app.Find(Selector + "FloorList/Viewport/Content").transform.GetChild(3).GetComponent<Button>().onClick.Invoke();
+            app.Run("click " + Selector + "Arrangement/Scroll/Viewport/Content/random-horizontal",
                 "click Canvas/FloorSelector/OutterClosebtn", "print " + Panel + "FloorPanel", "click " + Panel + "Start/StartBtn");
-            Assert.Contains("name [active] text=\"Natural Oak Plank 60x15\"", app.Output);
-            Assert.Contains("size [active] text=\"60x15\"", app.Output);
+            Assert.Contains("name [active] text=\"Terracotta Brick 20x10\"", app.Output);
+            Assert.Contains("size [active] text=\"200x100\"", app.Output);
             app.WaitFor(() => File.Exists(Path.Combine(Temp, "MonoOutput.png")), 10, "MonoOutput.png");
             app.Run("wait 0.1");
 
-            // the tile's two textures came from the server; the staggered rows start at different places
-            var fd = selector.CurrentFloorData;
-            Assert.Equal(new[] { new Color32(0xb3, 0x86, 0x4f, 255), new Color32(0xa6, 0x7a, 0x46, 255) },
-                fd.floorTexture.Select(t => (Color32)t.GetPixel(0, 0)));
+            Assert.Equal(new[] { new Color32(0xb5, 0x56, 0x3a, 255) }, selector.CurrentFloorData.floorTexture.Select(t => (Color32)t.GetPixel(0, 0)));
             var tiles = app.Find("Floor/FloorParent").GetComponentsInChildren<MeshRenderer>();
             Assert.True(tiles.Length > 100, $"{tiles.Length} tiles");
             var rowStarts = tiles.GroupBy(t => System.Math.Round(t.transform.localPosition.z, 4)).OrderBy(g => g.Key)
-                .Select(g => g.Min(t => t.transform.localPosition.x)).Take(2).ToArray();
-            Assert.NotEqual(rowStarts[0], rowStarts[1], 4);
+                .Select(g => System.Math.Round(g.Min(t => t.transform.localPosition.x), 4)).ToArray();
+            Assert.True(rowStarts.Length > 20 && rowStarts.Zip(rowStarts.Skip(1)).All(p => p.First != p.Second), string.Join(" ", rowStarts));
 
             // the mono output: tiles white with their outlines back on; both captures are the photo's size
             Assert.All(tiles, t => Assert.Equal("white", t.sharedMaterial.name));

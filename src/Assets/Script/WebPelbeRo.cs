@@ -223,7 +223,6 @@ public partial class WebPelbeRo : MonoBehaviour
 
             itemRequest.uploadHandler.Dispose();
             itemRequest.Dispose();
-            StartCoroutine(DownloadImage(msg));
 
             if (useFree)
             {

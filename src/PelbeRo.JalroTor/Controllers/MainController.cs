@@ -315,6 +315,7 @@ public class MainController : Controller
         {
             yield return StartCoroutine(GetHomeyPlanToken());
         }
+        yield return StartCoroutine(DownloadInitSceneData()); // the template flats (nothing else loads them); it empties the flat list too
 
         MM.FlatList.Clear();//沖洗List
 

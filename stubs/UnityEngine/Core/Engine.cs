@@ -336,6 +336,9 @@ namespace UnityEngine
         /// <summary>Runs one frame, paced on the real clock.</summary>
         public static void Step()
         {
+            // what was destroyed between frames (an input-script action stands for one in the last frame's Update) goes with that frame
+            foreach (var d in _destroyQueue.ToArray())
+                if (d.at <= Time.time) { _destroyQueue.Remove(d); DestroyNow(d.obj); }
             var now = _clock.Elapsed.TotalSeconds;
             var wait = _lastFrameAt + FrameSeconds - now;
             if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));

@@ -113,6 +113,29 @@ namespace UnityEngine.EventSystems
             raycastResults.Clear();
             foreach (var r in FindObjectsOfType<BaseRaycaster>()) if (r.isActiveAndEnabled) r.Raycast(eventData, raycastResults);
         }
+        // the input module's part for the mouse: the UI under a press gets pointer down, then drags while held, then pointer up
+        PointerEventData _press;
+        void Update()
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                var data = new PointerEventData(this) { position = Input.mousePosition, pressPosition = Input.mousePosition };
+                var hits = new List<RaycastResult>();
+                RaycastAll(data, hits);
+                if (hits.Count == 0) return;
+                data.pointerCurrentRaycast = data.pointerPressRaycast = hits[0];
+                data.pointerPress = ExecuteEvents.ExecuteHierarchy(hits[0].gameObject, data, ExecuteEvents.pointerDownHandler) ?? hits[0].gameObject;
+                data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(hits[0].gameObject);
+                _press = data;
+            }
+            else if (_press != null)
+            {
+                _press.delta = (Vector2)Input.mousePosition - _press.position;
+                _press.position = Input.mousePosition;
+                if (Input.GetMouseButton(0)) { if (_press.delta != Vector2.zero) ExecuteEvents.Execute(_press.pointerDrag, _press, ExecuteEvents.dragHandler); }
+                else { ExecuteEvents.ExecuteHierarchy(_press.pointerPress, _press, ExecuteEvents.pointerUpHandler); _press = null; }
+            }
+        }
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));

@@ -3,13 +3,12 @@ using System;
 using System.Collections;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>
 /// One AI design on a history button: the room picture that went in and the design that came out.
 /// A saved design lives in a folder (FilePath, under persistentDataPath/AIGenerateImage) holding input.png and output.png;
-/// DownloadImageAsyc loads both (from the folder, or from FilePath as a web address) and shows the output on the button's RawImage.
+/// DownloadImageAsyc loads both and shows the output on the button's RawImage.
 /// </summary>
 public class AIImage : MonoBehaviour
 {
@@ -18,54 +17,20 @@ public class AIImage : MonoBehaviour
     public Texture2D Input;
     public Texture2D Output;
 
-    //the unique key of the image
-    public string Key
-    {
-        get { return ImageID; }
-    }
-
     public IEnumerator DownloadImageAsyc(Action callback)
     {
-        bool isWeb = FilePath.StartsWith("http://") || FilePath.StartsWith("https://");
-        Texture2D[] loaded = new Texture2D[2];
-        string[] names = { "input.png", "output.png" };
-        for (int i = 0; i < names.Length; i++)
+        string input = Path.Combine(FilePath, "input.png"), output = Path.Combine(FilePath, "output.png");
+        if (!File.Exists(input) || !File.Exists(output))
         {
-            if (isWeb)
-            {
-                using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(FilePath.TrimEnd('/') + "/" + names[i]))
-                {
-                    yield return www.SendWebRequest();
-                    if (www.result != UnityWebRequest.Result.Success)
-                    {
-                        Debug.LogError(www.error);
-                        yield break;
-                    }
-                    loaded[i] = DownloadHandlerTexture.GetContent(www);
-                }
-            }
-            else
-            {
-                string file = Path.Combine(FilePath, names[i]);
-                if (!File.Exists(file))
-                {
-                    Debug.LogError("AIImage: no " + file);
-                    yield break;
-                }
-                Texture2D tex = new Texture2D(2, 2);
-                tex.LoadImage(File.ReadAllBytes(file));
-                loaded[i] = tex;
-                yield return null;
-            }
+            Debug.LogError("AIImage: no pictures in " + FilePath);
+            yield break;
         }
-        Input = loaded[0];
-        Output = loaded[1];
-
-        Transform rawImage = transform.Find("RawImage");
-        if (rawImage != null)
-        {
-            rawImage.GetComponent<RawImage>().texture = Output;
-        }
+        Input = new Texture2D(2, 2);
+        Input.LoadImage(File.ReadAllBytes(input));
+        yield return null;
+        Output = new Texture2D(2, 2);
+        Output.LoadImage(File.ReadAllBytes(output));
+        transform.Find("RawImage").GetComponent<RawImage>().texture = Output;
 
         if (callback != null)
         {

@@ -421,7 +421,7 @@ public class Floor : FlatStructure
                         {
                             var randomBlos = UnityEngine.Random.Range(0, list.Count);
 
-                            randomNumberX = BlockOffset[randomBlos];
+                            randomNumberX = list[randomBlos];
                             if ((LastWidth == Mathf.Abs(randomNumberX)) || Mathf.Abs(randomNumberX) == LastWidth2)
                                 list.Remove(randomNumberX);
                             else
