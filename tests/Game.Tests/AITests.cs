@@ -30,7 +30,7 @@ namespace Game.Tests
             File.WriteAllBytes(Path.Combine(dir, "output.png"), Png(output));
         }
         static Texture2D Load(byte[] png) { var t = new Texture2D(2, 2); t.LoadImage(png); return t; }
-        static Color32 Pixel(string file, int x = 0, int y = 0) => Load(File.ReadAllBytes(file)).GetPixels32()[y * Load(File.ReadAllBytes(file)).width + x];
+        static Color32 Pixel(string file, int x = 0, int y = 0) { var t = Load(File.ReadAllBytes(file)); return t.GetPixels32()[y * t.width + x]; }
         static Color32 Inverted(Color32 c) => new Color32((byte)(255 - c.r), (byte)(255 - c.g), (byte)(255 - c.b), c.a);
         static Color32 Shown(TestApp app, string path) => ((Texture2D)app.Get<RawImage>(path).texture).GetPixels32()[0];
         static string[] Results(TestApp app)
@@ -118,7 +118,7 @@ namespace Game.Tests
             using var app = new TestApp();
             Open(app);
             ToRender(app);
-            Assert.Equal(3, StubServer.Current.Json("styles")["Modern Style"].AsObject().Count);
+            Assert.Contains("3", app.Get<TMPro.TextMeshProUGUI>(Page + "StyleMenu/SubStyleList/Total").text); // the server's 3 modern styles
             Assert.True(File.Exists(Path.Combine(app.DataPath, "styleimagesThumbnail", "Modern Style", "Living Room", "modern-1.png")));
             Assert.Equal(new Color32(0x6f, 0x7d, 0x8c, 255), Shown(app, Page + "Menu/Input_Mobile/Content/Image/RawImage")); // the picked style
             Assert.True(app.Find(Page + "StepBar/4/Image/on").activeSelf);

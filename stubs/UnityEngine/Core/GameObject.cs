@@ -14,6 +14,10 @@ namespace UnityEngine
         internal bool _isAsset;
         internal bool _dontDestroyOnLoad;
         internal int _sceneHandle;
+        /// <summary>The frame in which a scan of the whole scene (or of a subtree's transforms) handed this object out:
+        /// the code is then asking what the object holds, so GetComponent on a placeholder adds nothing that frame.</summary>
+        internal int _scannedAt = -1;
+        internal bool AutoAdds => _placeholder && _scannedAt != Time.frameCount;
         string _tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -63,7 +67,7 @@ namespace UnityEngine
         {
             var c = FindOwn(type);
             if (c != null) return c;
-            return _placeholder ? Placeholders.AutoAdd(this, type) : null;
+            return AutoAdds ? Placeholders.AutoAdd(this, type) : null;
         }
         public Component GetComponent(string type) => _components.FirstOrDefault(c => IsAlive(c) && c.GetType().Name == type);
         public bool TryGetComponent<T>(out T component) { component = (T)(object)FindOwn(typeof(T)); return component != null; }
@@ -94,11 +98,16 @@ namespace UnityEngine
                 var c = go.FindOwn(type);
                 if (c != null) return c;
             }
-            return _placeholder ? Placeholders.AutoAdd(this, type) : null;
+            return AutoAdds ? Placeholders.AutoAdd(this, type) : null;
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Walk(includeInactive).SelectMany(go => go.GetComponents(type)).ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var found = Walk(includeInactive).SelectMany(go => go.GetComponents(type)).ToArray();
+            if (typeof(Transform).IsAssignableFrom(type)) foreach (var c in found) c.gameObject._scannedAt = Time.frameCount;
+            return found;
+        }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);

@@ -78,6 +78,8 @@ namespace UnityEngine
                 foreach (var c in go._components)
                     if (IsAlive(c) && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) list.Add(c);
             }
+            if (type == typeof(GameObject) || type == typeof(Transform))
+                foreach (var o in list) ((o as GameObject) ?? ((Component)o).gameObject)._scannedAt = Time.frameCount;
             return list.ToArray();
         }
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
