@@ -17,8 +17,12 @@ namespace Player
             Add<UGSCore>(app); // Unity Gaming Services sign-in; it finds MainController among its children
             Add<Volume>(Placeholders.Create("Global Volume", app.transform));
 
-            // the camera rig that MainController keeps across scene loads: the floor planner, the design page and AR find it by name
-            var rig = Placeholders.Create("CameraArray");
+            // the camera rig that MainController keeps across scene loads: the floor planner, the design page and AR find it by name;
+            // plain (rule 5): the design page asks it for its camera while it is hidden for a camera flight
+            var rig = Placeholders.Plain(Placeholders.Create("CameraArray"));
+            var ahead = new GameObject("ForwardPoint").transform; // ahead of the camera: a piece placed from the 3D view drops below it
+            ahead.SetParent(rig.transform, false);
+            ahead.localPosition = new Vector3(0, 0, 1.5f);
             // a plain object: the code tests it for camera controllers with GetComponent (DESIGN.md, rule 5)
             var cam = new GameObject("Main Camera") { tag = "MainCamera" };
             cam.transform.SetParent(rig.transform, false);
@@ -36,16 +40,14 @@ namespace Player
                 login.transform.Find("Landscape/" + panel).gameObject.SetActive(false); // the scene keeps them hidden until opened
             BuildHomePage(Placeholders.Create("HomePage", saveArea.transform));
             Add<ProjectView>(Placeholders.Create("ProjectPage", saveArea.transform));
-            var design = Placeholders.Create("DesignPage", saveArea.transform);
-            Add<DesignView>(design);
-            Add<Design_LandscapeView>(design);
-            foreach (var side in new[] { "Portrait", "Landscape" }) // the views keep Group/BathroomTutorialSlide of each side
-                Add<BathroomTutorialSlide>(design.transform.Find(side + "/Group/BathroomTutorialSlide").gameObject);
+            BuildDesignPage(Placeholders.Create("DesignPage", saveArea.transform)); // the design page (SceneTable.Design.cs)
             Add<LoadingView>(Placeholders.Create("LoadingPage", saveArea.transform));
-            BuildFloorplanerPage(Placeholders.Create("FloorplanerPage", saveArea.transform));
+            var planner = Placeholders.Create("FloorplanerPage", saveArea.transform);
+            planner.SetActive(false); // hidden until opened: its view starts the planner, whose Instance then takes every touch
+            BuildFloorplanerPage(planner);
             var ar = Placeholders.Create("ARScenePage", saveArea.transform);
             ar.SetActive(false); // not among MainController's pages: the scene keeps it hidden until GoARPage
-            Add<ARSceneView>(ar);
+            BuildARPage(ar); // SceneTable.AR.cs
             Placeholders.Create("BlockPanel", saveArea.transform);
             Add<MainView>(canvas);
             BuildAICanvas(); // the AI page (SceneTable.AI.cs)

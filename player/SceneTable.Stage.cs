@@ -20,6 +20,7 @@ namespace Player
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("InputManager").AddComponent<InputManager>();
             BuildStagePrefabs();
+            BuildDesignStage(); // what the design page finds in the stage (SceneTable.Design.cs)
         }
 
         /// <summary>Scene 0's floor planner page: its view, and the room-type buttons of its room panel (FloorplanerView wires the

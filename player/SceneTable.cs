@@ -43,7 +43,5 @@ namespace Player
         }
 
         static T Add<T>(GameObject go) where T : Component => Placeholders.AddComponent<T>(go);
-
-        static void BuildAR() { }
     }
 }

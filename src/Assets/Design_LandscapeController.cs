@@ -1577,7 +1577,7 @@ public class Design_LandscapeController : Controller
     {
         CloseFurniturePopup();
 
-        Camera cam = _dc.CameraArray.GetComponentInChildren<Camera>();
+        Camera cam = _dc.CameraArray.GetComponentInChildren<Camera>(true);
         dlv.DollHouseSettingPanel.gameObject.SetActive(false);
         if (dlv.FurnitureControlPanel.gameObject.activeSelf && dlv.FurnitureControlPanel.Find("SnapWallPanel").gameObject.activeSelf)
         {
@@ -1938,6 +1938,7 @@ public class Design_LandscapeController : Controller
         switch (_dc.RoomStep)
         {
             case DesignController.RoomStepEnum.Pattern:
+                dlv.BathroomPatternScroll.gameObject.SetActive(true);
                 dlv.ApplyWayPanel.gameObject.SetActive(false);
                 dlv.ApplyFloorWayPanel.gameObject.SetActive(false);
                 dlv.ApplyCeilingWayPanel.gameObject.SetActive(false);

@@ -14,17 +14,17 @@ namespace Game.Tests
         /// <summary>The plan outlives the app in its static (as in one run of the app); later tests start without one.</summary>
         public void Dispose() => Floorplaner.Instance = null;
 
-        const string Page = "MainCanvas/SaveArea/FloorplanerPage/Landscape/";
+        internal const string Page = "MainCanvas/SaveArea/FloorplanerPage/Landscape/";
         static FloorplanerController Planner => FloorplanerController.Instance;
         static Floorplaner Plan => Floorplaner.Instance;
 
         /// <summary>The screen pixel of a plan point (metres) seen through the planner camera.</summary>
-        static string At(float x, float z)
+        internal static string At(float x, float z)
         {
             var p = Camera.main.WorldToScreenPoint(new Vector3(x, 0, z));
             return $"{p.x:0.##} {p.y:0.##}";
         }
-        static string[] Taps(params (float x, float z)[] points) => points.SelectMany(p => new[] { "tap " + At(p.x, p.z), "wait 0.15" }).ToArray();
+        internal static string[] Taps(params (float x, float z)[] points) => points.SelectMany(p => new[] { "tap " + At(p.x, p.z), "wait 0.15" }).ToArray();
         /// <summary>A finger held still on the point (a hold selects), or moved from one point to another.</summary>
         static string Hold(float x, float z) => $"drag {At(x, z)} {At(x, z)} 40";
         static string Drag(float x1, float z1, float x2, float z2) => $"drag {At(x1, z1)} {At(x2, z2)} 12";
@@ -33,19 +33,19 @@ namespace Game.Tests
         static Node NodeAt(Vector3 p) => Plan.AllNodes.Single(n => Vector3.Distance(n.transform.position, p) < 0.05f);
 
         /// <summary>Enters as a guest and opens the planner with the home page's Draw floor plan; returns once the camera looks down.</summary>
-        static TestApp OpenPlanner()
+        internal static TestApp OpenPlanner(TestApp app = null)
         {
-            var app = new TestApp();
+            app ??= new TestApp();
             app.WaitFor(() => app.Controller<LoginController>() != null, 15, "login page");
             app.Run("click MainCanvas/SaveArea/LoginPage/Landscape/GuestBtn", "wait 0.2", "click MainCanvas/SaveArea/HomePage/Landscape/SearchDBPage/DrawFloorplan");
-            app.WaitFor(() => app.Find(Page + "Menu").activeInHierarchy && Vector3.Angle(Camera.main.transform.forward, Vector3.down) < 0.01f, 10, "planner menu");
+            app.WaitFor(() => app.Find(Page + "Menu")?.activeInHierarchy == true && Vector3.Angle(Camera.main.transform.forward, Vector3.down) < 0.01f, 10, "planner menu");
             return app;
         }
 
         /// <summary>Draws an 8 m square of outer walls and goes on to the inner-wall step.</summary>
-        static TestApp DrawSquare()
+        internal static TestApp DrawSquare(TestApp app = null)
         {
-            var app = OpenPlanner();
+            app = OpenPlanner(app);
             app.Run("click " + Page + "Menu/Draw", "wait 0.15");
             app.Run(Taps((-4, 4), (4, 4), (4, -4), (-4, -4), (-4, 4)));
             app.Run("click " + Page + "Finish");
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         /// <summary>From the inner-wall step: an inner wall splitting the square into two rooms, confirmed, on to the door and window step.</summary>
-        static void TwoRoomsToObjectStep(TestApp app)
+        internal static void TwoRoomsToObjectStep(TestApp app)
         {
             app.Run(Taps((0, 4), (0, -4)));
             app.Run("click " + Page + "Finish", "click " + Page + "StepInnerWall/RoomConfirm/Panel/ok");
@@ -62,7 +62,7 @@ namespace Game.Tests
         }
 
         /// <summary>Finish on the door and window step: the flat is built and the planner waits for room types.</summary>
-        static void FinishToRoomStep(TestApp app)
+        internal static void FinishToRoomStep(TestApp app)
         {
             app.Run("click " + Page + "Finish");
             app.WaitFor(() => Planner.NowDrawStep == FloorplanerController.DrawStep.Room && !app.Find(Page + "RoomHint").activeSelf, 10, "room step");
@@ -70,7 +70,7 @@ namespace Game.Tests
 
         /// <summary>Room step: gives the room of each floating room button the type, in order (the buttons share one name, so
         /// each is pressed itself rather than by path).</summary>
-        static void TypeRooms(TestApp app, params string[] types)
+        internal static void TypeRooms(TestApp app, params string[] types)
         {
             var buttons = app.Find(Page + "FoatingRoomBtnPanel").transform.Cast<Transform>().ToList();
             for (int i = 0; i < types.Length; i++)

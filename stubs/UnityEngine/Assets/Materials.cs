@@ -40,8 +40,10 @@ namespace UnityEngine
         T Get<T>(string n, T fallback) => _props.TryGetValue(n, out var v) && v is T t ? t : fallback;
         public bool HasProperty(string n) => true;
         public bool HasProperty(int id) => true;
-        public Color GetColor(string n) => Get(n, Color.white);
-        public void SetColor(string n, Color value) => _props[n] = value;
+        /// <summary>The main colour answers to URP's name (_BaseColor) and the built-in one (_Color).</summary>
+        static string ColorKey(string n) => n == "_BaseColor" ? "_Color" : n;
+        public Color GetColor(string n) => Get(ColorKey(n), Color.white);
+        public void SetColor(string n, Color value) => _props[ColorKey(n)] = value;
         public float GetFloat(string n) => Get(n, 0f);
         public void SetFloat(string n, float value) => _props[n] = value;
         public int GetInt(string n) => Get(n, 0);

@@ -93,6 +93,8 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
+            var own = FindOwn(type); // as in Unity, the object itself is searched even when inactive
+            if (own != null) return own;
             foreach (var go in Walk(includeInactive))
             {
                 var c = go.FindOwn(type);

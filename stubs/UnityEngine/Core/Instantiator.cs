@@ -92,6 +92,7 @@ namespace UnityEngine
             {
                 var cc = CopyStructure(child.gameObject, map);
                 cc._transform._parent = ct;
+                Engine.RemoveRoot(cc); // a child, not a root of the scene
                 ct._children.Add(cc._transform);
             }
             Engine.MarkSceneObject(c);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AssetBundle, AssetBundleCreateRequest and Caching: bundles are UTF-8 JSON (DESIGN.md); models become box prefabs, materials coloured Materials.
+// Stand-in for Unity's AssetBundle, AssetBundleCreateRequest and Caching: bundles are UTF-8 JSON (DESIGN.md); models become box prefabs (with the project scripts a model names), materials coloured Materials.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,10 +10,11 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>{"assets":[{"name":"sofa","type":"GameObject","size":[2,0.8,0.9]},{"name":"oak","type":"Material","color":"#aa8844"}],"scenes":["Assets/Scenes/x.unity"]}</summary>
+    /// <summary>{"assets":[{"name":"sofa","type":"GameObject","size":[2,0.8,0.9]},{"name":"oak","type":"Material","color":"#aa8844"}],"scenes":["Assets/Scenes/x.unity"]};
+    /// a model may name the project scripts its prefab carries: "components":["FurniturePlaceableChecker"].</summary>
     public class AssetBundle : Object
     {
-        sealed class Entry { public string Path, Name, Type; public Vector3 Size; public Color? Color; public Object Loaded; }
+        sealed class Entry { public string Path, Name, Type; public Vector3 Size; public Color? Color; public string[] Components; public Object Loaded; }
 
         /// <summary>The bundles loaded now, by content: Unity refuses a second load of a bundle that is still loaded.</summary>
         static readonly Dictionary<string, AssetBundle> Loaded = new Dictionary<string, AssetBundle>();
@@ -76,6 +77,7 @@ namespace UnityEngine
                         Type = type,
                         Size = size != null && size.Count >= 3 ? new Vector3((float)size[0], (float)size[1], (float)size[2]) : Vector3.one,
                         Color = ParseColor((string)a["color"]),
+                        Components = (a["components"] as JArray)?.Select(c => (string)c).ToArray() ?? new string[0],
                     });
                 }
                 bundle._scenes = ((json["scenes"] as JArray) ?? new JArray()).Select(s => (string)s).ToArray();
@@ -129,7 +131,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>The asset object, made once per bundle: a prefab asset with a box mesh, renderer and box collider, or a coloured material.</summary>
+        /// <summary>The asset object, made once per bundle: a prefab asset with a box mesh (standing on its origin), renderer and box collider, or a coloured material.</summary>
         static Object Materialise(Entry e)
         {
             if (e.Loaded != null) return e.Loaded;
@@ -138,12 +140,16 @@ namespace UnityEngine
                 case "GameObject":
                     var go = new GameObject(e.Name, true);
                     var mesh = Mesh.Box(e.Size);
+                    mesh.vertices = mesh.vertices.Select(v => v + new Vector3(0, e.Size.y / 2, 0)).ToArray(); // standing on its origin, as furniture models do
+                    mesh.RecalculateBounds();
                     mesh.name = e.Name;
                     go.AddComponent<MeshFilter>().sharedMesh = mesh;
                     go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = e.Name, color = e.Color ?? Color.white };
                     var box = go.AddComponent<BoxCollider>();
                     box.center = mesh.bounds.center;
                     box.size = e.Size;
+                    foreach (var c in e.Components)
+                        go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c)).First(t => t != null));
                     e.Loaded = go;
                     break;
                 case "Material":

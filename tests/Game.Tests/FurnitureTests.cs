@@ -1,0 +1,133 @@
+// Issue 7: furniture on the design page — the catalogue, selecting, moving, rotating, locking, removing, replacing and scaling
+// pieces, wall and ceiling pieces, bathroom fixtures, auto-furnishing (House version) and the price list.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FurnitureTests : System.IDisposable
+    {
+        public void Dispose() => Floorplaner.Instance = null;
+
+        const string M = DesignSteps.L + "Group/MaterialSet/", Bg = M + "PopupMenu_Furniture_Full/BG/";
+        const string Info = DesignSteps.L + "Group/FurnitureInfoPanel/ContainerPhone/", Items = Info + "FurniturePanel/List/Viewport/Content";
+
+        static Vector3 OnScreen(Vector3 p) => Camera.main.WorldToScreenPoint(p);
+        static string Tap(Vector3 p) => $"tap {OnScreen(p).x} {OnScreen(p).y}";
+        static string Drag(Vector3 from, Vector3 to, int steps = 12) => $"drag {OnScreen(from).x} {OnScreen(from).y} {OnScreen(to).x} {OnScreen(to).y} {steps}";
+        static Furniture[] Pieces() => Object.FindObjectsOfType<Furniture>();
+        static void Near(Vector3 expected, Vector3 actual, float within = 0.001f) => Assert.True(Vector3.Distance(expected, actual) < within, $"expected {expected}, got {actual}");
+
+        /// <summary>In a pop-up (floor, wall or ceiling) opened by a tap: its furniture categories, the category, the item and Confirm;
+        /// returns the piece once it has started.</summary>
+        static Furniture Choose(TestApp app, string popup, string category, string item)
+        {
+            var before = Pieces();
+            app.Run($"click {M}{popup}/BG/FuniBtn", $"click \"{M}{popup}/FunitureBG/{category}\"");
+            var button = app.Find(Items).transform.Cast<Transform>().Single(t => t.GetComponent<FurnitureBtn>().BtnFurntirueData.FurnitureName == item);
+            button.GetComponent<Button>().onClick.Invoke(); // the listed buttons share one name
+            app.Run("click " + Info + "ConfirmBtn");
+            Furniture piece = null;
+            app.WaitFor(() => (piece = Pieces().FirstOrDefault(p => !before.Contains(p) && p.Meaurement != null)) != null, 10, item);
+            return piece;
+        }
+
+        /// <summary>Taps the floor of the living room (the page's top view) at the point and places the catalogue item there.</summary>
+        static Furniture PlaceOnFloor(TestApp app, Vector3 at, string category, string item)
+        {
+            app.Run(Tap(at), "wait 0.2");
+            return Choose(app, "PopupMenu_Floor_Full", category, item);
+        }
+
+        [Fact]
+        public void CatalogueCategoriesListTheirItemsWithIconsAndAChosenModelIsPlacedAtTheTouchedPoint()
+        {
+            using var app = new TestApp();
+            var dc = DesignSteps.EnterDesign(app);
+            var living = dc.CurrentRoom;
+            app.Run(Tap(new Vector3(-2, 0, -1)), "wait 0.2", $"click {M}PopupMenu_Floor_Full/BG/FuniBtn");
+            // the floor pop-up's categories (the language file's), with their names in the page's language
+            var cats = app.Find(M + "PopupMenu_Floor_Full/FunitureBG").transform.Cast<Transform>().ToArray();
+            Assert.Equal(new[] { "Dining Table", "Side Table", "Coffee Table", "Dining Chair", "Sofa", "Sideboard", "Floor Object", "TV Stand", "Bed", "Floor Lamp" }, cats.Select(c => c.name));
+            Assert.Equal("梳化", cats[4].GetComponentInChildren<Text>().text);
+            app.Run($"click {M}PopupMenu_Floor_Full/FunitureBG/Sofa");
+            var listed = app.Find(Items).transform.Cast<Transform>().ToArray();
+            Assert.Equal(new[] { "Oslo 3-Seat Sofa", "Bergen 2-Seat Sofa" }, listed.Select(t => t.Find("title").GetComponent<TMPro.TextMeshProUGUI>().text));
+            app.WaitFor(() => listed.All(t => t.Find("Icon").GetComponent<Image>().sprite != null), 5, "icons");
+            Assert.Equal(new Color32(0x8c, 0x8f, 0x94, 255), (Color32)listed[1].Find("Icon").GetComponent<Image>().sprite.texture.GetPixel(0, 0));
+
+            // the chosen sofa's model is downloaded and stands where the floor was touched, a piece of the living room
+            listed[0].GetComponent<Button>().onClick.Invoke();
+            app.Run("click " + Info + "ConfirmBtn");
+            app.WaitFor(() => Pieces().Length == 1, 10, "sofa");
+            var sofa = Pieces().Single();
+            Assert.Contains("POST /backend-uat.shop.example/Actions/getTemplateFileById@pc", StubServer.Current.Requests);
+            Assert.Equal("fur-sofa-oslo", sofa.name);
+            Near(new Vector3(-2, 0, -1), sofa.transform.position);
+            Assert.Equal(new[] { sofa }, living.GetFurntiureList());
+            Near(new Vector3(2.1f, 0.85f, 0.95f), sofa.GetComponent<Renderer>().bounds.size);
+            app.Run("wait 0.1");
+            Assert.Null(GameObject.Find("Carboard(Clone)")); // the cardboard box that stood in for it is gone
+        }
+
+        [Fact]
+        public void ASelectedPieceIsDraggedWithinItsRoomTurnedLockedAndRemovedAfterConfirmingButNotByAReadOnlyAccount()
+        {
+            using (var app = new TestApp())
+            {
+                var dc = DesignSteps.EnterDesign(app);
+                var sofa = PlaceOnFloor(app, new Vector3(-2, 0, -1), "Sofa", "Oslo 3-Seat Sofa");
+                // a drag does not move a piece that is not selected; a tap selects it: its bounds, pop-up and control panel show
+                app.Run(Drag(sofa.transform.position, new Vector3(-2, 0, 1)), "wait 0.1");
+                Near(new Vector3(-2, 0, -1), sofa.transform.position);
+                app.Run(Tap(sofa.transform.position + Vector3.up * 0.85f), "wait 0.1");
+                Assert.Same(sofa, Furniture.SelectedFurniture);
+                Assert.True(sofa.transform.Find("Bounds Lines").gameObject.activeSelf && app.Find(M + "PopupMenu_Furniture_Full").activeSelf);
+                // dragged along the floor; towards the bedroom it stops against the living room's wall
+                app.Run(Drag(sofa.transform.position, new Vector3(-2, 0, 1)), "wait 0.1");
+                Near(new Vector3(-2, 0, 1), sofa.transform.position);
+                app.Run(Drag(sofa.transform.position, new Vector3(1.5f, 0, 1)), "wait 0.1");
+                Near(new Vector3(-0.05f - 1.05f, 0, 1), sofa.transform.position);
+
+                // the rotation slider snaps near the right angles; the 45° buttons turn it on
+                float Turn() => sofa.transform.localEulerAngles.y;
+                app.Run($"slide {Bg}RoSlider 85");
+                Assert.Equal((90f, "90°"), (Turn(), app.Get<Text>(Bg + "RoSlider/value").text));
+                app.Run($"click {Bg}RoSlider/RoRight45Btn");
+                Assert.Equal(135f, Turn(), 3);
+                // locked, it neither moves nor turns
+                app.Run($"click {Bg}LockBtn");
+                Assert.True(sofa.IsLock && !app.Find(Bg + "RoSlider").activeSelf);
+                var at = sofa.transform.position;
+                app.Run(Drag(at, at + new Vector3(-1, 0, 0)), "wait 0.1");
+                Near(at, sofa.transform.position);
+                app.Run($"click {Bg}LockBtn");
+                // removed only once the remove panel is confirmed
+                const string Confirm = DesignSteps.L + "Group/ConfirmRomveFurntiurePanel/panel/";
+                app.Run($"click {Bg}RemoveBtn", $"click {Confirm}CancelBtn", "wait 0.1");
+                Assert.True(sofa != null && !app.Find(Confirm + "ConfirmBtn").activeInHierarchy);
+                app.Run($"click {Bg}RemoveBtn", $"click {Confirm}ConfirmBtn", "wait 0.1");
+                Assert.True(sofa == null && Furniture.SelectedFurniture == null);
+                Assert.Empty(dc.CurrentRoom.GetFurntiureList());
+                Assert.False(app.Find(M + "PopupMenu_Furniture_Full").activeSelf);
+            }
+
+            using (var app = new TestApp())
+            {
+                LoginSteps.RegisterAndLogin(app);
+                app.Controller<MainController>().UserData.Readonly = true; // nothing in the login joined here reads it from the account
+                DesignSteps.EnterDesign(app);
+                var sofa = PlaceOnFloor(app, new Vector3(-2, 0, -1), "Sofa", "Oslo 3-Seat Sofa");
+                app.Run(Tap(sofa.transform.position + Vector3.up * 0.85f), "wait 0.1");
+                Assert.Same(sofa, Furniture.SelectedFurniture);
+                // the control panel is not set up for it: its lock, slider and remove buttons do nothing
+                app.Run($"click {Bg}LockBtn", $"slide {Bg}RoSlider 90", $"click {Bg}RemoveBtn", "wait 0.1");
+                Assert.False(sofa.IsLock);
+                Assert.Equal(0f, sofa.transform.localEulerAngles.y);
+                Assert.False(app.Find(DesignSteps.L + "Group/ConfirmRomveFurntiurePanel/panel").activeSelf);
+            }
+        }
+    }
+}
