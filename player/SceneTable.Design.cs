@@ -61,6 +61,7 @@ namespace Player
             // an info panel's replacement button is picked and unpicked by its highlight, off until picked
             Resources.Load<GameObject>("FurnitureInfo/ReplaceFurnitureBtn").transform.Find("highlight").gameObject.SetActive(false);
             BuildFurnitureParts(design); // the furniture pop-ups, sliders and prefabs (SceneTable.Furniture.cs)
+            BuildCameraParts(design); // the render cameras, joysticks and messages (SceneTable.Camera.cs)
         }
 
         /// <summary>An info panel: its container (picked by the screen's aspect) lists six material filters (the first is "all")

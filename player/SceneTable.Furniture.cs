@@ -11,7 +11,12 @@ namespace Player
         static void BuildFurnitureParts(GameObject design)
         {
             var group = design.transform.Find("Landscape/Group");
-            Add<FurntiureScalePanel>(Placeholders.Create("FurntiureScalePanel", group));
+            var scale = Add<FurntiureScalePanel>(Placeholders.Create("FurntiureScalePanel", group)).transform;
+            foreach (var slider in new[] { "widthSlider", "heightSlider", "deepSlider" }) // from half to twice the piece's size
+            {
+                var s = Add<Slider>(scale.Find("Container/" + slider).gameObject);
+                (s.minValue, s.maxValue) = (0.5f, 2);
+            }
             var confirm = Add<ConfirmRomveFurntiurePanel>(Placeholders.Create("ConfirmRomveFurntiurePanel", group)).transform;
             foreach (var part in new[] { "panel", "close" })
                 confirm.Find(part).gameObject.SetActive(false); // hidden until opened

@@ -620,7 +620,7 @@ public class Design_LandscapeController : Controller
             panel.Find("RoSlider/title").GetComponent<Text>().text = VersionSelect.Instance.GetLangContext()[133][VersionSelect.Instance.GetLangIndex()];
             panel.GetComponentInChildren<Slider>(true).onValueChanged.AddListener((value) =>
             {
-                _dc.dv.FurnitureControlPanel.GetComponentInChildren<Slider>().value = value;
+                _dc.dv.FurnitureControlPanel.GetComponentInChildren<Slider>(true).value = value;
                 panel.Find("RoSlider/value").GetComponent<Text>().text = ((int)(Furniture.SelectedFurniture.backArrow.transform.position.y * 1000)).ToString() + "mm";
             });
         }

@@ -339,7 +339,7 @@ public class SaveLoader
                                 else if (placemethod == "randomSlope") { pm = PlaceMethod.randomSlope; }
                                 else if (placemethod == "staggeredSlope") { pm = PlaceMethod.staggeredSlope; }
                                 string wallname = (string)singlewalldata["name"];
-                                Wall wall = room.WallList.Find(w => w.StructureName == wallname);
+                                Wall wall = room.WallList.Find(w => w.ByObject.name == wallname);
                                 if (wall != null)
                                 {
                                     designController.StartCoroutine(wall.GourpToGenWallPaper(floordata, pm, room.WallList));
@@ -504,7 +504,7 @@ public class SaveLoader
         savejson.Add("DesignScene", ControllerContainer.GetComponent<HomeController>().SelectedFlatData.FileID);
 
         //LivingRoomAutoDesignedSet
-        FurniturePlaceDesigner fd = ControllerContainer.GetComponent<DesignController>().AutoDesigner;
+        FurniturePlaceDesigner fd = ControllerContainer.GetComponent<DesignController>().AutoDesigner ?? new FurniturePlaceDesigner(null, null);
 
         LivingRoomDesignedSet LivSet = fd.LivSet;
         JSONObject LivingRmDesignJson = new JSONObject();

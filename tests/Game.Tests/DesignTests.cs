@@ -82,11 +82,11 @@ namespace Game.Tests
         }
 
         const string Style = DesignSteps.L + "Group/FlatStructureStylePanel/ContainerPhone/";
-        static Color Paint(FlatStructure s) => s.ByObject.GetComponent<MeshRenderer>().sharedMaterials[s.MaterialIndex].GetColor("_BaseColor");
+        internal static Color Paint(FlatStructure s) => s.ByObject.GetComponent<MeshRenderer>().sharedMaterials[s.MaterialIndex].GetColor("_BaseColor");
 
         /// <summary>Stands in the living room (3D view) and taps the first of its walls in sight; returns the tap that selects it
         /// (the wall's pop-up menu opens).</summary>
-        static string TapWall(TestApp app, DesignController dc, out Wall wall)
+        internal static string TapWall(TestApp app, DesignController dc, out Wall wall)
         {
             app.Run("click " + M + "CameraSwitchPanel/3DBtn", "wait 1.5");
             var cam = Camera.main;

@@ -47,6 +47,7 @@ namespace Game.Tests
             using var app = new TestApp();
             var dc = DesignSteps.EnterDesign(app);
             var living = dc.CurrentRoom;
+            Assert.True(dc.AutoDesigner == null && Pieces().Length == 0); // the Normal version does not furnish a new flat
             app.Run(Tap(new Vector3(-2, 0, -1)), "wait 0.2", $"click {M}PopupMenu_Floor_Full/BG/FuniBtn");
             // the floor pop-up's categories (the language file's), with their names in the page's language
             var cats = app.Find(M + "PopupMenu_Floor_Full/FunitureBG").transform.Cast<Transform>().ToArray();
@@ -128,6 +129,202 @@ namespace Game.Tests
                 Assert.Equal(0f, sofa.transform.localEulerAngles.y);
                 Assert.False(app.Find(DesignSteps.L + "Group/ConfirmRomveFurntiurePanel/panel").activeSelf);
             }
+        }
+
+        [Fact]
+        public void TheInfoPanelReplacesAPieceWithAnotherOfItsCategoryAndTheScalePanelResizesIt()
+        {
+            using var app = new TestApp();
+            var dc = DesignSteps.EnterDesign(app);
+            var sofa = PlaceOnFloor(app, new Vector3(-2, 0, -1), "Sofa", "Oslo 3-Seat Sofa");
+            app.Run(Tap(sofa.transform.position + Vector3.up * 0.85f), "wait 0.1", $"slide {Bg}RoSlider 90");
+            // the replace panel lists the piece's category; the other sofa takes its place and turn
+            app.Run($"click {Bg}ReplaceBtn");
+            var listed = app.Find(Items).transform.Cast<Transform>().ToArray();
+            Assert.Equal(new[] { "fur-sofa-oslo", "fur-sofa-bergen" }, listed.Select(t => t.GetComponent<FurnitureBtn>().BtnFurntirueData.FileID));
+            listed[1].GetComponent<Button>().onClick.Invoke();
+            app.Run("click " + Info + "ConfirmBtn");
+            app.WaitFor(() => sofa == null && Pieces().Length == 1 && Pieces()[0].Meaurement != null, 10, "replacement");
+            var bergen = Pieces().Single();
+            Assert.Equal("fur-sofa-bergen", bergen.name);
+            Assert.Equal(new[] { bergen }, dc.CurrentRoom.GetFurntiureList());
+            Near(new Vector3(-2, 0, -1), bergen.transform.position);
+            Assert.Equal(90f, bergen.transform.eulerAngles.y, 3);
+
+            // the scale panel's sliders size it; Reset gives it back its own size
+            const string Scale = DesignSteps.L + "Group/FurntiureScalePanel/Container/";
+            app.Run(Tap(bergen.transform.position + Vector3.up * 0.8f), "wait 0.1", $"click {Bg}SettingBtn");
+            Assert.True(app.Find(Scale).activeSelf);
+            app.Run($"slide {Scale}widthSlider 1.5", $"slide {Scale}deepSlider 0.5");
+            Near(new Vector3(1.5f, 1, 0.5f), bergen.transform.localScale);
+            app.Run($"click {Scale}ResetBtn");
+            Near(Vector3.one, bergen.transform.localScale);
+        }
+
+        [Fact]
+        public void AWallPieceHangsOnTheWallItIsDraggedToAtTheChosenHeightAndACeilingPieceHangsFromTheCeiling()
+        {
+            using var app = new TestApp();
+            var dc = DesignSteps.EnterDesign(app);
+            var walls = dc.CurrentRoom.GetWallList();
+            // standing in the living room: a wall, tapped, takes a mirror where it was touched, facing into the room
+            app.Run($"click {M}CameraSwitchPanel/3DBtn", "wait 1.5");
+            var spot = OnScreen(new Vector3(-3.2f, 1.5f, 4)); // beside the door ahead
+            Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(spot), out var hit, 20, 1 << 10));
+            app.Run($"tap {spot.x} {spot.y}", "wait 0.2");
+            Assert.Same(walls.First(w => w.ByObject == hit.transform.gameObject), dc.SelectedFlatStructure);
+            var mirror = Choose(app, "PopupMenu_Wall_Full", "Wall Object", "Round Wall Mirror");
+            Assert.IsType<WallObject>(mirror);
+            Near(hit.point, mirror.transform.position);
+            Near(hit.normal, mirror.transform.forward);
+
+            // selected, its slider sets its height; dragged onto the room's inner wall, it turns to face out of that wall
+            Vector3 Face(Furniture p) => p.transform.position + p.transform.up * 0.35f + p.transform.forward * 0.02f;
+            app.Run(Tap(Face(mirror)), "wait 0.1", $"slide {Bg}RoSlider 1.2");
+            Assert.Equal(1.2f, mirror.transform.position.y, 3);
+            var inner = walls.First(w => w.HitData.normal == Vector3.left); // the inner wall (its face looks west, into the living room)
+            app.Run(Drag(Face(mirror), new Vector3(-0.05f, 1.55f, 2.5f), 20), "wait 0.1");
+            Near(inner.HitData.normal, mirror.transform.forward);
+            Assert.Equal(-0.05f, mirror.transform.position.x, 3);
+
+            // the ceiling, tapped, takes a pendant where it was touched; from the plan view it is dragged along the ceiling
+            app.Run("tap 960 1060", "wait 0.2");
+            Assert.IsType<Ceiling>(dc.SelectedFlatStructure);
+            var lamp = Choose(app, "PopupMenu_Ceiling_Full", "Ceiling Lamp", "Dome Pendant Light");
+            Assert.IsType<CeilingObject>(lamp);
+            float underside = dc.CurrentRoom.GetCeilingList()[0].ByObject.GetComponent<Renderer>().bounds.min.y;
+            Assert.Equal(underside, lamp.transform.position.y, 3);
+            app.Run($"click {M}CameraSwitchPanel/2DBtn", "wait 1.5");
+            app.Run(Tap(lamp.transform.position + Vector3.up * 0.3f), "wait 0.1");
+            Assert.Same(lamp, Furniture.SelectedFurniture);
+            app.Run(Drag(lamp.transform.position + Vector3.up * 0.3f, new Vector3(-1.5f, 3.15f, 2)), "wait 0.1");
+            Near(new Vector3(-1.5f, underside, 2), lamp.transform.position, 0.01f);
+        }
+
+        [Fact]
+        public void BathroomFixturesSnapToTheRoomsWallsAndSlideAlongThemShowingTheDistancesToTheWallEnds()
+        {
+            using var app = new TestApp();
+            var dc = DesignSteps.EnterDesign(app, "bathroom");
+            var bathroom = (Bathroom)dc.CurrentFlat.GetRooms()[1];
+            // the bathroom's fixtures step, in the plan view (where the snap buttons show)
+            bathroom.RoomTag.GetComponentInChildren<Button>().onClick.Invoke();
+            app.Run($"click {M}BotBG/DesignElement/Viewport/Content/ToiletBtn", "wait 0.5", $"click {M}CameraSwitchPanel/3DBtn", "wait 1.5", $"click {M}CameraSwitchPanel/2DBtn", "wait 1.5");
+            const string Fixtures = M + "BotBG/BathroomPatternScroll/";
+            app.Run($"click {Fixtures}CatScroll/Viewport/Content/Toilet");
+            var item = app.Find(Fixtures + "BtnScroll/Viewport/Content").transform.Cast<Transform>().Single();
+            Assert.Equal("F_c5f223a8-9681-4509-857e-a983ac55840b", item.GetComponent<FurnitureBtn>().BtnFurntirueData.FileID);
+            app.Run($"click {Fixtures}BtnScroll/Viewport/Content/{item.name}");
+            app.WaitFor(() => bathroom.Toilet != null && bathroom.Toilet.GetComponent<BathroomFurniture>()?.Meaurement != null, 10, "toilet");
+            var toilet = bathroom.Toilet.transform;
+            Near(bathroom.GetFloorList()[0].Center, toilet.position, 0.1f);
+
+            // held, it is selected; the snap buttons put its back to the wall that way (the plan's up is the flat's north)
+            app.Run($"drag {OnScreen(toilet.position).x} {OnScreen(toilet.position).y} {OnScreen(toilet.position).x} {OnScreen(toilet.position).y} 60", "wait 0.1");
+            Assert.True(toilet.Find("Bounds Lines").gameObject.activeSelf);
+            const string Snap = M + "BotBG/SnapWallPanel/";
+            app.Run($"click {Snap}UpBtn", "wait 0.1");
+            Near(new Vector3(2, 0, 3.95f), toilet.position);
+            Near(Vector3.back, toilet.forward);
+            app.Run($"click {Snap}RightBtn", "wait 0.1");
+            Near(new Vector3(3.95f, 0, 3.95f), toilet.position);
+            Near(Vector3.left, toilet.forward);
+            // the inner wall is the living room's: no snap, the failure message
+            app.Run($"click {Snap}LeftBtn", "wait 0.1");
+            Near(new Vector3(3.95f, 0, 3.95f), toilet.position);
+            Assert.True(app.Find(DesignSteps.Page + "Portrait/Group/MaterialSet/BotBG/SnapWallPanel/FailMeg").activeSelf);
+
+            // its gizmo slides it along the wall; the lines to the wall ends read in mm, with its width between them
+            var gizmo = GameObject.Find("horizontalDraggable").transform;
+            app.Run(Drag(gizmo.position, gizmo.position + new Vector3(0, 0, -2.5f)), "wait 0.2");
+            Assert.Equal(3.95f, toilet.position.x, 3);
+            Assert.Equal(1.45f, toilet.position.z, 1);
+            int Reading(string line) => int.Parse(gizmo.Find(line + "/UICanvas/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal(380, Reading("BodyLine"));
+            Assert.InRange(Reading("LeftLine") + Reading("BodyLine") + Reading("RightLine"), 7898, 7902); // the room is 7.9 m deep
+            Assert.InRange(Reading("LeftLine"), (toilet.position.z - 0.19f + 3.95f) * 1000 - 2, (toilet.position.z - 0.19f + 3.95f) * 1000 + 2);
+        }
+
+        [Fact]
+        public void TheHouseVersionFurnishesANewFlatsLivingRoomAndBathroomByItsRulesOrFromThePresetOfTheFlat()
+        {
+            using (var app = new TestApp())
+            {
+                VersionSelect.Instance.Version = VersionSelect.VersionEnum.House; // as a House build's scene sets it
+                var dc = DesignSteps.EnterDesign(app, "bathroom");
+                var set = dc.AutoDesigner.LivSet;
+                app.WaitFor(() => set.Painting != null && set.TV != null && set.DinningCeilingLight != null && dc.AutoDesigner.bathRmSets.Count == 1, 10, "downloaded pieces");
+                app.Run("wait 0.1");
+                var living = dc.CurrentFlat.GetRooms()[0];
+                // the sofa backs onto the widest plain wall (the inner wall), the TV stand and TV face it across the room, the tea table between
+                Near(new Vector3(-0.05f - 0.45f, 0, 0), set.Sofa.transform.position);
+                Near(Vector3.left, set.Sofa.transform.forward);
+                Near(new Vector3(-3.95f + 0.225f, 0, 0), set.TVStand.transform.position);
+                Near(Vector3.right, set.TVStand.transform.forward);
+                Assert.InRange(set.TeaTable.transform.position.x, set.TVStand.transform.position.x, set.Sofa.transform.position.x);
+                Assert.IsType<WallObject>(set.Painting.GetComponent<Furniture>());
+                Near(new Vector3(-0.05f, 1.7f, 0), set.Painting.transform.position);
+                Near(new Vector3(-3.95f, 2, 0), set.TV.transform.position);
+                // the dining table with its four chairs in a corner, its pendant above it at the ceiling
+                Assert.Equal(4, set.DiningChair.Count);
+                Assert.IsType<CeilingObject>(set.DinningCeilingLight.GetComponent<Furniture>());
+                Near(new Vector3(set.DiningTable.transform.position.x, 2.85f, set.DiningTable.transform.position.z), set.DinningCeilingLight.transform.position);
+                Assert.All(new[] { set.Sofa, set.TVStand, set.TeaTable, set.Painting, set.TV, set.DiningTable }, p => Assert.Same(living, p.GetComponent<Furniture>().ByRoom));
+                // the bathroom's toilet and shower area, and its basin (downloaded) standing at basin height
+                var bath = dc.AutoDesigner.bathRmSets.Single();
+                Assert.All(new[] { bath.Toilet, bath.Tub, bath.Basin }, p => Assert.Same(dc.CurrentFlat.GetRooms()[1], p.GetComponent<Furniture>().ByRoom));
+                Assert.IsType<BasinFloor>(bath.Basin.GetComponent<Furniture>());
+                Assert.Equal(0.35f, bath.Basin.transform.position.y, 3);
+            }
+
+            using (var app = new TestApp())
+            {
+                // a flat of the estate search with a preset layout: its pieces stand where the preset puts them, and nothing else
+                VersionSelect.Instance.Version = VersionSelect.VersionEnum.House;
+                LoginSteps.RegisterAndLogin(app);
+                const string Home = "MainCanvas/SaveArea/HomePage/Landscape/", Search = Home + "SearchDBPage/", Plan = FloorplannerTests.Page;
+                app.Run($"click {Home}SelectPage/BtnList/TL/LibBtn", "wait 0.5", $"type {Search}SearchByNameIF Harbour", $"click {Search}SearchByNameIF/SearchBtn", "wait 0.2");
+                app.Get<HomeView>("MainCanvas/SaveArea/HomePage").FlatList_land.GetChild(0).Find("FlatGridList").GetChild(0).GetComponent<Button>().onClick.Invoke();
+                app.Run($"click {Home}SearchResultPage/NextStepBtn");
+                app.WaitFor(() => FloorplanerController.Instance?.NowDrawStep == FloorplanerController.DrawStep.EditingThinness, 10, "planner");
+                app.Run($"click {Plan}Finish", $"click {Plan}StepEdit/Thinness/NeedUpdate/Panel/NO", $"click {Plan}Finish");
+                app.WaitFor(() => app.Find(Plan + "SavePanel/Ask").activeSelf, 10, "save question");
+                app.Run($"click {Plan}SavePanel/Ask/Panel/NO");
+                app.WaitFor(() => app.Controller<DesignController>()?.AutoDesigner?.bedRmSets.Count == 1, 20, "preset design");
+                var dc = app.Controller<DesignController>();
+                Assert.Equal("HVG-P1-T1-12A", app.Controller<HomeController>().SelectedFlatData.FileID);
+                var set = dc.AutoDesigner.LivSet;
+                Near(new Vector3(-2, 0, -3.5f), set.Sofa.transform.position);
+                Near(new Vector3(-2, 0, 2.6f), set.DiningTable.transform.position);
+                Assert.Equal(90f, set.DiningTable.transform.eulerAngles.y, 3);
+                Assert.Null(set.TV);
+                var bedroom = dc.CurrentFlat.GetRooms()[1];
+                app.WaitFor(() => bedroom.GetFurntiureList().Count == 1, 10, "bed");
+                Assert.Equal("F_dd9a10df-506e-4134-b8e5-5b7c9be446ab", bedroom.GetFurntiureList()[0].name);
+                Near(new Vector3(2, 0, -2.9f), bedroom.GetFurntiureList()[0].transform.position);
+            }
+        }
+
+        [Fact]
+        public void ThePriceListCountsAndPricesEveryPlacedPieceTotalsThemAndTakesOffTheDiscount()
+        {
+            using var app = new TestApp();
+            DesignSteps.EnterDesign(app);
+            PlaceOnFloor(app, new Vector3(-2, 0, -2), "Sofa", "Oslo 3-Seat Sofa");
+            PlaceOnFloor(app, new Vector3(-3, 0, 1), "Coffee Table", "Round Oak Coffee Table");
+            PlaceOnFloor(app, new Vector3(-1, 0, 1), "Coffee Table", "Round Oak Coffee Table");
+            const string Prices = DesignSteps.L + "Group/PricingWindow/";
+            app.Run($"click {M}BotBG/PriceBtn");
+            Assert.True(app.Find(Prices).activeSelf);
+            var rows = app.Find(Prices + "Viewport/Content").transform.Cast<Transform>()
+                .Select(r => (r.Find("Name").GetComponent<Text>().text, r.Find("AmountGroup/Amount").GetComponent<Text>().text, r.Find("Price").GetComponent<Text>().text));
+            Assert.Equal(new[] { ("Oslo 3-Seat Sofa", "1", "6980"), ("Round Oak Coffee Table", "2", "3700") }, rows);
+            Assert.Equal("10680", app.Get<Text>(Prices + "TotalPricePanel/Price").text);
+            app.Run($"type {Prices}DiscountPanel/DiscountIF 680");
+            Assert.Equal("10000", app.Get<Text>(Prices + "TotalPricePanel/Price").text);
+            // a row's count is changed by hand (the sofa's, the first)
+            app.Run($"click {Prices}Viewport/Content/{app.Find(Prices + "Viewport/Content").transform.GetChild(0).name}/AmountGroup/AddBtn");
+            Assert.Equal("16980", app.Get<Text>(Prices + "TotalPricePanel/Price").text);
         }
     }
 }

@@ -1,9 +1,5 @@
-// Project class missing from the sources, rewritten from its caller (SetCameraSubController.SetFullScene).
-
-/// <summary>
-/// The control pad of the full-screen camera preview: it turns the selected RoomCamera as the
-/// small preview's CameraRemoteController does.
-/// </summary>
+// Project class missing from the sources, rewritten from its caller (SetCameraSubController.SetFullScene): the full-screen preview's
+// control pad, as the small preview's CameraRemoteController.
 public class CameraFullscreenRemoteController : CameraRemoteController
 {
 }

@@ -1,0 +1,45 @@
+// Scene 0's design page, its render-camera and walk-through parts: the field-of-view sliders (a focal length in mm), the full-screen
+// preview's joysticks (the stick's value is the finger's offset over the joystick's radius), the hit and quick-save messages (hidden
+// until shown, then gone after 3 s), the render cameras' prefabs (the camera at eye height above the rig, with the rig's gizmos),
+// the app canvas's Canvas, and the layout exporter (FlatSaver) on the controller container.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class SceneTable
+    {
+        static void BuildCameraParts(GameObject design)
+        {
+            foreach (var side in new[] { "Portrait", "Landscape" })
+            {
+                var t = design.transform.Find(side);
+                foreach (var slider in new[] { "Group/CameraSet/BotBG/layout/CameraFunctionBtnContainer/CameraFunctionBtn/FOVSettingPan/FOVSlider", "Group/FullscreenPreviewBroad/FOVSettingPan/FOVSlider" })
+                {
+                    var s = Add<Slider>(t.Find(slider).gameObject);
+                    (s.minValue, s.maxValue) = (10, 100);
+                }
+                t.Find("Group/FullscreenPreviewBroad").gameObject.SetActive(false);
+                t.Find("Group/FullscreenPreviewBroad/PreviewImg/Joystick").GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+                foreach (var message in new[] { "HitWallMeg", "HitOuterMeg", "HitWindowMeg", "QuickSaveMeg" })
+                {
+                    t.Find(message).gameObject.SetActive(false);
+                    Add<WaitToInactive>(t.Find(message).gameObject);
+                }
+            }
+            // a render camera's camera and gizmos: plain (rule 5), the joystick asks the camera it moves for an aerial controller
+            foreach (var prefab in new[] { "Prefabs/Camera/RoomCamera", "Prefabs/Camera/Room360Camera" })
+            {
+                var cam = Resources.Load<GameObject>(prefab).transform.Find("Cam");
+                cam.localPosition = new Vector3(0, 1.5f, 0);
+                cam.Find("RotationCam");
+                cam.Find("DraggableCam").gameObject.AddComponent<SpriteRenderer>();
+                var camera = cam.gameObject.AddComponent<Camera>();
+                (camera.enabled, camera.targetTexture) = (false, new RenderTexture(1920, 1080, 24));
+                Placeholders.Plain(cam.gameObject);
+            }
+            Add<Canvas>(GameObject.Find("MainCanvas")); // the joysticks find the canvas they are on
+            Add<FlatSaver>(GameObject.Find("ControllerContainer"));
+        }
+    }
+}
