@@ -1,5 +1,7 @@
 // The host's start-up: stand-in server, data folder, engine reset and the first scene (shared by the player and the tests).
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -32,6 +34,7 @@ namespace Player
         public static void Boot(string scene = null)
         {
             Engine.Reset();
+            ResetProjectStatics();
             Input.ResetDevice();
             DevicePicker.Clear();
             Application.ResetPaths();
@@ -40,6 +43,23 @@ namespace Player
             SceneManager.SetFirstScene(index, SceneManager.BuildScenes[index]);
             SceneTable.Build(index, SceneManager.BuildScenes[index]);
             Engine.Step();
+        }
+
+        static List<(FieldInfo field, object value)> _firstStatics;
+        /// <summary>A new process starts the project's static fields (singletons, counters) afresh: the first boot records
+        /// their starting values (those that are plain values or null) and later boots in the same process put them back.</summary>
+        static void ResetProjectStatics()
+        {
+            if (_firstStatics == null)
+            {
+                _firstStatics = typeof(MainController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                    .Select(f => (f, f.GetValue(null)))
+                    .Where(x => x.Item2 == null || x.Item2 is string || x.Item2.GetType().IsValueType).ToList();
+                return;
+            }
+            foreach (var (field, value) in _firstStatics) field.SetValue(null, value);
         }
     }
 }

@@ -1,7 +1,7 @@
-// Scene 0's design page, its render-camera and walk-through parts: the field-of-view sliders (a focal length in mm), the full-screen
-// preview's joysticks (the stick's value is the finger's offset over the joystick's radius), the hit and quick-save messages (hidden
-// until shown, then gone after 3 s), the render cameras' prefabs (the camera at eye height above the rig, with the rig's gizmos),
-// the app canvas's Canvas, and the layout exporter (FlatSaver) on the controller container.
+// Scene 0's design page, its render-camera, walk-through and save parts: the field-of-view sliders (a focal length in mm), the
+// full-screen previews' joysticks (the stick's value is the finger's offset over the joystick's radius), the hit and quick-save
+// messages (hidden until shown, then gone after 3 s), the save block panel, the render cameras' prefabs (the camera at eye height
+// above the rig, with its render target and gizmos), the app canvas's Canvas, and the layout exporter (FlatSaver).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,6 +27,7 @@ namespace Player
                     Add<WaitToInactive>(t.Find(message).gameObject);
                 }
             }
+            design.transform.Find("SaveBlockPanel").gameObject.SetActive(false); // shown while a saved design loads
             // a render camera's camera and gizmos: plain (rule 5), the joystick asks the camera it moves for an aerial controller
             foreach (var prefab in new[] { "Prefabs/Camera/RoomCamera", "Prefabs/Camera/Room360Camera" })
             {

@@ -9,10 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CameraSaveTests : System.IDisposable
+    public class CameraSaveTests
     {
-        public void Dispose() => Floorplaner.Instance = null;
-
         const string G = DesignSteps.L + "Group/", M = G + "MaterialSet/", Flow = G + "FlowBar/Scroll/Viewport/Content/", Cam = G + "CameraSet/",
             Sel = Cam + "BotBG/layout/", Form = Cam + "ProjectSettingPanel/Viewport/Content/ProjectSettingPanel/", Info = G + "FurnitureInfoPanel/ContainerPhone/";
 
@@ -113,10 +111,15 @@ namespace Game.Tests
             Assert.InRange(viewer.position.x, -2.1f, -1.9f);
             Assert.InRange(viewer.position.z, 3.4f, 3.6f);
             Assert.True(Shown(app, "HitOuterMeg"));
-            // the arrows and S/A step back and aside freely
-            app.Run("key down 0.5", "key s 0.5", "key right 0.5", "key a 0.5", "key up 0.25");
-            Assert.InRange(viewer.position.z, 1.9f, 2.1f);
-            Assert.InRange(viewer.position.x, -2.1f, -1.9f);
+            // the arrows and S/A step back and aside freely (2 m a second)
+            var at = viewer.position;
+            app.Run("key down 0.5", "key s 0.5", "key right 0.5");
+            Assert.InRange(at.z - viewer.position.z, 1.8f, 2.2f);
+            Assert.InRange(viewer.position.x - at.x, 0.8f, 1.2f);
+            at = viewer.position;
+            app.Run("key a 0.5", "key up 0.5");
+            Assert.InRange(at.x - viewer.position.x, 0.8f, 1.2f);
+            Assert.InRange(viewer.position.z - at.z, 0.8f, 1.2f);
         }
 
         static JSONNode Saved(string file) => JSON.Parse(File.ReadAllText(file));

@@ -6,10 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class DesignTests : System.IDisposable
+    public class DesignTests
     {
-        public void Dispose() => Floorplaner.Instance = null;
-
         const string M = DesignSteps.L + "Group/MaterialSet/", Flow = DesignSteps.L + "Group/FlowBar/Scroll/Viewport/Content/";
 
         [Fact]

@@ -9,11 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class FloorplannerTests : System.IDisposable
+    public class FloorplannerTests
     {
-        /// <summary>The plan outlives the app in its static (as in one run of the app); later tests start without one.</summary>
-        public void Dispose() => Floorplaner.Instance = null;
-
         internal const string Page = "MainCanvas/SaveArea/FloorplanerPage/Landscape/";
         static FloorplanerController Planner => FloorplanerController.Instance;
         static Floorplaner Plan => Floorplaner.Instance;

@@ -7,10 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class FurnitureTests : System.IDisposable
+    public class FurnitureTests
     {
-        public void Dispose() => Floorplaner.Instance = null;
-
         const string M = DesignSteps.L + "Group/MaterialSet/", Bg = M + "PopupMenu_Furniture_Full/BG/";
         const string Info = DesignSteps.L + "Group/FurnitureInfoPanel/ContainerPhone/", Items = Info + "FurniturePanel/List/Viewport/Content";
 

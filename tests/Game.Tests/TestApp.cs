@@ -54,7 +54,6 @@ namespace Game.Tests
         public void Dispose()
         {
             Engine.Reset();
-            FloorplanerController.Instance = null; // a static of the app that a new start would not have (its page sets it when opened)
             Console.SetOut(_console);
         }
     }
