@@ -6,15 +6,15 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>The input script's `type` replaces the text as a user would and leaves the field: onValueChanged, then onEndEdit.</summary>
-    public class InputField : Selectable, IPointerClickHandler, IScriptTextInput
+    /// <summary>What InputField and TMP_InputField share (TText shows the text). The input script's `type` replaces the text as a user would and leaves the field: onValueChanged, then onEndEdit.</summary>
+    public abstract class InputFieldBase<TText> : Selectable, IPointerClickHandler, IScriptTextInput where TText : Graphic
     {
         public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         string _text = "";
-        Text _textComponent;
+        TText _textComponent;
         Graphic _placeholderGraphic;
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
@@ -23,7 +23,7 @@ namespace UnityEngine.UI
         public ContentType contentType { get; set; }
         public bool isFocused { get; private set; }
         /// <summary>Shows the text (stars for a password); may be null, as nothing wires it on a placeholder.</summary>
-        public Text textComponent { get => _textComponent; set { _textComponent = value; Show(); } }
+        public TText textComponent { get => _textComponent; set { _textComponent = value; Show(); } }
         /// <summary>Enabled while the text is empty; may be null.</summary>
         public Graphic placeholder { get => _placeholderGraphic; set { _placeholderGraphic = value; Show(); } }
 
@@ -43,7 +43,7 @@ namespace UnityEngine.UI
 
         void Show()
         {
-            if (_textComponent != null) _textComponent.text = contentType == ContentType.Password ? new string('*', _text.Length) : _text;
+            if (_textComponent != null) ShowText(_textComponent, contentType == ContentType.Password ? new string('*', _text.Length) : _text);
             if (_placeholderGraphic != null) _placeholderGraphic.enabled = _text.Length == 0;
         }
         protected override void OnEnable() => Show();
@@ -74,6 +74,13 @@ namespace UnityEngine.UI
         }
 
         internal override string Describe() => "text=" + Graphic.Quote(_text);
+        internal abstract void ShowText(TText textComponent, string shown);
+    }
+
+    /// <summary>The input script's `type` replaces the text as a user would and leaves the field: onValueChanged, then onEndEdit.</summary>
+    public class InputField : InputFieldBase<Text>
+    {
+        internal override void ShowText(Text textComponent, string shown) => textComponent.text = shown;
     }
 
     /// <summary>The character rules that input fields apply to entered text (shared with TMP_InputField, whose content types have the same numbers).</summary>

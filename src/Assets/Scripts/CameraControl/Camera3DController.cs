@@ -1,5 +1,4 @@
 // Project class missing from the sources, rewritten from its callers (DesignController pieces, Design_LandscapeController, InputManager, Window, CameraPosHistory, FloorplanerController).
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Assets.Scripts.CameraControl
@@ -13,7 +12,7 @@ namespace Assets.Scripts.CameraControl
     /// <para>Two fingers pinch to walk forward/back, unless isLockMove (set by CameraToRoomCenter) holds the camera in place.</para>
     /// <para>In the design scene a tap goes to DesignController.Cam3Dtouch.</para>
     /// </summary>
-    public class Camera3DController : MonoBehaviour, ICameraController, ITouchable
+    public class Camera3DController : CameraControllerBase
     {
         /// <summary>When set, touches only turn the camera; a pinch does not move it.</summary>
         public bool isLockMove;
@@ -25,134 +24,26 @@ namespace Assets.Scripts.CameraControl
         /// <summary>Metres walked per screen pixel that the two fingers spread.</summary>
         public float WalkSpeed = 0.01f;
 
-        private const float TapDistance = 15f;
-        private const float TapTime = 0.5f;
-
-        private Camera _camera;
-        private GameObject _cameraGameObject;
-
-        private bool _isDown;
-        private Vector2 _downPosition;
-        private float _downTime;
-
-        // last position of each finger that drags the view, and the frame it was seen in
-        private readonly Dictionary<int, Vector2> _dragPositions = new Dictionary<int, Vector2>();
-        private readonly Dictionary<int, int> _dragFrames = new Dictionary<int, int>();
-
-        private float _pinchDistance;
-        private int _pinchFrame;
-
-        public Camera CameraComponent
+        protected override bool TracksEachFinger
         {
-            get
-            {
-                if (_camera == null)
-                {
-                    _camera = GetComponent<Camera>();
-                }
-                return _camera;
-            }
-            set { _camera = value; }
+            get { return true; }
         }
 
-        public GameObject CameraGameObject
+        protected override void Drag(Vector2 from, Vector2 to)
         {
-            get
-            {
-                if (_cameraGameObject == null)
-                {
-                    _cameraGameObject = gameObject;
-                }
-                return _cameraGameObject;
-            }
-            set { _cameraGameObject = value; }
-        }
-
-        public void OnTap()
-        {
-        }
-
-        public void OnTouchDown(TouchObject touchObject)
-        {
-            _isDown = true;
-            _downPosition = touchObject.Touch.position;
-            _downTime = Time.time;
-            SetDragPosition(touchObject.Touch.fingerId, _downPosition);
-        }
-
-        public void OnTouchDrag(TouchObject touchObject)
-        {
-            int finger = touchObject.Touch.fingerId;
-            Vector2 position = touchObject.Touch.position;
-
-            Vector2 last;
-            int lastFrame;
-            if (!_dragPositions.TryGetValue(finger, out last) || !_dragFrames.TryGetValue(finger, out lastFrame) || Time.frameCount - lastFrame > 1)
-            {
-                // a new finger, or one from an earlier touch: start from here
-                SetDragPosition(finger, position);
-                return;
-            }
-
-            Vector2 delta = position - last;
-            SetDragPosition(finger, position);
-
+            Vector2 delta = to - from;
             if (delta != Vector2.zero)
             {
                 Turn(-delta.x * RotateSpeed, delta.y * RotateSpeed);
             }
         }
 
-        public void OnTouchDragEnd(TouchObject touchObject)
+        protected override void Pinch(float fromDistance, float toDistance)
         {
-            _dragPositions.Clear();
-            _dragFrames.Clear();
-        }
-
-        public void OnTouchUp(TouchObject touchObject)
-        {
-            bool tap = _isDown && IsTap(touchObject);
-            _isDown = false;
-            _dragPositions.Clear();
-            _dragFrames.Clear();
-
-            if (tap)
+            if (!isLockMove)
             {
-                NotifyDesignTap(touchObject);
+                Walk((toDistance - fromDistance) * WalkSpeed);
             }
-        }
-
-        public void OnTwoTouch(TouchObject[] touchObjects)
-        {
-            _isDown = false;
-
-            if (touchObjects == null || touchObjects.Length < 2)
-            {
-                return;
-            }
-
-            Touch first = touchObjects[0].Touch;
-            Touch second = touchObjects[1].Touch;
-            if (IsFinished(first) || IsFinished(second))
-            {
-                _pinchDistance = 0f;
-                return;
-            }
-
-            float distance = Vector2.Distance(first.position, second.position);
-            if (!isLockMove && _pinchDistance > 0f && Time.frameCount - _pinchFrame <= 1)
-            {
-                Walk((distance - _pinchDistance) * WalkSpeed);
-            }
-
-            _pinchDistance = distance;
-            _pinchFrame = Time.frameCount;
-        }
-
-        private void SetDragPosition(int finger, Vector2 position)
-        {
-            _dragPositions[finger] = position;
-            _dragFrames[finger] = Time.frameCount;
         }
 
         /// <summary>Yaw on the rig (around the world's up axis), pitch on the camera (local x, clamped).</summary>
@@ -193,48 +84,6 @@ namespace Assets.Scripts.CameraControl
 
             Transform rig = transform.parent != null ? transform.parent : transform;
             rig.position += forward.normalized * distance;
-        }
-
-        private static float SignedAngle(float angle)
-        {
-            angle %= 360f;
-            if (angle > 180f)
-            {
-                angle -= 360f;
-            }
-            else if (angle < -180f)
-            {
-                angle += 360f;
-            }
-            return angle;
-        }
-
-        private bool IsTap(TouchObject touchObject)
-        {
-            return Vector2.Distance(_downPosition, touchObject.Touch.position) < TapDistance && Time.time - _downTime <= TapTime;
-        }
-
-        private static bool IsFinished(Touch touch)
-        {
-            return touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled;
-        }
-
-        /// <summary>
-        /// A tap in the design scene selects what is under the finger (as Window and Door do for their taps).
-        /// </summary>
-        private static void NotifyDesignTap(TouchObject touchObject)
-        {
-            if (FloorplanerController.Instance != null)
-            {
-                return;
-            }
-
-            GameObject container = GameObject.Find("ControllerContainer");
-            DesignController designController;
-            if (container != null && container.TryGetComponent(out designController) && designController.isActiveAndEnabled)
-            {
-                designController.Cam3Dtouch(touchObject, true);
-            }
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Assets.Scripts.CameraControl
     /// <para>Two fingers pinch to bring the camera nearer to / further from the pivot (MinDistance..MaxDistance).</para>
     /// <para>In the design scene a tap goes to DesignController.Cam3Dtouch.</para>
     /// </summary>
-    public class CameraAerialController : MonoBehaviour, ICameraController, ITouchable
+    public class CameraAerialController : CameraControllerBase
     {
         /// <summary>Degrees orbited per screen pixel dragged.</summary>
         public float RotateSpeed = 0.2f;
@@ -21,131 +21,22 @@ namespace Assets.Scripts.CameraControl
         public float MinDistance = 2f;
         public float MaxDistance = 40f;
 
-        private const float TapDistance = 15f;
-        private const float TapTime = 0.5f;
-
-        private Camera _camera;
-        private GameObject _cameraGameObject;
-
-        private bool _isDown;
-        private Vector2 _downPosition;
-        private float _downTime;
-
-        private bool _hasDragPosition;
-        private Vector2 _dragPosition;
-        private int _dragFrame;
-
-        private float _pinchDistance;
-        private int _pinchFrame;
-
-        public Camera CameraComponent
+        protected override void Drag(Vector2 from, Vector2 to)
         {
-            get
-            {
-                if (_camera == null)
-                {
-                    _camera = GetComponent<Camera>();
-                }
-                return _camera;
-            }
-            set { _camera = value; }
-        }
-
-        public GameObject CameraGameObject
-        {
-            get
-            {
-                if (_cameraGameObject == null)
-                {
-                    _cameraGameObject = gameObject;
-                }
-                return _cameraGameObject;
-            }
-            set { _cameraGameObject = value; }
-        }
-
-        public void OnTap()
-        {
-        }
-
-        public void OnTouchDown(TouchObject touchObject)
-        {
-            _isDown = true;
-            _downPosition = touchObject.Touch.position;
-            _downTime = Time.time;
-            SetDragPosition(_downPosition);
-        }
-
-        public void OnTouchDrag(TouchObject touchObject)
-        {
-            Vector2 position = touchObject.Touch.position;
-
-            if (!_hasDragPosition || Time.frameCount - _dragFrame > 1)
-            {
-                SetDragPosition(position);
-                return;
-            }
-
-            Vector2 delta = position - _dragPosition;
-            SetDragPosition(position);
-
+            Vector2 delta = to - from;
             if (delta != Vector2.zero)
             {
                 Orbit(delta.x * RotateSpeed, -delta.y * RotateSpeed);
             }
         }
 
-        public void OnTouchDragEnd(TouchObject touchObject)
+        protected override void Pinch(float fromDistance, float toDistance)
         {
-            _hasDragPosition = false;
-        }
-
-        public void OnTouchUp(TouchObject touchObject)
-        {
-            bool tap = _isDown && IsTap(touchObject);
-            _isDown = false;
-            _hasDragPosition = false;
-
-            if (tap)
-            {
-                NotifyDesignTap(touchObject);
-            }
-        }
-
-        public void OnTwoTouch(TouchObject[] touchObjects)
-        {
-            _isDown = false;
-            _hasDragPosition = false;
-
-            if (touchObjects == null || touchObjects.Length < 2)
-            {
-                return;
-            }
-
-            Touch first = touchObjects[0].Touch;
-            Touch second = touchObjects[1].Touch;
-            if (IsFinished(first) || IsFinished(second))
-            {
-                _pinchDistance = 0f;
-                return;
-            }
-
-            float distance = Vector2.Distance(first.position, second.position);
-            if (_pinchDistance > 0f && distance > 0f && Time.frameCount - _pinchFrame <= 1)
+            if (toDistance > 0f)
             {
                 // fingers apart: nearer; together: further
-                Zoom(_pinchDistance / distance);
+                Zoom(fromDistance / toDistance);
             }
-
-            _pinchDistance = distance;
-            _pinchFrame = Time.frameCount;
-        }
-
-        private void SetDragPosition(Vector2 position)
-        {
-            _hasDragPosition = true;
-            _dragPosition = position;
-            _dragFrame = Time.frameCount;
         }
 
         /// <summary>Turns the pivot: yaw around the world's up axis, tilt around its own x axis (clamped).</summary>
@@ -166,10 +57,11 @@ namespace Assets.Scripts.CameraControl
 
         private void OrbitSelf(float yaw)
         {
-            Ray ray = new Ray(transform.position, transform.forward);
-            Plane ground = new Plane(Vector3.up, Vector3.zero);
-            float enter;
-            Vector3 center = ground.Raycast(ray, out enter) ? ray.GetPoint(enter) : transform.position + transform.forward * 10f;
+            Vector3 center;
+            if (!GroundPoint(new Ray(transform.position, transform.forward), out center))
+            {
+                center = transform.position + transform.forward * 10f;
+            }
             transform.RotateAround(center, Vector3.up, yaw);
         }
 
@@ -192,48 +84,6 @@ namespace Assets.Scripts.CameraControl
 
             float newDistance = Mathf.Clamp(distance * factor, MinDistance, MaxDistance);
             transform.localPosition = local * (newDistance / distance);
-        }
-
-        private static float SignedAngle(float angle)
-        {
-            angle %= 360f;
-            if (angle > 180f)
-            {
-                angle -= 360f;
-            }
-            else if (angle < -180f)
-            {
-                angle += 360f;
-            }
-            return angle;
-        }
-
-        private bool IsTap(TouchObject touchObject)
-        {
-            return Vector2.Distance(_downPosition, touchObject.Touch.position) < TapDistance && Time.time - _downTime <= TapTime;
-        }
-
-        private static bool IsFinished(Touch touch)
-        {
-            return touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled;
-        }
-
-        /// <summary>
-        /// A tap in the design scene selects what is under the finger (as Window and Door do for their taps).
-        /// </summary>
-        private static void NotifyDesignTap(TouchObject touchObject)
-        {
-            if (FloorplanerController.Instance != null)
-            {
-                return;
-            }
-
-            GameObject container = GameObject.Find("ControllerContainer");
-            DesignController designController;
-            if (container != null && container.TryGetComponent(out designController) && designController.isActiveAndEnabled)
-            {
-                designController.Cam3Dtouch(touchObject, true);
-            }
         }
     }
 }
