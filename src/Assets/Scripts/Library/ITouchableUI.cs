@@ -5,7 +5,7 @@ using UnityEngine;
 /// Makes an object touchable for InputManager: it is added to every UI RectTransform (MainController)
 /// and to the scene objects that have no touch handler of their own (DesignController, FloorplanerController).
 /// A touch on it is taken (so it does not fall through to the scene behind) and passed on to what the
-/// object holds: another ITouchable on the same object, or a virtual joystick; otherwise it ends here.
+/// object holds: another ITouchable on the same object, or a virtual joystick (Joystick_Port, or the preview's Joystick built on it); otherwise it ends here.
 /// </summary>
 public class ITouchableUI : MonoBehaviour, ITouchable
 {
@@ -31,13 +31,6 @@ public class ITouchableUI : MonoBehaviour, ITouchable
         if (TryGetComponent(out joystickPort))
         {
             joystickPort.OnTouchDown(touchObject);
-            return;
-        }
-
-        Joystick joystick;
-        if (TryGetComponent(out joystick))
-        {
-            joystick.OnTouchDown(touchObject);
         }
     }
 
@@ -54,13 +47,6 @@ public class ITouchableUI : MonoBehaviour, ITouchable
         if (TryGetComponent(out joystickPort))
         {
             joystickPort.OnTouchDrag(touchObject);
-            return;
-        }
-
-        Joystick joystick;
-        if (TryGetComponent(out joystick))
-        {
-            joystick.OnTouchDrag(touchObject);
         }
     }
 
@@ -77,13 +63,6 @@ public class ITouchableUI : MonoBehaviour, ITouchable
         if (TryGetComponent(out joystickPort))
         {
             joystickPort.OnTouchDragEnd(touchObject);
-            return;
-        }
-
-        Joystick joystick;
-        if (TryGetComponent(out joystick))
-        {
-            joystick.OnTouchDragEnd(touchObject);
         }
     }
 
@@ -100,13 +79,6 @@ public class ITouchableUI : MonoBehaviour, ITouchable
         if (TryGetComponent(out joystickPort))
         {
             joystickPort.OnTouchUp(touchObject);
-            return;
-        }
-
-        Joystick joystick;
-        if (TryGetComponent(out joystick))
-        {
-            joystick.OnTouchUp(touchObject);
         }
     }
 
@@ -134,13 +106,6 @@ public class ITouchableUI : MonoBehaviour, ITouchable
         if (TryGetComponent(out joystickPort))
         {
             joystickPort.OnTouchDrag(own);
-            return;
-        }
-
-        Joystick joystick;
-        if (TryGetComponent(out joystick))
-        {
-            joystick.OnTouchDrag(own);
         }
     }
 
