@@ -13,12 +13,14 @@ namespace Player
     {
         static WebApplication _server;
 
-        /// <summary>Starts the stand-in server on a free local port and points UNITY_WEB_PROXY at it, unless a proxy is already set.</summary>
-        public static void StartServerIfNeeded()
+        /// <summary>Starts the stand-in server on a free local port and points UNITY_WEB_PROXY at it, unless a proxy is already set;
+        /// says whether it started one.</summary>
+        public static bool StartServerIfNeeded()
         {
-            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WEB_PROXY"))) return;
+            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WEB_PROXY"))) return false;
             _server = StubServer.Start("http://127.0.0.1:0");
             Environment.SetEnvironmentVariable("UNITY_WEB_PROXY", _server.Urls.First());
+            return true;
         }
 
         public static void StopServer()
@@ -30,9 +32,11 @@ namespace Player
             _server = null;
         }
 
-        /// <summary>A fresh start of the app: clears the engine and builds the first scene (scene 0, or the named tool scene).</summary>
-        public static void Boot(string scene = null)
+        /// <summary>A fresh start of the app: clears the engine and builds the first scene (scene 0, or the named tool scene) of
+        /// the given edition (the scene's VersionSelect setting; Normal when none is given).</summary>
+        public static void Boot(string scene = null, string edition = null)
         {
+            SceneTable.Edition = edition == null ? VersionSelect.VersionEnum.Normal : Enum.Parse<VersionSelect.VersionEnum>(edition, true);
             Engine.Reset();
             ResetProjectStatics();
             Input.ResetDevice();

@@ -1,5 +1,6 @@
 // The start: does the host's part of the engine — starts the stand-in server when no proxy is set, builds the first scene
-// from the scene table, runs the player loop and feeds the input script (a file named on the command line, or stdin).
+// from the scene table, runs the player loop and feeds the input script (a file named on the command line, or stdin), line
+// by line as it runs, so that a line may answer what an earlier one printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,29 +11,29 @@ namespace Player
 {
     public static class Program
     {
+        static readonly string[] ValueOptions = { "--scene", "--edition" };
+
         public static int Main(string[] args)
         {
-            string scriptPath = args.Where((a, i) => !a.StartsWith("--") && (i == 0 || args[i - 1] != "--scene")).FirstOrDefault();
-            string scene = args.SkipWhile(a => a != "--scene").Skip(1).FirstOrDefault();
-            var lines = scriptPath != null ? File.ReadAllLines(scriptPath).ToList() : ReadStdin();
+            string Option(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
+            string scriptPath = args.Where((a, i) => !a.StartsWith("--") && (i == 0 || !ValueOptions.Contains(args[i - 1]))).FirstOrDefault();
+            var lines = scriptPath != null ? File.ReadLines(scriptPath) : ReadStdin();
             if (scriptPath != null) InputScript.BaseFolder = Path.GetDirectoryName(Path.GetFullPath(scriptPath));
-            Host.StartServerIfNeeded();
+            bool ownServer = Host.StartServerIfNeeded();
             try
             {
-                Host.Boot(scene);
+                Host.Boot(Option("--scene"), Option("--edition"));
                 InputScript.Run(lines);
                 Engine.RunFrames(2);
             }
-            finally { Host.StopServer(); }
+            finally { if (ownServer) Host.StopServer(); }
             return 0;
         }
 
-        static List<string> ReadStdin()
+        static IEnumerable<string> ReadStdin()
         {
-            var list = new List<string>();
             string line;
-            while ((line = Console.In.ReadLine()) != null) list.Add(line);
-            return list;
+            while ((line = Console.In.ReadLine()) != null) yield return line;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Player
             var container = Placeholders.Create("ControllerContainer", app.transform);
             Add<WebGLLoader>(container);
             Add<SoundManager>(container);
-            Add<VersionSelect>(container);
+            Add<VersionSelect>(container).Version = Edition; // the build's edition, a setting of the scene object
             Add<UGSCore>(app); // Unity Gaming Services sign-in; it finds MainController among its children
             Add<Volume>(Placeholders.Create("Global Volume", app.transform));
 

@@ -12,6 +12,8 @@ namespace Player
     public static partial class SceneTable
     {
         public const int Main = 0, Stage = 1, AR = 2;
+        /// <summary>The edition that scene 0's VersionSelect is set to (the start's --edition).</summary>
+        public static VersionSelect.VersionEnum Edition = VersionSelect.VersionEnum.Normal;
 
         /// <summary>The scenes by build index: name and builder (the tool scenes that the player starts with --scene come last).</summary>
         static readonly Dictionary<int, (string name, Action build)> Scenes = new Dictionary<int, (string, Action)>

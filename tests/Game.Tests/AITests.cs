@@ -65,7 +65,7 @@ namespace Game.Tests
             app.Run($"click \"{Page}RoomMenu/Scroll View/Viewport/Content/Living Room\"", $"click \"{Page}StyleMenu/Scroll View/Viewport/Content/Modern Style\"");
             var list = app.Find(Page + "StyleMenu/SubStyleList/Viewport/Content").transform;
             app.WaitFor(() => list.childCount == 3 && list.GetChild(0).GetComponent<ImageDownloader>().styleTex != null, 10, "style pictures");
-            list.GetChild(0).GetComponent<Button>().onClick.Invoke(); // a style picture: named by its address, so no script path
+            app.Run($"click {Page}StyleMenu/SubStyleList/Viewport/Content/#1"); // a style picture: named by its address
             app.WaitFor(() => app.Find(Out + "AINow").activeInHierarchy, 5, "render step");
         }
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using SimpleJSON;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -69,18 +68,15 @@ namespace Game.Tests
             Assert.Equal(rooms.Select(r => r.TypeName + "A").Concat(new[] { "D" }), Names(ssc));
             Assert.Same(ssc.GetCameraList()[0], ssc.SelectedCam);
 
-            // the full-screen preview: its joystick, held up, moves the chosen camera ahead along its rig (2 m a second)
+            // the full-screen preview: its joystick (at 300, 300), dragged up over a second, moves the chosen camera ahead along its
+            // rig (up to 2 m a second)
             var chosen = ssc.SelectedCam.transform;
             app.Run($"click {Sel}PreviewBroad/FullscreenBtn");
             Assert.True(app.Find(G + "FullscreenPreviewBroad").activeSelf);
-            var stick = app.Get<Joystick_Land>(G + "FullscreenPreviewBroad/PreviewImg/Joystick");
             Vector3 from = chosen.position, ahead = chosen.forward;
-            var centre = (Vector2)stick.transform.position;
-            stick.OnPointerDown(new PointerEventData(EventSystem.current) { position = centre + new Vector2(0, 100) }); // the finger, as the device gives it
-            app.Run("wait 0.5");
-            stick.OnPointerUp(new PointerEventData(EventSystem.current) { position = centre });
+            app.Run("drag 300 300 300 400 60");
             var moved = chosen.position - from;
-            Assert.InRange(Vector3.Dot(moved, ahead), 0.7f, 1.3f);
+            Assert.InRange(Vector3.Dot(moved, ahead), 0.5f, 1.5f);
             Assert.InRange(Vector3.Cross(moved, ahead).magnitude, 0, 0.01f);
             app.Run("wait 0.2", $"click {G}FullscreenPreviewBroad/CloseBtn");
             Assert.Equal(moved, chosen.position - from);

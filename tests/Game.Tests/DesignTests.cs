@@ -371,12 +371,10 @@ namespace Game.Tests
         [Fact]
         public void AStylePresetRepaintsTheRoomsAndTheDefaultStyleRestoresThem()
         {
-            using var app = new TestApp();
+            using var app = new TestApp(edition: "House"); // the style step is the House edition's
             var dc = DesignSteps.EnterDesign(app);
             var rooms = dc.CurrentFlat.GetRooms();
             var white = Paint(rooms[0].GetWallList()[0]);
-            // the style step is the House edition's (VersionSelect is the scene's edition setting)
-            VersionSelect.Instance.Version = VersionSelect.VersionEnum.House;
             app.Run("click " + Flow + "StyleBtn", "wait 1.2");
             Assert.Equal(DesignController.DesignStepEnum.Style, dc.DesignStep);
             Assert.True(app.Find(M + "StyleBot").activeInHierarchy);

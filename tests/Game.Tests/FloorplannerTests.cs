@@ -69,12 +69,8 @@ namespace Game.Tests
         /// each is pressed itself rather than by path).</summary>
         internal static void TypeRooms(TestApp app, params string[] types)
         {
-            var buttons = app.Find(Page + "FoatingRoomBtnPanel").transform.Cast<Transform>().ToList();
-            for (int i = 0; i < types.Length; i++)
-            {
-                buttons[i].GetComponent<Button>().onClick.Invoke();
-                app.Run("click " + Page + "FoatingRoomPanel/" + types[i]);
-            }
+            for (int i = 0; i < types.Length; i++) // the room buttons share one name: each by its place in the list
+                app.Run($"click {Page}FoatingRoomBtnPanel/#{i + 1}", "click " + Page + "FoatingRoomPanel/" + types[i]);
         }
 
         [Fact]

@@ -140,8 +140,7 @@ namespace Game.Tests
             app.Run($"click {Bg}ReplaceBtn");
             var listed = app.Find(Items).transform.Cast<Transform>().ToArray();
             Assert.Equal(new[] { "fur-sofa-oslo", "fur-sofa-bergen" }, listed.Select(t => t.GetComponent<FurnitureBtn>().BtnFurntirueData.FileID));
-            listed[1].GetComponent<Button>().onClick.Invoke();
-            app.Run("click " + Info + "ConfirmBtn");
+            app.Run($"click {Items}/#2", "click " + Info + "ConfirmBtn"); // the listed buttons share one name: the second
             app.WaitFor(() => sofa == null && Pieces().Length == 1 && Pieces()[0].Meaurement != null, 10, "replacement");
             var bergen = Pieces().Single();
             Assert.Equal("fur-sofa-bergen", bergen.name);
@@ -246,9 +245,8 @@ namespace Game.Tests
         [Fact]
         public void TheHouseVersionFurnishesANewFlatsLivingRoomAndBathroomByItsRulesOrFromThePresetOfTheFlat()
         {
-            using (var app = new TestApp())
+            using (var app = new TestApp(edition: "House"))
             {
-                VersionSelect.Instance.Version = VersionSelect.VersionEnum.House; // as a House build's scene sets it
                 var dc = DesignSteps.EnterDesign(app, "bathroom");
                 var set = dc.AutoDesigner.LivSet;
                 app.WaitFor(() => set.Painting != null && set.TV != null && set.DinningCeilingLight != null && dc.AutoDesigner.bathRmSets.Count == 1, 10, "downloaded pieces");
@@ -275,10 +273,9 @@ namespace Game.Tests
                 Assert.Equal(0.35f, bath.Basin.transform.position.y, 3);
             }
 
-            using (var app = new TestApp())
+            using (var app = new TestApp(edition: "House"))
             {
                 // a flat of the estate search with a preset layout: its pieces stand where the preset puts them, and nothing else
-                VersionSelect.Instance.Version = VersionSelect.VersionEnum.House;
                 LoginSteps.RegisterAndLogin(app);
                 const string Home = "MainCanvas/SaveArea/HomePage/Landscape/", Search = Home + "SearchDBPage/", Plan = FloorplannerTests.Page;
                 app.Run($"click {Home}SelectPage/BtnList/TL/LibBtn", "wait 0.5", $"type {Search}SearchByNameIF Harbour", $"click {Search}SearchByNameIF/SearchBtn", "wait 0.2");

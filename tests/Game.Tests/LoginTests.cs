@@ -132,26 +132,44 @@ namespace Game.Tests
             app.WaitFor(() => lv.RegisterMsg.text == L("UserAlreadyExists"), 10, "user exists message");
         }
 
+        /// <summary>Stdin as a user types it: each line is read when the player asks for it.</summary>
+        sealed class TypedLines : System.IO.TextReader
+        {
+            readonly IEnumerator<string> _lines;
+            public TypedLines(IEnumerable<string> lines) => _lines = lines.GetEnumerator();
+            public override string ReadLine() => _lines.MoveNext() ? _lines.Current : null;
+        }
+
         [Fact]
         public void ForgotPasswordResetsWithTheCodeAndTheNewPasswordLogsIn()
         {
-            using var app = new TestApp();
-            var lv = View(app);
+            // run by the player on stdin, which it reads line by line as it runs: the code that the server prints after the
+            // request is read off and typed in the same run (each request makes a new code)
+            using var app = new TestApp(boot: false);
             var user = LoginSteps.NewUser();
-            app.Run($"click {P}ForgetPWBtn", $"type {Forgot}EmailIF {user.Email}", $"click {Forgot}Submit");
-            app.WaitFor(() => lv.ForgetPWStep2.gameObject.activeSelf, 10, "reset step");
-            Assert.Equal(L("ResetCodeSent"), lv.ForgetPWMsg.text);
-            Assert.Equal(user.Email, lv.ResetPWUserID_land.text);
-            Assert.Contains($"to {user.Email}: your password reset code is {user.ResetCode}", app.Output);
+            int resets = Count("/auth/reset-password");
+            IEnumerable<string> Typed()
+            {
+                var lv = View(app);
+                foreach (var line in new[] { $"click {P}ForgetPWBtn", $"type {Forgot}EmailIF {user.Email}", $"click {Forgot}Submit" }) yield return line;
+                app.WaitFor(() => lv.ForgetPWStep2.gameObject.activeSelf, 10, "reset step");
+                Assert.Equal(L("ResetCodeSent"), lv.ForgetPWMsg.text);
+                Assert.Equal(user.Email, lv.ResetPWUserID_land.text);
+                string code = System.Text.RegularExpressions.Regex.Match(app.Output, $"to {user.Email}: your password reset code is (\\S+)").Groups[1].Value;
+                Assert.Equal(user.ResetCode, code);
 
-            app.Run($"type {Reset}Code {Other(user.ResetCode)}", $"type {Reset}PasswordIF New-pass-1", $"type {Reset}ConfirmPasswordIF New-pass-1", $"click {Reset}Submit");
-            app.WaitFor(() => lv.ResetPWMsg.text == L("InvalidExpiredCode"), 10, "wrong code message");
-            app.Run($"type {Reset}Code {user.ResetCode}", $"click {Reset}Submit");
-            app.WaitFor(() => lv.OtherMeg_land.text == L("PasswordResetOk"), 10, "password reset");
-            Assert.False(lv.ForgetPWPanel_land.gameObject.activeSelf);
-            Assert.Equal(2, Count("/auth/reset-password"));
-
-            LoginSteps.Login(app, user.Email, "New-pass-1");
+                foreach (var line in new[] { $"type {Reset}Code {Other(code)}", $"type {Reset}PasswordIF New-pass-1", $"type {Reset}ConfirmPasswordIF New-pass-1", $"click {Reset}Submit" }) yield return line;
+                app.WaitFor(() => lv.ResetPWMsg.text == L("InvalidExpiredCode"), 10, "wrong code message");
+                foreach (var line in new[] { $"type {Reset}Code {code}", $"click {Reset}Submit" }) yield return line;
+                app.WaitFor(() => lv.OtherMeg_land.text == L("PasswordResetOk"), 10, "password reset");
+                Assert.False(lv.ForgetPWPanel_land.gameObject.activeSelf);
+                Assert.Equal(resets + 2, Count("/auth/reset-password"));
+                foreach (var line in new[] { $"type {P}UserIDIF {user.Email}", $"type {P}PasswordIF New-pass-1", $"click {P}LoginBtn" }) yield return line;
+            }
+            var stdin = Console.In;
+            Console.SetIn(new TypedLines(Typed()));
+            try { Player.Program.Main(new string[0]); }
+            finally { Console.SetIn(stdin); }
             Assert.Equal(user.Id, LoginSteps.WaitForHome(app).UserData.AccountID);
         }
 

@@ -21,8 +21,9 @@ namespace Game.Tests
         public string DataPath { get; }
         public string Output => _out.ToString();
 
-        /// <summary>Starts the app on a new data folder, or on the given one (a second start of the same install).</summary>
-        public TestApp(string dataPath = null, string scene = null, bool boot = true)
+        /// <summary>Starts the app on a new data folder, or on the given one (a second start of the same install), as the given
+        /// edition (the player's --edition).</summary>
+        public TestApp(string dataPath = null, string scene = null, bool boot = true, string edition = null)
         {
             lock (ServerLock)
             {
@@ -32,7 +33,7 @@ namespace Game.Tests
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             Console.SetOut(TextWriter.Synchronized(_out));
-            if (boot) Host.Boot(scene);
+            if (boot) Host.Boot(scene, edition);
         }
 
         public static string ServerUrl => Environment.GetEnvironmentVariable("UNITY_WEB_PROXY");

@@ -106,8 +106,7 @@ namespace Game.Tests
             app.Run("click " + Panel + "FloorPanel/selectBtn");
             app.WaitFor(() => selector.Tilings.Count == 4, 10, "tile list");
             // the fourth tile (the brick, 200 mm wide), laid at random: each row starts at another offset
-            app.Find(Selector + "FloorList/Viewport/Content").transform.GetChild(3).GetComponent<Button>().onClick.Invoke();
-            app.Run("click " + Selector + "Arrangement/Scroll/Viewport/Content/random-horizontal",
+            app.Run("click " + Selector + "FloorList/Viewport/Content/#4", "click " + Selector + "Arrangement/Scroll/Viewport/Content/random-horizontal",
                 "click Canvas/FloorSelector/OutterClosebtn", "print " + Panel + "FloorPanel", "click " + Panel + "Start/StartBtn");
             Assert.Contains("name [active] text=\"Terracotta Brick 20x10\"", app.Output);
             Assert.Contains("size [active] text=\"200x100\"", app.Output);

@@ -96,15 +96,17 @@ namespace UnityEngine
             return list;
         }
 
-        /// <summary>Finds RootName/child/child among the scene's roots (inactive ones too), creating nothing.</summary>
+        /// <summary>Finds RootName/child/child among the scene's roots (inactive ones too), creating nothing; a step `#N` is the
+        /// Nth child, whatever its name (lists repeat names, and a name may hold a '/').</summary>
         public static GameObject Find(string path)
         {
-            var parts = path.Split(new[] { '/' }, 2);
+            var parts = path.Split('/');
             foreach (var root in Engine.Roots())
                 if (root.name == parts[0])
                 {
-                    if (parts.Length == 1) return root;
-                    var t = root.transform.FindStrict(parts[1]);
+                    var t = root.transform;
+                    foreach (var part in parts.Skip(1).Where(p => p.Length > 0))
+                        if (t != null) t = part.StartsWith("#") && int.TryParse(part.Substring(1), out int n) ? (n >= 1 && n <= t.childCount ? t.GetChild(n - 1) : null) : t.FindStrict(part);
                     if (t != null) return t.gameObject;
                 }
             return null;
@@ -147,6 +149,8 @@ namespace UnityEngine
                 var s = d.ScriptDescribe();
                 if (!string.IsNullOrEmpty(s)) sb.Append(' ').Append(s);
             }
+            if (!go.transform._isRect) // a scene object (not UI): where it stands in the world, and its turn about the vertical
+                sb.Append(string.Format(Inv, " pos=({0:0.###}, {1:0.###}, {2:0.###}) rotY={3:0.#}", go.transform.position.x, go.transform.position.y, go.transform.position.z, go.transform.eulerAngles.y));
             foreach (Transform child in go.transform)
                 sb.Append('\n').Append(Describe(child.gameObject, child.name, depth + 1));
             return sb.ToString();
