@@ -13,6 +13,7 @@ namespace Player
         static void BuildAICanvas()
         {
             var ui = Add<MainUIController>(Placeholders.Create("AICanvas")); // PadLayout, PhoneLayout: its filled fields
+            Add<Canvas>(ui.gameObject);
             ui.PadLayout.SetActive(false); // shown by ActiveAIPanel
             ui.PhoneLayout.SetActive(false);
             var page = Placeholders.Create("PelbeRo", ui.PadLayout.transform);

@@ -1,6 +1,6 @@
 // Scene 0's design page, its render-camera, walk-through and save parts: the field-of-view sliders (a focal length in mm), the
 // full-screen previews' joysticks (the stick's value is the finger's offset over the joystick's radius; at 300, 300 on the
-// screen, reached by a drag through the app canvas's GraphicRaycaster), the hit and quick-save
+// screen, reached by a drag through their own GraphicRaycaster), the hit and quick-save
 // messages (hidden until shown, then gone after 3 s), the save block panel, the render cameras' prefabs (the camera at eye height
 // above the rig, with its render target and gizmos), the app canvas's Canvas, and the layout exporter (FlatSaver).
 using UnityEngine;
@@ -21,10 +21,12 @@ namespace Player
                     (s.minValue, s.maxValue) = (10, 100);
                 }
                 t.Find("Group/FullscreenPreviewBroad").gameObject.SetActive(false);
-                // the joystick: an image on the UI layer at the screen's lower left, which the app canvas's raycaster finds under a finger
+                // the joystick: an image on the UI layer at the screen's lower left, with the raycaster that finds it under a finger (the
+                // placeholders around it are not laid out, so they catch none)
                 var stick = t.Find("Group/FullscreenPreviewBroad/PreviewImg/Joystick").GetComponent<RectTransform>();
                 (stick.sizeDelta, stick.position, stick.gameObject.layer) = (new Vector2(200, 200), new Vector3(300, 300), LayerMask.NameToLayer("UI"));
                 Add<Image>(stick.gameObject);
+                Add<GraphicRaycaster>(stick.gameObject);
                 foreach (var message in new[] { "HitWallMeg", "HitOuterMeg", "HitWindowMeg", "QuickSaveMeg" })
                 {
                     t.Find(message).gameObject.SetActive(false);
@@ -44,7 +46,6 @@ namespace Player
                 Placeholders.Plain(cam.gameObject);
             }
             Add<Canvas>(GameObject.Find("MainCanvas")); // the joysticks find the canvas they are on
-            Add<GraphicRaycaster>(GameObject.Find("MainCanvas")); // a finger on the canvas's images reaches them (drags on the joysticks)
             Add<FlatSaver>(GameObject.Find("ControllerContainer"));
         }
     }

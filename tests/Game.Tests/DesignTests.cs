@@ -378,16 +378,15 @@ namespace Game.Tests
             app.Run("click " + Flow + "StyleBtn", "wait 1.2");
             Assert.Equal(DesignController.DesignStepEnum.Style, dc.DesignStep);
             Assert.True(app.Find(M + "StyleBot").activeInHierarchy);
-            // swiping to a style previews it: each room's walls and floor as the preset's materials and tiles name them
-            app.Get<DanielLochner.Assets.SimpleScrollSnap.SimpleScrollSnap>(M + "StyleBot/ContentSlide").GoToPanel(2); // Nordic
-            app.Run("wait 0.5");
+            // swiping to a style (two to the left: Nordic) previews it: each room's walls and floor as the preset's materials and tiles name them
+            app.Run("drag 1400 150 1000 150", "drag 1400 150 1000 150", "wait 0.5");
             Assert.All(rooms[0].GetWallList(), w => Assert.Equal("mat-style-nordic-living-wall", w.MaterialUsing.FileID));
             Assert.All(rooms[1].GetWallList(), w => Assert.Equal(new Color(0xb9 / 255f, 0xc6 / 255f, 0xcb / 255f), Paint(w)));
             Assert.Equal(new[] { "mat-style-nordic-living-floor", "mat-style-nordic-bed-floor" }, rooms.Select(r => r.GetFloorList()[0].MaterialUsing.FileID));
             // applying it goes on to design the living room; the default style puts the flat's own materials back
             app.Run("click " + M + "StyleBot/ApplyBtn");
             Assert.Equal(DesignController.DesignStepEnum.LivingRoom, dc.DesignStep);
-            app.Get<DanielLochner.Assets.SimpleScrollSnap.SimpleScrollSnap>(M + "StyleBot/ContentSlide").GoToPanel(0);
+            app.Run("click " + Flow + "StyleBtn", "wait 1.2", "drag 1000 150 1400 150", "drag 1000 150 1400 150", "wait 0.1");
             Assert.All(rooms.SelectMany(r => r.GetWallList()), w => Assert.Equal(white, Paint(w)));
         }
     }

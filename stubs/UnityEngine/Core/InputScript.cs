@@ -149,7 +149,7 @@ namespace UnityEngine
                 var s = d.ScriptDescribe();
                 if (!string.IsNullOrEmpty(s)) sb.Append(' ').Append(s);
             }
-            if (!go.transform._isRect) // a scene object (not UI): where it stands in the world, and its turn about the vertical
+            if (!go.transform._isRect && go.GetComponentsInParent<Canvas>(true).Length == 0) // a scene object, not UI: where it stands, and its turn
                 sb.Append(string.Format(Inv, " pos=({0:0.###}, {1:0.###}, {2:0.###}) rotY={3:0.#}", go.transform.position.x, go.transform.position.y, go.transform.position.z, go.transform.eulerAngles.y));
             foreach (Transform child in go.transform)
                 sb.Append('\n').Append(Describe(child.gameObject, child.name, depth + 1));

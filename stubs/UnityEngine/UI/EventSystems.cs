@@ -113,7 +113,8 @@ namespace UnityEngine.EventSystems
             raycastResults.Clear();
             foreach (var r in FindObjectsOfType<BaseRaycaster>()) if (r.isActiveAndEnabled) r.Raycast(eventData, raycastResults);
         }
-        // the input module's part for the mouse: the UI under a press gets pointer down, then drags while held, then pointer up
+        // the input module's part for the mouse: the UI under a press gets pointer down, then (once it moves) begin drag and drags
+        // while held, then pointer up and end drag
         PointerEventData _press;
         void Update()
         {
@@ -132,8 +133,18 @@ namespace UnityEngine.EventSystems
             {
                 _press.delta = (Vector2)Input.mousePosition - _press.position;
                 _press.position = Input.mousePosition;
-                if (Input.GetMouseButton(0)) { if (_press.delta != Vector2.zero) ExecuteEvents.Execute(_press.pointerDrag, _press, ExecuteEvents.dragHandler); }
-                else { ExecuteEvents.ExecuteHierarchy(_press.pointerPress, _press, ExecuteEvents.pointerUpHandler); _press = null; }
+                if (Input.GetMouseButton(0))
+                {
+                    if (_press.delta == Vector2.zero) return;
+                    if (!_press.dragging) { _press.dragging = true; ExecuteEvents.Execute(_press.pointerDrag, _press, ExecuteEvents.beginDragHandler); }
+                    ExecuteEvents.Execute(_press.pointerDrag, _press, ExecuteEvents.dragHandler);
+                }
+                else
+                {
+                    ExecuteEvents.ExecuteHierarchy(_press.pointerPress, _press, ExecuteEvents.pointerUpHandler);
+                    if (_press.dragging) ExecuteEvents.Execute(_press.pointerDrag, _press, ExecuteEvents.endDragHandler);
+                    _press = null;
+                }
             }
         }
         public bool IsPointerOverGameObject() => false;
