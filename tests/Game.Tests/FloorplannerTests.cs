@@ -173,6 +173,8 @@ namespace Game.Tests
             app.Run($"click {Page}FoatingWallPanel/Delete", "wait 0.1");
             Assert.Equal(5, Plan.AllWalls.Count);
             Assert.All(Plan.AllWalls, w => Assert.True(w.IsOutside));
+            Assert.False(app.Find(Page + "FoatingWallPanel").activeSelf);
+            Assert.DoesNotContain("Exception", app.Output);
         }
 
         [Fact]

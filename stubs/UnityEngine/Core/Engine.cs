@@ -201,10 +201,12 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
-                    foreach (var child in go._transform._children.ToArray()) DestroyNow(child.gameObject);
-                    foreach (var c in go._components.ToArray())
-                        if (c is MonoBehaviour mb) { if (go.activeInHierarchy) Deactivate(mb); }
-                    foreach (var c in go._components.ToArray())
+                    // as in Unity, the hierarchy stays in place while OnDisable and OnDestroy run, the parent's first
+                    var tree = go.Walk(true).ToList();
+                    foreach (var g in tree)
+                        foreach (var c in g._components.ToArray())
+                            if (c is MonoBehaviour mb && g.activeInHierarchy) Deactivate(mb);
+                    foreach (var c in tree.SelectMany(g => g._components.ToArray()))
                     {
                         if (c is MonoBehaviour mb && mb._awoken) Call(mb, "OnDestroy");
                         if (c is MonoBehaviour m2) StopCoroutines(m2, x => true);
@@ -212,7 +214,7 @@ namespace UnityEngine
                     }
                     if (go._transform._parent != null) go._transform._parent._children.Remove(go._transform);
                     else _roots.Remove(go);
-                    go._destroyed = true;
+                    foreach (var g in tree) g._destroyed = true;
                     break;
                 case Transform _:
                     Debug.LogError("Destroying the transform component is not permitted.");
