@@ -24,6 +24,8 @@ namespace Player
             floor.name = "Floor";
             floor.transform.localScale = new Vector3(0.3f, 1f, 0.3f); // 3 m square
             Add<AddOutline>(Resources.Load<GameObject>("Prefabs/3DModels/Floor_ITC")); // the tile prefab: each tile outlined (MonoOutput)
+            var point = Resources.Load<GameObject>("Prefabs/Point"); // the marker points that bound a turned tiling, as in the design scene
+            if (point.IsPlaceholder) Box(point);
             Add<EventSystem>(Placeholders.Create("EventSystem"));
             Add<InputManager>(Placeholders.Create("InputManager"));
 

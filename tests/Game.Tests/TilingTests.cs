@@ -126,6 +126,18 @@ namespace Game.Tests
             Assert.All(tiles, t => Assert.True(t.GetComponent<Outlinable>().enabled));
             Assert.Equal((300, 200), PngSize(Path.Combine(Temp, "FloorOutput.png")));
             Assert.Equal((300, 200), PngSize(Path.Combine(Temp, "MonoOutput.png")));
+
+            // the turned patterns lay their tiles (the first tile, the oak plank) and write their outputs too
+            foreach (var pattern in new[] { "parallel-vertical", "random-vertical", "staggered_vertical 6-8", "parallel-slope", "random-slope", "staggered_slope 6-8" })
+            {
+                File.Delete(Path.Combine(Temp, "MonoOutput.png"));
+                app.Run("click " + Panel + "FloorPanel/selectBtn");
+                app.Find(Selector + "FloorList/Viewport/Content").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+                app.Run($"click \"{Selector}Arrangement/Scroll/Viewport/Content/{pattern}\"", "click Canvas/FloorSelector/OutterClosebtn", "click " + Panel + "Start/StartBtn");
+                app.WaitFor(() => File.Exists(Path.Combine(Temp, "MonoOutput.png")), 10, pattern);
+                Assert.True(app.Find("Floor/FloorParent").GetComponentsInChildren<MeshRenderer>().Length > 100, pattern);
+            }
+            Assert.DoesNotContain("Exception", app.Output);
         }
 
         [Fact]
