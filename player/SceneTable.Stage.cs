@@ -1,6 +1,7 @@
 // Scene 1 (StageCreator): the stage the floor planner draws on and the flat is built in — its light, the room scanner,
 // the design menu's anchor, the event system and the input manager (the camera rig CameraArray comes from scene 0) —
 // and the stage's prefabs whose objects the code asks for components, tags and layers.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -60,15 +61,25 @@ namespace Player
             Shape(wall.transform, "Wall", Layers.Wall).localScale = new Vector3(1, 1, 0.1f);
             wall.AddComponent<FloorplanerWall>();
             wall.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
-            var mesh = Part(wall.transform, "Mesh", new Vector3(0, 0.5f, 0), Vector3.one, "Wall", Layers.Wall, true);
+            var mesh = Part(wall.transform, "Mesh", Vector3.zero, Vector3.one, "Wall", Layers.Wall, true);
             mesh.gameObject.AddComponent<MeshCollider>();
-            var occlusion = Part(mesh, "Fake Occlusion", Vector3.zero, Vector3.one, "FakeOcclusion");
+            // the wall model, in the wall's own space (the nodes join walls by their vertices in that space): 1 m high from the
+            // floor, its faces by sub-mesh, each with its material: its two sides (a room's or the outside's, set by index when
+            // the flat is built) and the rest (ends, top and bottom), so an outer wall keeps two outside materials
+            var faces = mesh.GetComponent<MeshFilter>().sharedMesh;
+            faces.vertices = faces.vertices.Select(v => v + new Vector3(0, 0.5f, 0)).ToArray();
+            var tris = faces.triangles; // the cube's -z side, +z side, then its other four faces
+            faces.subMeshCount = 3;
+            for (int i = 0; i < 3; i++) faces.SetTriangles(tris.Skip(i * 6).Take(i < 2 ? 6 : 24).ToArray(), i);
+            var side = mesh.GetComponent<MeshRenderer>().sharedMaterial;
+            mesh.GetComponent<MeshRenderer>().sharedMaterials = new[] { side, side, side };
+            var occlusion = Part(mesh, "Fake Occlusion", new Vector3(0, 0.5f, 0), Vector3.one, "FakeOcclusion");
             Part(occlusion, "Front", new Vector3(0, 0, 0.5f), Vector3.one);
             Part(occlusion, "Back", new Vector3(0, 0, -0.5f), Vector3.one);
-            var gizmo = Part(mesh, "WallGizmo", new Vector3(0, 0.5f, 0), Vector3.one, "Gizmo");
+            var gizmo = Part(mesh, "WallGizmo", new Vector3(0, 1, 0), Vector3.one, "Gizmo");
             gizmo.gameObject.AddComponent<SpriteRenderer>();
             Part(gizmo, "Outline", Vector3.zero, Vector3.one).gameObject.AddComponent<SpriteRenderer>();
-            Part(mesh, "BaseBoard", new Vector3(0, -0.45f, 0), new Vector3(1, 0.1f, 1.1f));
+            Part(mesh, "BaseBoard", new Vector3(0, 0.05f, 0), new Vector3(1, 0.1f, 1.1f));
             Part(wall.transform, "NodePivotPoint0", new Vector3(-0.5f, 0, 0), Vector3.one);
             Part(wall.transform, "NodePivotPoint1", new Vector3(0.5f, 0, 0), Vector3.one);
             Placeholders.Plain(wall);

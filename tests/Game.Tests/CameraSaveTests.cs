@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KeysWalkTheViewerThroughTheFlatUntilADoorOrWindowStopsItWithItsMessage()
+        public void KeysWalkTheViewerThroughTheFlatUntilADoorWindowOrOuterWallStopsItWithItsMessage()
         {
             using var app = new TestApp();
             DesignSteps.EnterDesign(app);
@@ -120,6 +120,10 @@ namespace Game.Tests
             app.Run("key a 0.5", "key up 0.5");
             Assert.InRange(at.x - viewer.position.x, 0.8f, 1.2f);
             Assert.InRange(viewer.position.z - at.z, 0.8f, 1.2f);
+            // back into the outer wall behind: stopped short of it, the wall message shown
+            app.Run("key s 3.5");
+            Assert.InRange(viewer.position.z, -3.7f, -3.4f);
+            Assert.True(Shown(app, "HitWallMeg"));
         }
 
         static JSONNode Saved(string file) => JSON.Parse(File.ReadAllText(file));

@@ -23,7 +23,8 @@ namespace Game.Tests
             // each room's walls are those painted with its material; a ceiling above each floor
             Assert.All(rooms, r => Assert.Single(r.GetCeilingList()));
             Assert.Contains(rooms[0].GetWallList(), w => w.ByObject.name.StartsWith("Wall_3_"));
-            Assert.All(rooms[1].GetWallList(), w => Assert.Contains(w.ByObject.name, new[] { "Wall_1", "Wall_5", "Wall_6" }));
+            Assert.Equal(new[] { "Wall_1", "Wall_5", "Wall_6", "Wall_8" }, rooms[1].GetWallList().Select(w => w.ByObject.name).OrderBy(n => n));
+            Assert.Contains(rooms[0].GetWallList(), w => w.ByObject.name == "Wall_8"); // the inner wall: a side in each room
             // the door and the window of the plan, each found in the living room it opens from
             var door = Assert.Single(dc.GetDesignModle().DoorList);
             var window = Assert.Single(dc.GetDesignModle().WindowList);
