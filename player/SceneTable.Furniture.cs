@@ -1,6 +1,7 @@
 // Scene 0's design page, its furniture parts: the scale and remove-confirm pop-ups and the sliders of the furniture control panels;
 // and the prefabs whose content the furniture code reads: the generic pieces that the auto-furnisher places, the flat's base (the
-// plane that a bathroom fixture's gizmo slides on) and that gizmo's touch box.
+// plane that a bathroom fixture's gizmo slides on) and that gizmo with its parts.
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -44,8 +45,22 @@ namespace Player
             var flatBase = Resources.Load<GameObject>("Prefabs/3DModels/FlatBase");
             flatBase.layer = Layers.FlatBase;
             flatBase.AddComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
-            // the gizmo floats above the fixture (y = 3): a touch there reaches it first
-            Resources.Load<GameObject>("UIPrefabs/FurnitureHorizontalDraggable").AddComponent<BoxCollider>().size = new Vector3(1, 0.05f, 1);
+            // a bathroom fixture's gizmo (plain: the fixture's checker asks each renderer for it), floating above the fixture (y = 3) with
+            // its touch box, so a touch there reaches it first; its lines to the wall ends and across the fixture, each with its reading and
+            // end stoppers, and its remove button
+            var gizmo = Resources.Load<GameObject>("UIPrefabs/FurnitureHorizontalDraggable");
+            gizmo.AddComponent<BoxCollider>().size = new Vector3(1, 0.05f, 1);
+            gizmo.AddComponent<FurnitureHorizontalDraggable>();
+            foreach (var line in new[] { "LeftLine", "RightLine", "BodyLine" })
+            {
+                var canvas = gizmo.transform.Find(line + "/UICanvas");
+                canvas.parent.gameObject.AddComponent<LineRenderer>();
+                canvas.Find("content").gameObject.AddComponent<TextMeshProUGUI>();
+                canvas.Find("LeftStoper");
+                canvas.Find("RightStoper");
+            }
+            gizmo.transform.Find("RemoveBtnCanvas/BG").gameObject.AddComponent<ClickableButton>();
+            Placeholders.Plain(gizmo);
         }
 
         /// <summary>A box mesh of the size standing on the object's origin, its renderer, collider and Furniture.</summary>

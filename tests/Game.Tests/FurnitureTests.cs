@@ -227,20 +227,21 @@ namespace Game.Tests
             app.Run($"click {Snap}RightBtn", "wait 0.1");
             Near(new Vector3(3.95f, 0, 3.95f), toilet.position);
             Near(Vector3.left, toilet.forward);
-            // the inner wall is the living room's: no snap, the failure message
+            // the inner wall has a side in the bathroom too
             app.Run($"click {Snap}LeftBtn", "wait 0.1");
-            Near(new Vector3(3.95f, 0, 3.95f), toilet.position);
-            Assert.True(app.Find(DesignSteps.Page + "Portrait/Group/MaterialSet/BotBG/SnapWallPanel/FailMeg").activeSelf);
+            Near(new Vector3(0.05f, 0, 3.95f), toilet.position);
+            Near(Vector3.right, toilet.forward);
 
             // its gizmo slides it along the wall; the lines to the wall ends read in mm, with its width between them
             var gizmo = GameObject.Find("horizontalDraggable").transform;
             app.Run(Drag(gizmo.position, gizmo.position + new Vector3(0, 0, -2.5f)), "wait 0.2");
-            Assert.Equal(3.95f, toilet.position.x, 3);
+            Assert.Equal(0.05f, toilet.position.x, 3);
             Assert.Equal(1.45f, toilet.position.z, 1);
             int Reading(string line) => int.Parse(gizmo.Find(line + "/UICanvas/content").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal(380, Reading("BodyLine"));
             Assert.InRange(Reading("LeftLine") + Reading("BodyLine") + Reading("RightLine"), 7898, 7902); // the room is 7.9 m deep
-            Assert.InRange(Reading("LeftLine"), (toilet.position.z - 0.19f + 3.95f) * 1000 - 2, (toilet.position.z - 0.19f + 3.95f) * 1000 + 2);
+            Assert.InRange(Reading("LeftLine"), (3.95f - toilet.position.z - 0.19f) * 1000 - 2, (3.95f - toilet.position.z - 0.19f) * 1000 + 2);
+            Assert.DoesNotContain("Exception", app.Output);
         }
 
         [Fact]
