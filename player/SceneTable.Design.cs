@@ -71,8 +71,11 @@ namespace Player
             var panel = Placeholders.Create(typeof(T).Name, parent);
             foreach (var container in new[] { panel.transform.Find("ContainerPhone"), panel.transform.Find("Container") })
             {
-                for (int i = 0; i < 6; i++)
-                    Add<Button>(Placeholders.Create(i == 0 ? "FurnitureMaterialBtn" : $"FurnitureMaterialBtn ({i})", container.Find("MaterialPanel/List/Viewport/Content")));
+                for (int i = 0; i < 6; i++) // its name text: the first ("all") button's on itself, the others' on a board
+                {
+                    var button = Add<Button>(Placeholders.Create(i == 0 ? "FurnitureMaterialBtn" : $"FurnitureMaterialBtn ({i})", container.Find("MaterialPanel/List/Viewport/Content")));
+                    Add<TMPro.TextMeshProUGUI>(i == 0 ? button.gameObject : button.transform.Find("Broad/name").gameObject);
+                }
                 Add<Button>(Placeholders.Create("Brand", container.Find("BrandPanel/List/Viewport/Content")));
             }
             Add<T>(panel);
@@ -107,6 +110,15 @@ namespace Player
                     if (model.IsPlaceholder) Box(model);
             foreach (var prefab in new[] { "Prefabs/3DModels/Floor", "Prefabs/Point", "Prefabs/3DModels/GroudLine" })
                 if (Resources.Load<GameObject>(prefab).IsPlaceholder) Box(Resources.Load<GameObject>(prefab));
+            // the door and window symbols seen from above: the Gizmo scaled to the opening and the Image (a sprite) that marks one selected
+            foreach (var (prefab, image) in new[] { ("Prefabs/DoorGizmo", "GizmoP/Image"), ("Prefabs/WindowGizmo", "Image") })
+            {
+                var gizmo = Resources.Load<GameObject>(prefab);
+                if (!gizmo.IsPlaceholder) continue;
+                gizmo.transform.Find("Gizmo");
+                gizmo.transform.Find(image).gameObject.AddComponent<SpriteRenderer>();
+                Placeholders.Plain(gizmo);
+            }
 
             // the living room's false ceiling: a panel (Root) fitted between the walls, resized by dragging the nodes at its four
             // edges (each node's "dir" looks to the wall it moves toward), and the sprite that marks it selected

@@ -41,9 +41,10 @@ namespace Player
                 Placeholders.Plain(piece);
             }
 
-            var flatBase = Resources.Load<GameObject>("Prefabs/3DModels/FlatBase");
+            var flatBase = Resources.Load<GameObject>("Prefabs/3DModels/FlatBase"); // plain: a tap beside the flat hits it and the design page asks what it holds
             flatBase.layer = Layers.FlatBase;
             flatBase.AddComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
+            Placeholders.Plain(flatBase);
             // the gizmo floats above the fixture (y = 3): a touch there reaches it first
             Resources.Load<GameObject>("UIPrefabs/FurnitureHorizontalDraggable").AddComponent<BoxCollider>().size = new Vector3(1, 0.05f, 1);
         }

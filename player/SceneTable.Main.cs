@@ -14,6 +14,8 @@ namespace Player
             Add<WebGLLoader>(container);
             Add<SoundManager>(container);
             Add<VersionSelect>(container);
+            var popup = Add<Camera>(Placeholders.Create("PopupCamera", container.transform)).gameObject; // the door and window pop-up's view
+            popup.SetActive(false); // shown with the pop-up
             Add<UGSCore>(app); // Unity Gaming Services sign-in; it finds MainController among its children
             Add<Volume>(Placeholders.Create("Global Volume", app.transform));
 

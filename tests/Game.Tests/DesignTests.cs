@@ -252,11 +252,17 @@ namespace Game.Tests
             using var app = new TestApp();
             var dc = DesignSteps.EnterDesign(app);
             const string Elements = M + "BotBG/DesignElement/Viewport/Content/", Panels = DesignSteps.L + "Group/";
-            // the door step: the door tapped opens its style panel; a style replaces its model, sized to the opening
+            // a tap beside the flat (on its base) selects nothing
+            var floor = dc.SelectedFlatStructure;
+            Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(100, 100)), out var hit) && hit.transform.name == "FlatBase");
+            app.Run("tap 100 100", "wait 0.3");
+            Assert.Same(floor, dc.SelectedFlatStructure);
+            // the door tapped in the first (material) step opens the door step and its style panel; a style replaces its model, sized to the opening
             var door = dc.GetDesignModle().DoorList[0];
-            app.Run("click " + Elements + "DoorBtn", "wait 1.5");
             TapFromAbove(app, door);
             Assert.Same(door, Door.SelectedDoor);
+            Assert.Equal(DesignController.RoomStepEnum.Door, dc.RoomStep);
+            Assert.DoesNotContain("[Exception]", app.Output);
             const string doorPanel = Panels + "DoorInfoPanel/ContainerPhone/";
             Assert.Equal(new[] { "normal door", "glass door", "sliding door" }, app.Find(doorPanel + "FurniturePanel/List/Viewport/Content").transform.Cast<Transform>().Select(t => t.name));
             app.Run($"click \"{doorPanel}FurniturePanel/List/Viewport/Content/glass door\"", "click " + doorPanel + "ConfirmBtn");
