@@ -174,8 +174,8 @@ namespace Game.Tests
         const string Home = "MainCanvas/SaveArea/HomePage/Landscape/", Planner = FloorplannerTests.Page;
 
         /// <summary>From the home page of a logged-in user: a saved design of the list (or, without one, the library's first flat of
-        /// Harbour View Garden) opens in the planner, which finishes it into the design page.</summary>
-        static DesignController OpenFlat(TestApp app, string savedDesign = null)
+        /// the estate) opens in the planner, which finishes it into the design page.</summary>
+        internal static DesignController OpenFlat(TestApp app, string savedDesign = null, string estate = "Harbour")
         {
             if (savedDesign != null)
                 app.Run($"click {Home}SearchDBPage/LayoutContainer/Viewport/Content/SavedBuildingList/{savedDesign}");
@@ -184,7 +184,7 @@ namespace Game.Tests
                 var hv = app.Get<HomeView>("MainCanvas/SaveArea/HomePage");
                 app.Run("click " + Home + "SelectPage/BtnList/TL/LibBtn");
                 app.WaitFor(() => hv.BuildingList_land.childCount > 0 && !hv.BlockPanel_land.gameObject.activeSelf, 10, "estate cards");
-                app.Run($"type {Home}SearchDBPage/SearchByNameIF Harbour", $"click {Home}SearchDBPage/SearchByNameIF/SearchBtn", "wait 0.2");
+                app.Run($"type {Home}SearchDBPage/SearchByNameIF {estate}", $"click {Home}SearchDBPage/SearchByNameIF/SearchBtn", "wait 0.2");
                 hv.FlatList_land.GetChild(0).Find("FlatGridList").GetChild(0).GetComponent<Button>().onClick.Invoke();
                 app.Run($"click {Home}SearchResultPage/NextStepBtn");
             }

@@ -98,6 +98,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWallOfALibraryFlatsSecondRoomIsTappedAndPainted()
+        {
+            using var app = new TestApp();
+            LoginSteps.RegisterAndLogin(app);
+            var dc = CameraSaveTests.OpenFlat(app, estate: "Lakeside"); // Lakeside Court 8B: opened in the planner's edit step first
+            var p = Camera.main.WorldToScreenPoint(dc.CurrentFlat.GetRooms()[1].GetFloorList()[0].Center);
+            app.Run($"tap {p.x} {p.y}", "wait 0.5"); // the bedroom's floor, from above
+            TapWall(app, dc, out var wall);
+            Assert.Equal("Wall_5", wall.ByObject.name);
+            app.Run("click " + M + "PopupMenu_Wall_Full/BG/MatBtn", "wait 0.5");
+            var shade = app.Find(Style + "ResultPanel/List/Viewport/Content").transform.GetChild(3);
+            shade.GetComponent<Button>().onClick.Invoke();
+            app.Run("click " + Style + "ResultPanel/List/Applyway/This", "click " + Style + "ConfirmBtn");
+            Assert.Equal(shade.GetComponent<Selrato_MaterialBtn>().SubColor, Paint(wall));
+        }
+
+        [Fact]
         public void PaintGoesOnTheWallTheRoomOrTheOtherRoomsChosen()
         {
             using var app = new TestApp();

@@ -5,7 +5,8 @@ using UnityEngine;
 /// Makes an object touchable for InputManager: it is added to every UI RectTransform (MainController)
 /// and to the scene objects that have no touch handler of their own (DesignController, FloorplanerController).
 /// A touch on it is taken (so it does not fall through to the scene behind) and passed on to what the
-/// object holds: another ITouchable on the same object, or a virtual joystick (Joystick_Port, or the preview's Joystick built on it); otherwise it ends here.
+/// object holds: another ITouchable on the same object, or a virtual joystick (Joystick_Port, or the preview's Joystick built on it);
+/// failing those, a scene object's touch goes to the camera's handler and a UI element's ends here.
 /// </summary>
 public class ITouchableUI : MonoBehaviour, ITouchable
 {
@@ -126,6 +127,13 @@ public class ITouchableUI : MonoBehaviour, ITouchable
             {
                 return touchable;
             }
+        }
+
+        // a scene object (no RectTransform, e.g. a wall's mesh that a scan gave this component) holds no handler: its touch goes
+        // to the camera's handler, as InputManager hands it a touch on an object that holds none
+        if (Camera.main != null && Camera.main.gameObject != gameObject && GetComponent<RectTransform>() == null)
+        {
+            return Camera.main.GetComponent<ITouchable>();
         }
 
         return null;
