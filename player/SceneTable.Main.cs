@@ -34,8 +34,10 @@ namespace Player
 
             var canvas = Placeholders.Create("MainCanvas");
             var saveArea = Placeholders.Create("SaveArea", canvas.transform);
+            Add<MainView>(canvas); // first: the main controller that it makes starts before the pages' controllers, which read its model
             Add<InitializationView>(Placeholders.Create("InitializationPage", saveArea.transform));
             var login = Add<LoginView>(Placeholders.Create("LoginPage", saveArea.transform));
+            login.gameObject.SetActive(false); // the main controller shows it as it starts: its view then starts the login controller
             // the in-app browser's page messages go to the login page (the SSO sign-in's result)
             Add<InAppBrowserBridge>(Placeholders.Create("InAppBrowserBridge")).onJSCallback.AddListener(login.SSOLog);
             foreach (var panel in new[] { "PhoneLogin", "Register", "VerifyEmail", "ForgetPassword", "LoadingBlockPanel" })
@@ -51,7 +53,6 @@ namespace Player
             ar.SetActive(false); // not among MainController's pages: the scene keeps it hidden until GoARPage
             BuildARPage(ar); // SceneTable.AR.cs
             Placeholders.Create("BlockPanel", saveArea.transform);
-            Add<MainView>(canvas);
             BuildAICanvas(); // the AI page (SceneTable.AI.cs)
         }
     }

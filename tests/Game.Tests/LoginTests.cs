@@ -65,7 +65,12 @@ namespace Game.Tests
 
             var dir = KeepLogin(TimeSpan.FromHours(1), out var user);
             using (var app = new TestApp(dir))
-                Assert.Equal(user.Id, LoginSteps.WaitForHome(app).UserData.AccountID);
+            {
+                var ud = LoginSteps.WaitForHome(app).UserData;
+                Assert.Equal(user.Id, ud.AccountID);
+                Assert.False(string.IsNullOrEmpty(ud.Token)); // the kept token signs the next requests
+                Assert.DoesNotContain("[Exception]", app.Output);
+            }
 
             dir = KeepLogin(TimeSpan.FromSeconds(3), out _);
             Thread.Sleep(3500);
