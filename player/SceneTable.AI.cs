@@ -44,8 +44,16 @@ namespace Player
                 foreach (var name in names) Add<Toggle>(Child(Choices + panel, name)).group = group;
             }
             T(Choices + "AddPrompt/PositionSelect/left").GetComponent<Toggle>().isOn = true;
-            Child(Choices + "FurniturePanel/CategoryPanel/List/Viewport/Content", "Category").SetActive(false);
-            T(Choices + "FurniturePanel/List").gameObject.SetActive(false);
+            // the furniture panel is plain (the code asks it whether a category's list is made yet): its back button, the category
+            // button template (name and highlight) and the list template that each category's list is copied from
+            var furniture = T(Choices + "FurniturePanel");
+            Add<Button>(furniture.Find("Back").gameObject);
+            var category = Add<Button>(Child(Choices + "FurniturePanel/CategoryPanel/List/Viewport/Content", "Category")).transform;
+            Add<TextMeshProUGUI>(category.Find("Broad/name").gameObject);
+            category.Find("Highlight");
+            category.gameObject.SetActive(false);
+            furniture.Find("List/Viewport/Content").parent.parent.gameObject.SetActive(false);
+            Placeholders.Plain(furniture.gameObject);
             var mask = T("Menu/DeepDesign/EditMask").gameObject;
             Add<GraphicRaycaster>(mask);
             var area = Add<UIDrawerMask>(T("Menu/DeepDesign/EditMask/Area/Image").gameObject).transform;

@@ -216,9 +216,11 @@ namespace Game.Tests
             Done("remove");
             string removed = Path.Combine(Results(app)[3], "output.png");
             Assert.NotEqual(Pixel(removed), Pixel(removed, 12, 8)); // the painted mask went up with the picture
-            app.Run("click " + Left + "AIChangeObjectBtn", "wait 0.3", "click " + Furniture + "CategoryPanel/List/Viewport/Content/Sofa", "wait 0.5",
-                "click " + Furniture + "cat-sofa/Viewport/Content/fur-sofa-oslo", "click " + Start);
+            app.Run("click " + Left + "AIChangeObjectBtn", "wait 0.3", "click " + Furniture + "CategoryPanel/List/Viewport/Content/Sofa", "wait 0.5");
+            Assert.Equal(new[] { "fur-sofa-oslo", "fur-sofa-bergen" }, app.Find(Furniture + "cat-sofa/Viewport/Content").transform.Cast<Transform>().Select(t => t.name));
+            app.Run("click " + Furniture + "cat-sofa/Viewport/Content/fur-sofa-oslo", "click " + Start);
             Done("change furniture");
+            Assert.True(StubServer.Current.AIFiles.ContainsKey("input/Texture/fur-sofa-oslo.png")); // the chosen sofa's picture
             app.Run("click " + Left + "AIAddObjectBtn", "wait 0.3", "click " + Furniture + "CategoryPanel/List/Viewport/Content/Sofa", "wait 0.3", "click " + Start);
             Done("add furniture");
             app.Run("click " + Left + "AIChangeTimeBtn", "click " + Deep + "Container/TimePanel/night", "click " + Start);
