@@ -91,6 +91,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALanguageSwitchedOnTheLoginPageShowsOnTheAIPage()
+        {
+            using var app = new TestApp();
+            LoginSteps.WaitForLoginPage(app);
+            app.Run("click MainCanvas/SaveArea/LoginPage/Landscape/Lang/LangBtn");
+            Open(app);
+            Assert.Equal(("AI Interior Design", "Upload Photo"), (app.Get<TMPro.TextMeshProUGUI>(Page + "Header/Title").text, app.Get<TMPro.TextMeshProUGUI>(Page + "StepBar/3/Text (TMP)").text));
+        }
+
+        [Fact]
         public void AINowFromTheDesignPageTakesTheScreenshotAsTheRoomPhoto()
         {
             using var app = new TestApp();

@@ -89,7 +89,7 @@ public class VersionSelect : MonoBehaviour
                 Debug.LogException(e);
             }
         }
-        foreach (AIUITranlator tranlator in FindObjectsOfType<AIUITranlator>())
+        foreach (AIUITranlator tranlator in FindObjectsOfType<AIUITranlator>(true))
         {
             try
             {
