@@ -1,6 +1,6 @@
-// Scene 2 (AR): the AR camera that ARSceneController finds by name (with AR Foundation's occlusion and camera managers), the light
-// that LightEstimation drives, the event system and the input manager that hand touches to placed pieces, and two detected planes
-// (a floor and a wall on layer 7 "AR planes") standing for what the device would find. Also scene 0's AR page.
+// Scene 2 (AR): the AR camera that ARSceneController finds by name (with its touch handler and AR Foundation's occlusion and camera
+// managers), the light that LightEstimation drives, the event system and the input manager that hand touches to placed pieces, and two
+// detected planes (a floor and a wall on layer 7 "AR planes") standing for what the device would find. Also scene 0's AR page.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -16,6 +16,7 @@ namespace Player
             var cam = new GameObject("AR Camera") { tag = "MainCamera" };
             cam.transform.SetPositionAndRotation(new Vector3(0, 1.5f, -2), Quaternion.Euler(35, 0, 0));
             cam.AddComponent<Camera>();
+            cam.AddComponent<Assets.Scripts.CameraControl.ARCameraController>(); // its touch handler: a tap places the chosen piece
             var frames = cam.AddComponent<ARCameraManager>();
             cam.AddComponent<AROcclusionManager>().enabled = false; // ARSceneController starts with occlusion off
 

@@ -36,13 +36,11 @@ namespace Game.Tests
             app.WaitFor(() => app.Find(Page + "HintMeg").activeSelf && !app.Find(Page + "LoadingPanel").activeSelf, 10, category + " model");
         }
 
-        /// <summary>What the device's touch would hand the controller at a screen point: the camera's hit on the detected planes
-        /// (nothing in the code joins a touch to ARSceneController.Cam3Dtouch; see the README).</summary>
+        /// <summary>Taps the screen point; returns the camera's hit on the detected planes there, where a chosen piece goes.</summary>
         static RaycastHit Place(TestApp app, float x, float y)
         {
             Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, y)), out var hit, 100, 1 << 7));
-            app.Controller<ARSceneController>().Cam3Dtouch(hit, null);
-            app.Run("wait 0.1");
+            app.Run($"tap {x} {y}", "wait 0.1");
             return hit;
         }
 

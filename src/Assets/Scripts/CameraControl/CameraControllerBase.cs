@@ -107,7 +107,7 @@ namespace Assets.Scripts.CameraControl
 
             if (tap)
             {
-                NotifyDesignTap(touchObject);
+                Tapped(touchObject);
             }
         }
 
@@ -208,7 +208,7 @@ namespace Assets.Scripts.CameraControl
         /// <summary>
         /// A tap in the design scene selects what is under the finger (as Window and Door do for their taps).
         /// </summary>
-        private static void NotifyDesignTap(TouchObject touchObject)
+        protected virtual void Tapped(TouchObject touchObject)
         {
             if (FloorplanerController.Instance != null)
             {
