@@ -42,9 +42,10 @@ namespace Player
                 Placeholders.Plain(piece);
             }
 
-            var flatBase = Resources.Load<GameObject>("Prefabs/3DModels/FlatBase");
+            var flatBase = Resources.Load<GameObject>("Prefabs/3DModels/FlatBase"); // plain: a tap beside the flat hits it and the design page asks what it holds
             flatBase.layer = Layers.FlatBase;
             flatBase.AddComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
+            Placeholders.Plain(flatBase);
             // a bathroom fixture's gizmo (plain: the fixture's checker asks each renderer for it), floating above the fixture (y = 3) with
             // its touch box, so a touch there reaches it first; its lines to the wall ends and across the fixture, each with its reading and
             // end stoppers, and its remove button

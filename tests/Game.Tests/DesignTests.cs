@@ -99,6 +99,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWallOfALibraryFlatsSecondRoomIsTappedAndPainted()
+        {
+            using var app = new TestApp();
+            LoginSteps.RegisterAndLogin(app);
+            var dc = CameraSaveTests.OpenFlat(app, estate: "Lakeside"); // Lakeside Court 8B: opened in the planner's edit step first
+            var p = Camera.main.WorldToScreenPoint(dc.CurrentFlat.GetRooms()[1].GetFloorList()[0].Center);
+            app.Run($"tap {p.x} {p.y}", "wait 0.5"); // the bedroom's floor, from above
+            TapWall(app, dc, out var wall);
+            Assert.Equal("Wall_5", wall.ByObject.name);
+            app.Run("click " + M + "PopupMenu_Wall_Full/BG/MatBtn", "wait 0.5");
+            var shade = app.Find(Style + "ResultPanel/List/Viewport/Content").transform.GetChild(3);
+            shade.GetComponent<Button>().onClick.Invoke();
+            app.Run("click " + Style + "ResultPanel/List/Applyway/This", "click " + Style + "ConfirmBtn");
+            Assert.Equal(shade.GetComponent<Selrato_MaterialBtn>().SubColor, Paint(wall));
+        }
+
+        [Fact]
         public void PaintGoesOnTheWallTheRoomOrTheOtherRoomsChosen()
         {
             using var app = new TestApp();
@@ -253,11 +270,17 @@ namespace Game.Tests
             using var app = new TestApp();
             var dc = DesignSteps.EnterDesign(app);
             const string Elements = M + "BotBG/DesignElement/Viewport/Content/", Panels = DesignSteps.L + "Group/";
-            // the door step: the door tapped opens its style panel; a style replaces its model, sized to the opening
+            // a tap beside the flat (on its base) selects nothing
+            var floor = dc.SelectedFlatStructure;
+            Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(100, 100)), out var hit) && hit.transform.name == "FlatBase");
+            app.Run("tap 100 100", "wait 0.3");
+            Assert.Same(floor, dc.SelectedFlatStructure);
+            // the door tapped in the first (material) step opens the door step and its style panel; a style replaces its model, sized to the opening
             var door = dc.GetDesignModle().DoorList[0];
-            app.Run("click " + Elements + "DoorBtn", "wait 1.5");
             TapFromAbove(app, door);
             Assert.Same(door, Door.SelectedDoor);
+            Assert.Equal(DesignController.RoomStepEnum.Door, dc.RoomStep);
+            Assert.DoesNotContain("[Exception]", app.Output);
             const string doorPanel = Panels + "DoorInfoPanel/ContainerPhone/";
             Assert.Equal(new[] { "normal door", "glass door", "sliding door" }, app.Find(doorPanel + "FurniturePanel/List/Viewport/Content").transform.Cast<Transform>().Select(t => t.name));
             app.Run($"click \"{doorPanel}FurniturePanel/List/Viewport/Content/glass door\"", "click " + doorPanel + "ConfirmBtn");
