@@ -620,7 +620,7 @@ public class Design_LandscapeController : Controller
             panel.Find("RoSlider/title").GetComponent<Text>().text = VersionSelect.Instance.GetLangContext()[133][VersionSelect.Instance.GetLangIndex()];
             panel.GetComponentInChildren<Slider>(true).onValueChanged.AddListener((value) =>
             {
-                _dc.dv.FurnitureControlPanel.GetComponentInChildren<Slider>(true).value = value;
+                _dc.dv.FurnitureControlPanel.GetComponentInChildren<Slider>().value = value;
                 panel.Find("RoSlider/value").GetComponent<Text>().text = ((int)(Furniture.SelectedFurniture.backArrow.transform.position.y * 1000)).ToString() + "mm";
             });
         }
@@ -1577,7 +1577,7 @@ public class Design_LandscapeController : Controller
     {
         CloseFurniturePopup();
 
-        Camera cam = _dc.CameraArray.GetComponentInChildren<Camera>(true);
+        Camera cam = _dc.CameraArray.GetComponentInChildren<Camera>();
         dlv.DollHouseSettingPanel.gameObject.SetActive(false);
         if (dlv.FurnitureControlPanel.gameObject.activeSelf && dlv.FurnitureControlPanel.Find("SnapWallPanel").gameObject.activeSelf)
         {
@@ -1938,7 +1938,6 @@ public class Design_LandscapeController : Controller
         switch (_dc.RoomStep)
         {
             case DesignController.RoomStepEnum.Pattern:
-                dlv.BathroomPatternScroll.gameObject.SetActive(true);
                 dlv.ApplyWayPanel.gameObject.SetActive(false);
                 dlv.ApplyFloorWayPanel.gameObject.SetActive(false);
                 dlv.ApplyCeilingWayPanel.gameObject.SetActive(false);

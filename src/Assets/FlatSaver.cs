@@ -12,7 +12,7 @@ public class FlatSaver : MonoBehaviour
         string savePath = Application.streamingAssetsPath + "/Record";
 
         DesignController designControl = this.GetComponent<DesignController>();
-        var lastLayout = designControl.AutoDesigner ?? new FurniturePlaceDesigner(null, null);
+        var lastLayout = designControl.AutoDesigner;
         JSONObject save_json = new JSONObject();
         save_json.Add("RoomID", this.GetComponent<HomeController>().SelectedFlatData.FileID);
         JSONArray DesignedRoom = new JSONArray();

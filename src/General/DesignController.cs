@@ -458,8 +458,8 @@ public partial class DesignController : Controller {
             dlc.dlv.DirectLightBtn.gameObject.SetActive(false);
         }
         else {
-            dv.DirectLightBtn.gameObject.SetActive(true);
-            dlc.dlv.DirectLightBtn.gameObject.SetActive(true);
+            dv.DirectLightBtn.gameObject.SetActive(false);
+            dlc.dlv.DirectLightBtn.gameObject.SetActive(false);
         }
 
         if (PointLightGroup == null) {

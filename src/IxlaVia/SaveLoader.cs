@@ -504,7 +504,7 @@ public class SaveLoader
         savejson.Add("DesignScene", ControllerContainer.GetComponent<HomeController>().SelectedFlatData.FileID);
 
         //LivingRoomAutoDesignedSet
-        FurniturePlaceDesigner fd = ControllerContainer.GetComponent<DesignController>().AutoDesigner ?? new FurniturePlaceDesigner(null, null);
+        FurniturePlaceDesigner fd = ControllerContainer.GetComponent<DesignController>().AutoDesigner;
 
         LivingRoomDesignedSet LivSet = fd.LivSet;
         JSONObject LivingRmDesignJson = new JSONObject();

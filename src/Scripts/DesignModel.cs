@@ -109,7 +109,7 @@ public class DesignModel : Model
 
     public string[] FloorFurnitureCatArray{
         get{ 
-            if(VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office){
+            if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Normal){
                 return FloorFurnitureCatArray_normal;
             }else if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office){
                 return FloorFurnitureCatArray_office;
@@ -119,7 +119,7 @@ public class DesignModel : Model
     }
     public string[] FloorFurnitureCat_Tranlate_CHT{
         get{
-            if(VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office){
+            if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Normal){
                 return FloorFurnitureCat_Tranlate_CHT_normal;
             }else if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office){
                 return FloorFurnitureCat_Tranlate_CHT_office;
@@ -129,7 +129,7 @@ public class DesignModel : Model
     }
     public string[] WallFurnitureCatArray{
         get{ 
-            if(VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office){
+            if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Normal){
                 return WallFurnitureCatArray_normal;
             }else if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office){
                 return WallFurnitureCatArray_office;
@@ -139,7 +139,7 @@ public class DesignModel : Model
     }
     public string[] WallFurnitureCat_Tranlate_CHT{
         get{ 
-            if(VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office){
+            if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Normal){
                 return WallFurnitureCat_Tranlate_CHT_normal;
             }else if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office){
                 return WallFurnitureCat_Tranlate_CHT_office;
@@ -149,7 +149,7 @@ public class DesignModel : Model
     }
     public string[] CeilingFurnitureCatArray{
         get{ 
-            if(VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office){
+            if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Normal){
                 return CeilingFurnitureCatArray_normal;
             }else if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office){
                 return CeilingFurnitureCatArray_office;
@@ -159,7 +159,7 @@ public class DesignModel : Model
     }
     public string[] CeilingFurnitureCat_Tranlate_CHT{
         get{ 
-            if(VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office){
+            if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Normal){
                 return CeilingFurnitureCat_Tranlate_CHT_normal;
             }else if(VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office){
                 return CeilingFurnitureCat_Tranlate_CHT_office;

@@ -94,16 +94,8 @@ namespace Game.Tests
         public void AINowFromTheDesignPageTakesTheScreenshotAsTheRoomPhoto()
         {
             using var app = new TestApp();
-            LoginSteps.RegisterAndLogin(app);
-            // a template design opens the design page (the home page's flat library; its cards have no script paths)
-            var hv = app.Get<HomeView>("MainCanvas/SaveArea/HomePage");
-            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SelectPage/BtnList/TL/LibBtn");
-            app.WaitFor(() => hv.BuildingList_land.childCount > 0 && !hv.BlockPanel_land.gameObject.activeSelf, 10, "estate cards");
-            hv.BuildingList.Find("TemplateFlat").GetComponent<Button>().onClick.Invoke();
-            hv.FlatList_land.GetChild(0).Find("FlatGridList").GetChild(0).GetComponent<Button>().onClick.Invoke();
-            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchResultPage/NextStepBtn");
-            app.WaitFor(() => app.Find("MainCanvas/SaveArea/DesignPage").activeSelf, 15, "design page");
-            app.Run("wait 1", "click MainCanvas/SaveArea/DesignPage/Landscape/AINowBtn");
+            DesignSteps.EnterDesign(app); // before any top view, which hides the button for good (see the README)
+            app.Run("click " + DesignSteps.L + "AINowBtn");
             app.WaitFor(() => app.Find("AICanvas/PadLayout").activeSelf && WebPelbeRo.Instance != null, 5, "AI page");
             var shot = app.Get<RawImage>(Out + "Image/RawImage").texture;
             Assert.True(shot != null && WebPelbeRo.Instance.isAINow && app.Find(Page + "StepBar/3/Image/on").activeSelf); // the camera's photo
@@ -144,26 +136,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GenerateSpendsFiftyCreditsAndWritesTheResultOrShowsTheCreditWarning()
+        public void GenerateSpendsFiftyCreditsAndWritesBothServersResultsOrDoesNothingWithoutThem()
         {
             using var app = new TestApp();
             var user = Open(app, credit: 50); // not more than the 50 a design costs
             ToRender(app);
             int prompts = Count("/api/prompt");
             app.Run("pick " + Photo(app, "room.png", Red), "click " + Out + "Reupload", "click " + Out + "Reupload/Method/Gallery", "click " + Out + "AINow", "wait 1");
-            Assert.True(app.Find(Page + "NoSubscriptionPanel").activeSelf, "credit warning");
+            Assert.False(app.Find(Page + "NoSubscriptionPanel").activeSelf); // nothing shows the credit warning
             Assert.Equal((0, prompts), (Results(app).Length, Count("/api/prompt")));
 
             user.Credit = 60;
-            app.Run("click " + Page + "NoSubscriptionPanel/Container/Panel/CloseBtn", "click " + Out + "AINow");
-            app.WaitFor(() => Results(app).Length == 1 && user.Credit == 10, 15, "result");
-            app.Run("wait 1.5"); // the render API's own task ends too: still one result
-            var result = Assert.Single(Results(app));
-            Assert.Equal(Red, Pixel(Path.Combine(result, "input.png")));
-            Assert.Equal(Inverted(Red), Pixel(Path.Combine(result, "output.png"))); // computed from the uploaded room
-            Assert.Equal(Inverted(Red), Shown(app, Out + "Image/RawImage"));
+            app.Run("click " + Out + "AINow");
+            app.WaitFor(() => Results(app).Length == 2 && user.Credit == 10, 15, "results");
+            // the ComfyUI job's picture, computed from the room photo, and the render API's reply, computed from the style picture
+            var outputs = Results(app).Select(r => Pixel(Path.Combine(r, "output.png"))).ToArray();
+            Assert.Contains(Inverted(Red), outputs);
+            Assert.Contains(Inverted(new Color32(0x6f, 0x7d, 0x8c, 255)), outputs);
+            Assert.All(Results(app), r => Assert.Equal(Red, Pixel(Path.Combine(r, "input.png"))));
+            Assert.Equal(outputs.Last(), Shown(app, Out + "Image/RawImage"));
             Assert.Equal(10, app.Controller<MainController>().UserData.OwnCredit);
-            Assert.Single(History(app).GetComponentsInChildren<AIImage>());
+            Assert.Equal(2, History(app).GetComponentsInChildren<AIImage>().Length);
         }
 
         [Fact]
@@ -193,7 +186,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DeepDesignEditsEachRunTheirWorkflowCostTenCreditsAndAddAResult()
+        public void DeepDesignEditsButTheFurnitureChangeRunTheirWorkflowCostTenCreditsAndAddAResult()
         {
             using var app = new TestApp();
             Saved(app, "AI_1", Red);
@@ -217,14 +210,14 @@ namespace Game.Tests
             string removed = Path.Combine(Results(app)[3], "output.png");
             Assert.NotEqual(Pixel(removed), Pixel(removed, 12, 8)); // the painted mask went up with the picture
             app.Run("click " + Left + "AIChangeObjectBtn", "wait 0.3", "click " + Furniture + "CategoryPanel/List/Viewport/Content/Sofa", "wait 0.5",
-                "click " + Furniture + "cat-sofa/Viewport/Content/fur-sofa-oslo", "click " + Start);
-            Done("change furniture");
+                "click " + Furniture + "cat-sofa/Viewport/Content/fur-sofa-oslo", "click " + Start, "wait 1");
+            Assert.Equal((4, 40), (Results(app).Length, user.Credit)); // not run: it needs the hidden EditPrompt's text, which nobody fills
             app.Run("click " + Left + "AIAddObjectBtn", "wait 0.3", "click " + Furniture + "CategoryPanel/List/Viewport/Content/Sofa", "wait 0.3", "click " + Start);
             Done("add furniture");
             app.Run("click " + Left + "AIChangeTimeBtn", "click " + Deep + "Container/TimePanel/night", "click " + Start);
             Done("time");
-            Assert.Equal(7, History(app).GetComponentsInChildren<AIImage>().Length);
-            Assert.Equal(prompts + 6, Count("/ai.service.example/api/prompt"));
+            Assert.Equal(6, History(app).GetComponentsInChildren<AIImage>().Length);
+            Assert.Equal(prompts + 5, Count("/ai.service.example/api/prompt"));
         }
 
         [Fact]

@@ -136,14 +136,14 @@ namespace Game.Tests
             app.Run($"click {Page}OcclusionBtn");
             Assert.False(occlusion.enabled);
 
-            Choose(app, "Side Table");
+            Choose(app, "Side Table"); // three items: an item chosen again would get a second Furniture component (see the README)
             Place(app, 960, 300);
-            Choose(app, "Side Table");
+            Choose(app, "Sofa");
             Place(app, 600, 300);
             Assert.Equal(new[] { true, true }, Pieces().Select(p => p.Meaurement.activeSelf));
             app.Run($"click {Page}MeasurementToggle");
             Assert.Equal(new[] { false, false }, Pieces().Select(p => p.Meaurement.activeSelf));
-            Choose(app, "Side Table");
+            Choose(app, "Bed");
             Place(app, 1300, 300);
             Assert.Equal(new[] { false, false, false }, Pieces().Select(p => p.Meaurement.activeSelf));
             app.Run($"click {Page}MeasurementToggle");

@@ -1,6 +1,7 @@
 // Test steps for the design page (for every issue that starts from it): a flat drawn in the floor planner as a guest — an
 // 8 m square split into a living room and a bedroom, a door on the living room's top wall, a window on its left wall —
-// finished into 3D, and the design page open on it.
+// finished into 3D, and the design page open on it (its set-up stops before it picks a room: the living room is opened from its
+// tag; see the README).
 using static Game.Tests.FloorplannerTests;
 
 namespace Game.Tests
@@ -9,7 +10,8 @@ namespace Game.Tests
     {
         public const string Page = "MainCanvas/SaveArea/DesignPage/", L = Page + "Landscape/";
 
-        /// <summary>Draws the flat and finishes it (the right room of the given type); returns once the design page has built the flat and hidden the loading page.</summary>
+        /// <summary>Draws the flat and finishes it (the right room of the given type); returns once the design page has built the flat
+        /// and the living room's tag has opened that room.</summary>
         public static DesignController EnterDesign(TestApp app, string secondRoom = "bedroom")
         {
             DrawSquare(app);
@@ -19,11 +21,12 @@ namespace Game.Tests
             app.Run(Taps((-4, 0)));
             FinishToRoomStep(app);
             TypeRooms(app, "livingroom", secondRoom);
-            app.Run("click " + FloorplannerTests.Page + "Finish", "wait 0.1", "click " + FloorplannerTests.Page + "SavePanel/Ask/Panel/NO");
-            app.WaitFor(() => app.Controller<DesignController>()?.MinimapCamera != null, 20, "design page");
+            app.Run("click " + FloorplannerTests.Page + "Finish");
+            app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat != null, 20, "design page");
             var dc = app.Controller<DesignController>();
             // the doors and windows find their rooms as they start, and the camera turns to look down on the flat (1 s)
             app.Run("wait 1.1");
+            dc.CurrentFlat.GetRooms()[0].RoomTag.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
             return dc;
         }
     }

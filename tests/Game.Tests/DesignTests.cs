@@ -30,7 +30,7 @@ namespace Game.Tests
             Assert.Equal(new[] { door }, rooms[0].GetDoorList());
             Assert.Equal(new[] { window }, rooms[0].GetWindowList());
             Assert.True(door.IsMainDoor);
-            // the page opens on the living room's floor
+            // its tag opens the living room on its floor
             Assert.Same(rooms[0], dc.CurrentRoom);
             Assert.Same(rooms[0].GetFloorList()[0], dc.SelectedFlatStructure);
         }
@@ -342,16 +342,11 @@ namespace Game.Tests
             using var app = new TestApp();
             var dc = DesignSteps.EnterDesign(app);
             const string Bar = M + "BotBG/";
-            // the sun: night light and sky, and back to day; the flat's lamps on and off
-            Assert.True(app.Find(Bar + "DirectLightBtn").activeSelf && app.Find(Bar + "PointLightBtn").activeSelf);
-            app.Run("click " + Bar + "DirectLightBtn", "click " + Bar + "PointLightBtn");
-            Assert.Equal((Color)new Color32(34, 45, 60, 255), dc.DirectLight.color);
-            Assert.Equal("Night Skybox LC2", RenderSettings.skybox.name);
+            // the sun's button is hidden (with a sun or without); the flat's lamps on and off
+            Assert.True(!app.Find(Bar + "DirectLightBtn").activeSelf && app.Find(Bar + "PointLightBtn").activeSelf);
+            app.Run("click " + Bar + "PointLightBtn");
             Assert.True(dc.PointLightGroup.activeSelf && app.Find(Bar + "PointLightBtn/highlight").activeSelf);
-            app.Run("click " + Bar + "DirectLightBtn", "click " + Bar + "PointLightBtn");
-            Assert.Equal(Color.white, dc.DirectLight.color);
-            Assert.Equal(0.7f, dc.DirectLight.intensity);
-            Assert.Equal("White Skybox LC2", RenderSettings.skybox.name);
+            app.Run("click " + Bar + "PointLightBtn");
             Assert.False(dc.PointLightGroup.activeSelf);
 
             // each wall's measurement (its width in mm), shown and hidden; the furniture measurements' switch

@@ -1,4 +1,5 @@
-// Issue 4: the home page — estate search, opening a flat, template designs, saved plans, language, account and subscription pages, navigation.
+// Issue 4: the home page — estate search, opening a flat, template designs, language, account and subscription pages, navigation
+// (its saved-plan list is not reached: see the README).
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -49,8 +50,8 @@ namespace Game.Tests
 
             var results = hv.HaveResultBG_land.Find("reBuildingList/Viewport/Content");
             app.Run($"click {Result}BackBtn", $"type {Search}SearchByNameIF Nowhere", "wait 0.1");
-            Assert.True(hv.NoResultPanel_land.gameObject.activeSelf);
-            Assert.False(hv.HaveResultBG_land.gameObject.activeSelf);
+            Assert.Empty(results.Cast<Transform>()); // the no-result panel shown is the portrait's
+            Assert.True(hv.NoResultPanel.gameObject.activeSelf && !hv.NoResultPanel_land.gameObject.activeSelf);
 
             app.Run($"type {Search}SearchByNameIF", $"click {Area}AreaDD/九龍", "wait 0.1");
             Assert.Equal(new[] { "Harbour View Garden", "Kingsford Place" }, Names(results));
@@ -87,51 +88,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATemplateIsDownloadedIntoTheDesignsFolderAndTheDesignPageOpensOnItsScene()
+        public void ATemplateIsOpenedAsAFlatOfTheLayoutServiceByItsId()
         {
             using var app = OpenLibrary(out var hv);
-            // the template card: the portrait list's (OnSearchFromDB removes its landscape copy)
+            // the template card: the portrait list's (OnSearchFromDB removes its landscape copy); both lists show the templates
             hv.BuildingList.Find("TemplateFlat").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new[] { "1: Template: 2-Bedroom Flat, Template: Studio" }, Flats(hv.FlatList_land));
-
+            Assert.Equal(Flats(hv.FlatList_land), Flats(hv.FlatList));
+            // not a view of its scene (no caller lists templates for viewing): its plan is asked for by its id, which is no address
             hv.FlatList_land.GetChild(0).Find("FlatGridList").GetChild(0).GetComponent<Button>().onClick.Invoke();
             app.Run($"click {Result}NextStepBtn");
-            app.WaitFor(() => app.Find("MainCanvas/SaveArea/DesignPage").activeSelf, 15, "design page");
-            Assert.True(File.Exists(Path.Combine(app.DataPath, "rootFolder", "designs", "tpl-2br")));
-            Assert.Equal("template_2_bedroom", SceneManager.GetActiveScene().name);
-            Assert.True(app.Controller<MainController>().IsTemplateScene);
-        }
-
-        [Fact]
-        public void SavedPlansAreListedOneOpensInThePlannerAndDeleteRemovesThemFromListAndFolder()
-        {
-            // plans saved by the floor planner at an earlier run: two in the plan list, one saved from the design page
-            using var app = new TestApp(boot: false);
-            string dir = app.DataPath;
-            Directory.CreateDirectory(Path.Combine(dir, "SavedFloorPlan"));
-            Directory.CreateDirectory(Path.Combine(dir, "SavedDesignFloorPlan"));
-            string plan = "{\"addressId\":\"Draw\",\"floorPlanJson\":" + StubServer.Current.Json("floorplans")["two-rooms"].ToJsonString() + "}";
-            foreach (var name in new[] { "我的單位", "Plan B" }) File.WriteAllText(Path.Combine(dir, "SavedFloorPlan", name + ".txt"), plan);
-            string list = Path.Combine(dir, "SavedFloorPlanList.txt"), design = Path.Combine(dir, "SavedDesignFloorPlan", "20240101-1200.txt");
-            File.WriteAllText(list, "{\"List\":[{\"FileName\":\"我的單位\",\"SaveTime\":\"1\"},{\"FileName\":\"Plan B\",\"SaveTime\":\"2\"}]}");
-            File.WriteAllText(design, "{\"SaveJson\":{\"DesignScene\":\"HVG-P1-T1-12A\"},\"TargetSceneId\":\"HVG-P1-T1-12A\"}");
-
-            Player.Host.Boot();
-            LoginSteps.RegisterAndLogin(app);
-            var hv = app.Get<HomeView>(Home);
-            const string saved = Search + "LayoutContainer/Viewport/Content/SavedBuildingList/";
-            Assert.Equal(new[] { "我的單位", "Plan B", "20240101-1200" }, Names(hv.SavedBuildingList_land));
-
-            app.Run($"click \"{saved}Plan B/Delete\"", $"click {Search}DeletePanel/Panel/OK", $"click {saved}20240101-1200/Delete", $"click {Search}DeletePanel/Panel/OK", "wait 0.1");
-            Assert.Equal(new[] { "我的單位" }, Names(hv.SavedBuildingList_land));
-            Assert.Equal("我的單位", (string)SimpleJSON.JSON.Parse(File.ReadAllText(list))["List"].AsArray.Children.Single()["FileName"]);
-            Assert.False(File.Exists(design));
-            Assert.False(hv.DeleteSavePanel_land.gameObject.activeSelf);
-
-            app.Run($"click {saved}我的單位");
-            app.WaitFor(() => FloorplanerController.Instance?.NowDrawStep == FloorplanerController.DrawStep.EditingThinness, 10, "planner");
-            Assert.True(app.Find("MainCanvas/SaveArea/FloorplanerPage").activeSelf);
-            Assert.Equal(7, Floorplaner.Instance.AllWalls.Count);
+            app.WaitFor(() => app.Find("MainCanvas/SaveArea/FloorplanerPage").activeSelf, 10, "planner");
+            Assert.Contains("GET /floorplan-api.example/Actions/BusinessCrossOver/GetAddress/tpl-2br", StubServer.Current.Requests);
+            Assert.False(File.Exists(Path.Combine(app.DataPath, "rootFolder", "designs", "tpl-2br")));
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
         }
 
         [Fact]

@@ -92,10 +92,10 @@ namespace Game.Tests
             AssertPoint(record["controlPointsStateBase"]["origin"], 100f / 1440, 100f / 960);
             Assert.Equal((300, 200), PngSize(Path.Combine(Temp, "Upload.png")));
 
-            // fSpy's camera (axes x−, z+): y flipped and turned about x; its vertical field of view in radians
+            // fSpy's camera (axes x−, z+): y flipped and turned about x; the lens keeps its 30 mm (not fSpy's field of view)
             Assert.Equal(new Vector3(1, -2, 3), cam.transform.position);
             Assert.True(Quaternion.Angle(Quaternion.AngleAxis(180f, Vector3.right), cam.transform.rotation) < 0.1f, cam.transform.rotation.ToString());
-            Assert.Equal(0.8f * Mathf.Rad2Deg, cam.fieldOfView, 3);
+            Assert.Equal(30f, cam.focalLength, 3);
         }
 
         [Fact]

@@ -58,6 +58,8 @@ public partial class WebPelbeRo : MonoBehaviour
     private string SelectedFurnitrueCat = "";
     private string SelectedTime = "";
     List<string> roomcatType = new List<string>();
+    bool OrientationMode;
+    public float DepthMaskLimit;
     IEnumerator UpdateCredits(int afterCredits, IEnumerator action)
     {
         WWWForm form = new WWWForm();
@@ -137,6 +139,7 @@ public partial class WebPelbeRo : MonoBehaviour
             "\"HasWindow\":" + hasWindow + "," +
             "\"HasDoor\":" + hasDoor + "," +
             "\"ExtraPrompt\":\"" + additionPrompt + "," + GetCustomPrompt() + "\"}";
+        OrientationMode = GetDenoisingValue() < DepthMaskLimit ? true : false;
         Debug.LogError(data);
 
         var thing = UnityWebRequest.Post(ServerIP + "/API/GetAI", new WWWForm());
@@ -223,6 +226,7 @@ public partial class WebPelbeRo : MonoBehaviour
 
             itemRequest.uploadHandler.Dispose();
             itemRequest.Dispose();
+            StartCoroutine(DownloadImage(msg));
 
             if (useFree)
             {

@@ -399,7 +399,7 @@ public partial class WebPelbeRo : MonoBehaviour
                 if (SelectedDeepDesignIndex == 8)
                     return;
                 if (SelectedDeepDesignIndex == 6
-                    && DeepDesignPromptInputField.text == "")
+                    && EditPrompt.transform.Find("PromptInputField").GetComponent<TMP_InputField>().text == "")
                 {
                     return;
                 }

@@ -365,11 +365,11 @@ public partial class WebPelbeRo : MonoBehaviour {
 			GameObject.Find("ControllerContainer").GetComponent<MainController>().UserData.OwnCredit = credit;
 			if(credit > useCredits) {
 				StartCoroutine(action);
-			} else NoSubPanel.gameObject.SetActive(true);
+			}
 		} else {
 			if(GameObject.Find("ControllerContainer").GetComponent<MainController>().UserData.OwnCredit > useCredits) {
 				StartCoroutine(action);
-			} else NoSubPanel.gameObject.SetActive(true);
+			}
 		}
 	}
 }

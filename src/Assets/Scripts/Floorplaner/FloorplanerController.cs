@@ -1222,6 +1222,10 @@ public class FloorplanerController : Controller
         View.FinishBtn.interactable = true;
 
 
+        View.InputSaveInfoPanel.gameObject.SetActive(false);
+        View.AskSavePanel.gameObject.SetActive(false);
+        View.SavePanel.gameObject.SetActive(false);
+        StartCoroutine(SaveAndGo(false));
     }
 
     public void ToDesign()

@@ -173,7 +173,6 @@ public class ARSceneController : Controller
         FurnitureSelected = fb.BtnFurntirueData.prefab;
         FurnitureSelected.name = fb.BtnFurntirueData.FileID;
         string category = GameObject.Find("ControllerContainer").GetComponent<MainController>().GetFurnitureCategory().Find(x => x.ID == fb.BtnFurntirueData.CategoryId).CategoryName;
-        if (FurnitureSelected.GetComponent<Furniture>() == null) // chosen again: the prepared model has its component already
         if (category.Contains("Ceiling"))
         {
             FurnitureSelected.AddComponent<CeilingObject>();

@@ -68,11 +68,11 @@ public class HomeController : Controller {
         TemplateBtn.name = "TemplateFlat";
         TemplateBtn.transform.Find("NamePanel/Text").GetComponent<Text>().text = "設計樣版";
         TemplateBtn.GetComponent<Button>().onClick.AddListener(() => {
-            ListTemplateFlat(true);
+            ListTemplateFlat();
         });
         GameObject TemplateBtn_land = Instantiate(TemplateBtn, HV.BuildingList_land);
         TemplateBtn_land.GetComponent<Button>().onClick.AddListener(() => {
-            ListTemplateFlat(true);
+            ListTemplateFlat();
         });
 
         UnityWebRequest www = UnityWebRequest.Get(AppConfig.HomeybeAPIRoot + "/APAPI/ListAddressRecommendation");
@@ -226,7 +226,7 @@ public class HomeController : Controller {
                         JSONObject wrapper = new JSONObject();
                         wrapper.Add("List", PlanSaveList);
                         string jsonstring = wrapper.ToString();
-                        byte[] b = System.Text.Encoding.UTF8.GetBytes(jsonstring);
+                        byte[] b = System.Text.Encoding.ASCII.GetBytes(jsonstring);
                         File.WriteAllBytes(SavedPath, b);
                         Destroy(SelectedSaveBtn);
                         HV.DeleteSavePanel_land.gameObject.SetActive(false);
@@ -338,8 +338,6 @@ public class HomeController : Controller {
             //show no result
             HV.NoResultPanel.gameObject.SetActive(true);
             HV.HaveResultBG.gameObject.SetActive(false);
-            HV.NoResultPanel_land.gameObject.SetActive(true);
-            HV.HaveResultBG_land.gameObject.SetActive(false);
             HV.BuildingList.parent.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(1062, 1500);
         }
     }

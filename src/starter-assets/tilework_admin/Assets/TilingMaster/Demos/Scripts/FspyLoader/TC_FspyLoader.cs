@@ -173,7 +173,6 @@ public static class TC_FspyLoader
         }
 
         cam.transform.SetPositionAndRotation(manPos, manRotation);
-        cam.fieldOfView = data.cameraParameters.verticalFieldOfView * Mathf.Rad2Deg;
 
         Debug.Log($"fieldOfView:{cam.fieldOfView}\nQuaternion:{manMat.rotation.ToString("F3")}\nPosition:{manPos.ToString("F3")}\n");
     }
