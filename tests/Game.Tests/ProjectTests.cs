@@ -14,7 +14,7 @@ namespace Game.Tests
         static Transform Board(Transform list, string name) => list.Find("Viewport/Content").Cast<Transform>().Single(b => b.Find("Broad/ProjectName").GetComponent<Text>().text == name);
 
         [Fact]
-        public void MyProjectsListsTheSavedDesignsOpensOneIntoTheDesignStartDeletesOneAndNewProjectGoesHome()
+        public void MyProjectsListsTheSavedDesignsDeletesOneNewProjectGoesHomeAndViewProcessOpensTheFlatInThePlanner()
         {
             using var app = new TestApp();
             LoginSteps.RegisterAndLogin(app);
@@ -24,11 +24,6 @@ namespace Game.Tests
             Assert.True(app.Find(Page).activeSelf);
             Assert.Equal(new[] { "Harbour View Garden 12A", "Hillcrest Terrace 3A" }, Boards(pv.ProjectList_land));
             Assert.Equal(new[] { "Lakeside Court 8B" }, Boards(pv.ReportList_land));
-
-            // a finished board's Open loads its saved design
-            Board(pv.ReportList_land, "Lakeside Court 8B").Find("Broad/OpenBtn").GetComponent<Button>().onClick.Invoke();
-            app.WaitFor(() => mc.SelectedDesignProject.SavedDesignJSON != null, 10, "saved design");
-            Assert.Equal("LSC-P2-BB-08B", (string)mc.SelectedDesignProject.SavedDesignJSON["DesignScene"]);
 
             Board(pv.ProjectList_land, "Hillcrest Terrace 3A").Find("Delete").GetComponent<Button>().onClick.Invoke();
             app.WaitFor(() => Boards(pv.ProjectList_land).Length == 1, 10, "board removed");
@@ -47,6 +42,22 @@ namespace Game.Tests
             Assert.Equal("HVG-P1-T1-12A", (string)mc.SelectedDesignProject.SavedDesignJSON["DesignScene"]);
             Assert.Equal("HVG-P1-T1-12A", app.Controller<HomeController>().SelectedFlatData.FileID);
             Assert.Equal(7, Floorplaner.Instance.AllWalls.Count);
+        }
+
+        [Fact]
+        public void AFinishedBoardsOpenLoadsTheDesignAndOpensItsFlatThroughThePlannerOnTheDesignPage()
+        {
+            using var app = new TestApp();
+            LoginSteps.RegisterAndLogin(app);
+            var mc = app.Controller<MainController>();
+            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SelectPage/BackBtn", "wait 0.3");
+            Board(app.Get<ProjectView>(Page).ReportList_land, "Lakeside Court 8B").Find("Broad/OpenBtn").GetComponent<Button>().onClick.Invoke();
+            app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat != null, 20, "design page"); // the planner passes its steps itself
+            Assert.Equal("LSC-P2-BB-08B", (string)mc.SelectedDesignProject.SavedDesignJSON["DesignScene"]);
+            Assert.Equal("LSC-P2-BB-08B", app.Controller<HomeController>().SelectedFlatData.FileID);
+            Assert.True(app.Find("MainCanvas/SaveArea/DesignPage").activeSelf);
+            Assert.Equal(2, app.Controller<DesignController>().CurrentFlat.GetRooms().Count);
+            Assert.Same(mc.GetSavedDesignProject().Single(p => p.SaveId == "dsg-1002"), mc.SelectedDesignProject); // to be loaded: see the README
         }
     }
 }

@@ -225,7 +225,8 @@ public class ProjectController : Controller
                     Action cb = null;
                     cb = () =>
                     {
-
+                        GetComponent<HomeController>().SelectedFlatData = GetComponent<MainController>().GetFlatsData().Find((x) => { return x.FileID == project.DesignSceneId; });
+                        GetComponent<HomeController>().StartDesign(project, true);
                     };
                     StartCoroutine(LoadProjectJSON(cb));
                 });
@@ -235,7 +236,8 @@ public class ProjectController : Controller
                     Action cb = null;
                     cb = () =>
                     {
-
+                        GetComponent<HomeController>().SelectedFlatData = GetComponent<MainController>().GetFlatsData().Find((x) => { return x.FileID == project.DesignSceneId; });
+                        GetComponent<HomeController>().StartDesign(project, true);
                     };
                     StartCoroutine(LoadProjectJSON(cb));
                 });
