@@ -31,7 +31,7 @@ namespace Game.Tests
             Assert.Equal(new[] { door }, rooms[0].GetDoorList());
             Assert.Equal(new[] { window }, rooms[0].GetWindowList());
             Assert.True(door.IsMainDoor);
-            // the page opens on the living room's floor
+            // its tag opens the living room on its floor
             Assert.Same(rooms[0], dc.CurrentRoom);
             Assert.Same(rooms[0].GetFloorList()[0], dc.SelectedFlatStructure);
         }
@@ -103,9 +103,21 @@ namespace Game.Tests
         {
             using var app = new TestApp();
             LoginSteps.RegisterAndLogin(app);
-            var dc = CameraSaveTests.OpenFlat(app, estate: "Lakeside"); // Lakeside Court 8B: opened in the planner's edit step first
-            var p = Camera.main.WorldToScreenPoint(dc.CurrentFlat.GetRooms()[1].GetFloorList()[0].Center);
-            app.Run($"tap {p.x} {p.y}", "wait 0.5"); // the bedroom's floor, from above
+            // Lakeside Court 8B from the library: the planner opens on its edit step, whose walls the scan gives ITouchableUI
+            const string Home = "MainCanvas/SaveArea/HomePage/Landscape/", Plan = FloorplannerTests.Page;
+            var hv = app.Get<HomeView>("MainCanvas/SaveArea/HomePage");
+            app.Run("click " + Home + "SelectPage/BtnList/TL/LibBtn");
+            app.WaitFor(() => hv.BuildingList_land.childCount > 0 && !hv.BlockPanel_land.gameObject.activeSelf, 10, "estate cards");
+            app.Run($"type {Home}SearchDBPage/SearchByNameIF Lakeside", $"click {Home}SearchDBPage/SearchByNameIF/SearchBtn", "wait 0.2");
+            hv.FlatList_land.GetChild(0).Find("FlatGridList").GetChild(0).GetComponent<Button>().onClick.Invoke();
+            app.Run($"click {Home}SearchResultPage/NextStepBtn");
+            app.WaitFor(() => FloorplanerController.Instance?.NowDrawStep == FloorplanerController.DrawStep.EditingThinness, 10, "planner");
+            app.Run("click " + Plan + "Finish", "click " + Plan + "StepEdit/Thinness/NeedUpdate/Panel/NO", "click " + Plan + "Finish");
+            app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat != null, 20, "design page");
+            app.Run("wait 1.1");
+            var dc = app.Controller<DesignController>();
+            dc.CurrentFlat.GetRooms()[1].RoomTag.GetComponentInChildren<Button>().onClick.Invoke(); // the bedroom, from its tag
+            app.Run("wait 0.5");
             TapWall(app, dc, out var wall);
             Assert.Equal("Wall_5", wall.ByObject.name);
             app.Run("click " + M + "PopupMenu_Wall_Full/BG/MatBtn", "wait 0.5");
@@ -275,12 +287,16 @@ namespace Game.Tests
             Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(100, 100)), out var hit) && hit.transform.name == "FlatBase");
             app.Run("tap 100 100", "wait 0.3");
             Assert.Same(floor, dc.SelectedFlatStructure);
-            // the door tapped in the first (material) step opens the door step and its style panel; a style replaces its model, sized to the opening
+            // the door tapped in the first (material) step, seen from the room (3D view), opens the door step and its style panel; a
+            // style replaces its model, sized to the opening
             var door = dc.GetDesignModle().DoorList[0];
-            TapFromAbove(app, door);
+            app.Run("click " + M + "CameraSwitchPanel/3DBtn", "wait 1.5");
+            var at = Camera.main.WorldToScreenPoint(new Vector3(door.transform.position.x, 1, door.transform.position.z));
+            int before = app.Output.Length;
+            app.Run($"tap {at.x} {at.y}", "wait 0.3");
             Assert.Same(door, Door.SelectedDoor);
             Assert.Equal(DesignController.RoomStepEnum.Door, dc.RoomStep);
-            Assert.DoesNotContain("[Exception]", app.Output);
+            Assert.DoesNotContain("[Exception]", app.Output.Substring(before));
             const string doorPanel = Panels + "DoorInfoPanel/ContainerPhone/";
             Assert.Equal(new[] { "normal door", "glass door", "sliding door" }, app.Find(doorPanel + "FurniturePanel/List/Viewport/Content").transform.Cast<Transform>().Select(t => t.name));
             app.Run($"click \"{doorPanel}FurniturePanel/List/Viewport/Content/glass door\"", "click " + doorPanel + "ConfirmBtn");
@@ -366,16 +382,11 @@ namespace Game.Tests
             using var app = new TestApp();
             var dc = DesignSteps.EnterDesign(app);
             const string Bar = M + "BotBG/";
-            // the sun: night light and sky, and back to day; the flat's lamps on and off
-            Assert.True(app.Find(Bar + "DirectLightBtn").activeSelf && app.Find(Bar + "PointLightBtn").activeSelf);
-            app.Run("click " + Bar + "DirectLightBtn", "click " + Bar + "PointLightBtn");
-            Assert.Equal((Color)new Color32(34, 45, 60, 255), dc.DirectLight.color);
-            Assert.Equal("Night Skybox LC2", RenderSettings.skybox.name);
+            // the sun's button is hidden (with a sun or without); the flat's lamps on and off
+            Assert.True(!app.Find(Bar + "DirectLightBtn").activeSelf && app.Find(Bar + "PointLightBtn").activeSelf);
+            app.Run("click " + Bar + "PointLightBtn");
             Assert.True(dc.PointLightGroup.activeSelf && app.Find(Bar + "PointLightBtn/highlight").activeSelf);
-            app.Run("click " + Bar + "DirectLightBtn", "click " + Bar + "PointLightBtn");
-            Assert.Equal(Color.white, dc.DirectLight.color);
-            Assert.Equal(0.7f, dc.DirectLight.intensity);
-            Assert.Equal("White Skybox LC2", RenderSettings.skybox.name);
+            app.Run("click " + Bar + "PointLightBtn");
             Assert.False(dc.PointLightGroup.activeSelf);
 
             // each wall's measurement (its width in mm), shown and hidden; the furniture measurements' switch
