@@ -53,7 +53,8 @@ namespace Player
             Add<TextMeshProUGUI>(category.Find("Broad/name").gameObject);
             category.Find("Highlight");
             category.gameObject.SetActive(false);
-            furniture.Find("List/Viewport/Content").parent.parent.gameObject.SetActive(false);
+            furniture.Find("List/Viewport/Content");
+            furniture.Find("List").gameObject.SetActive(false);
             Placeholders.Plain(furniture.gameObject);
             var mask = T("Menu/DeepDesign/EditMask").gameObject;
             Add<GraphicRaycaster>(mask);

@@ -21,12 +21,8 @@ namespace Player
                     (s.minValue, s.maxValue) = (10, 100);
                 }
                 t.Find("Group/FullscreenPreviewBroad").gameObject.SetActive(false);
-                // the joystick: an image on the UI layer at the screen's lower left, with the raycaster that finds it under a finger (the
-                // placeholders around it are not laid out, so they catch none)
-                var stick = t.Find("Group/FullscreenPreviewBroad/PreviewImg/Joystick").GetComponent<RectTransform>();
-                (stick.sizeDelta, stick.position, stick.gameObject.layer) = (new Vector2(200, 200), new Vector3(300, 300), LayerMask.NameToLayer("UI"));
-                Add<Image>(stick.gameObject);
-                Add<GraphicRaycaster>(stick.gameObject);
+                // the joystick, at the screen's lower left
+                FingerTarget(t.Find("Group/FullscreenPreviewBroad/PreviewImg/Joystick"), new Vector2(200, 200), new Vector3(300, 300));
                 foreach (var message in new[] { "HitWallMeg", "HitOuterMeg", "HitWindowMeg", "QuickSaveMeg" })
                 {
                     t.Find(message).gameObject.SetActive(false);

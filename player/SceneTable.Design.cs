@@ -33,11 +33,7 @@ namespace Player
                 foreach (var style in new[] { "DefaultStyle", "Chinese", "Nordic", "Industrial", "Japanese", "Modern", "American" })
                     Placeholders.Create(style, styles.content);
                 Add<DanielLochner.Assets.SimpleScrollSnap.SimpleScrollSnap>(styles.gameObject);
-                // swiped by a finger: an image on the UI layer across the screen's foot, with the raycaster that finds it
-                var slide = (RectTransform)styles.transform;
-                (slide.sizeDelta, slide.position, slide.gameObject.layer) = (new Vector2(1920, 300), new Vector3(960, 150), LayerMask.NameToLayer("UI"));
-                Add<Image>(slide.gameObject);
-                Add<GraphicRaycaster>(slide.gameObject);
+                FingerTarget(styles.transform, new Vector2(1920, 300), new Vector3(960, 150)); // swiped across the screen's foot
                 // the panels that slide in (the quit message) rest below the screen at this pivot
                 t.Find("Group/MaterialSet/FunctionConfirmPivot").localPosition = new Vector3(0, -1500, 0);
             }

@@ -45,5 +45,15 @@ namespace Player
         }
 
         static T Add<T>(GameObject go) where T : Component => Placeholders.AddComponent<T>(go);
+
+        /// <summary>UI that a finger reaches (a drag): an image on the UI layer, laid out at the size and screen position, with the
+        /// raycaster that finds it (the app canvas's placeholders are not laid out, so it has none of its own).</summary>
+        static void FingerTarget(Transform ui, Vector2 size, Vector3 at)
+        {
+            var rect = ui.GetComponent<RectTransform>();
+            (rect.sizeDelta, rect.position, rect.gameObject.layer) = (size, at, LayerMask.NameToLayer("UI"));
+            Add<UnityEngine.UI.Image>(rect.gameObject);
+            Add<UnityEngine.UI.GraphicRaycaster>(rect.gameObject);
+        }
     }
 }

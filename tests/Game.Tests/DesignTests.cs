@@ -101,13 +101,9 @@ namespace Game.Tests
         [Fact]
         public void AWallOfALibraryFlatsSecondRoomIsTappedAndPainted()
         {
-            using var app = new TestApp();
-            LoginSteps.RegisterAndLogin(app);
             // Lakeside Court 8B from the library: the planner opens on its edit step, whose walls the scan gives ITouchableUI
             const string Home = "MainCanvas/SaveArea/HomePage/Landscape/", Plan = FloorplannerTests.Page;
-            var hv = app.Get<HomeView>("MainCanvas/SaveArea/HomePage");
-            app.Run("click " + Home + "SelectPage/BtnList/TL/LibBtn");
-            app.WaitFor(() => hv.BuildingList_land.childCount > 0 && !hv.BlockPanel_land.gameObject.activeSelf, 10, "estate cards");
+            using var app = HomeTests.OpenLibrary(out var hv);
             app.Run($"type {Home}SearchDBPage/SearchByNameIF Lakeside", $"click {Home}SearchDBPage/SearchByNameIF/SearchBtn", "wait 0.2");
             hv.FlatList_land.GetChild(0).Find("FlatGridList").GetChild(0).GetComponent<Button>().onClick.Invoke();
             app.Run($"click {Home}SearchResultPage/NextStepBtn");

@@ -15,7 +15,7 @@ namespace Game.Tests
         const string Area = Search + "AreaDD/AreaRegionFilter/";
 
         /// <summary>Logs in and opens the flat library; returns once its estate cards show.</summary>
-        static TestApp OpenLibrary(out HomeView hv)
+        internal static TestApp OpenLibrary(out HomeView hv)
         {
             var app = new TestApp();
             LoginSteps.RegisterAndLogin(app);
