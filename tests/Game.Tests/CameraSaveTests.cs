@@ -1,4 +1,4 @@
-// Issue 8: render cameras, walking through the flat and the project form (saving a design does not end: see the README).
+// Issue 8: render cameras, walking through the flat, the project form and saving a design.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -134,6 +134,33 @@ namespace Game.Tests
             app.Run("click " + Cam + "TopBG/NextBtn", "wait 0.1");
             Assert.False(Written());
             Assert.Contains("NullReferenceException: Object reference not set to an instance of an object. (at SaveLoader.SaveProject", app.Output);
+        }
+
+        [Fact]
+        public void AQuickSavedDesignIsListedAtHomeAndReopensWithItsPaint()
+        {
+            const string Style = G + "FlatStructureStylePanel/ContainerPhone/";
+            using var app = new TestApp();
+            LoginSteps.RegisterAndLogin(app);
+            var dc = DesignSteps.OpenFinishedBoard(app); // a new flat's design is not saved: see the README
+            DesignTests.TapWall(app, dc, out var wall);
+            app.Run("click " + M + "PopupMenu_Wall_Full/BG/MatBtn", "wait 0.5", "click " + Style + "ResultPanel/List/Applyway/ALL", "click " + Style + "ConfirmBtn", "wait 0.5");
+            var paint = DesignTests.Paint(wall);
+            // quick save: the design written at once, and its message
+            app.Run("click " + M + "TopBG/QuickSaveBtn", "wait 0.1");
+            Assert.True(Shown(app, "QuickSaveMeg"));
+            var file = Assert.Single(Directory.GetFiles(Path.Combine(app.DataPath, "SavedDesignFloorPlan")));
+            var design = SimpleJSON.JSON.Parse(File.ReadAllText(file));
+            Assert.Equal("LSC-P2-BB-08B", (string)design["TargetSceneId"]);
+            Assert.Equal(new[] { "Living Room", "Bedroom" }, design["SaveJson"]["Rooms"].Children.Select(r => (string)r["Name"]));
+            Assert.All(design["SaveJson"]["Rooms"][0]["WallData"].Children, w => Assert.Equal("mat-paint-ivory", (string)w["MaterialUsing"]));
+
+            // at home it is listed; opened, the flat is built again and the paint put back
+            DesignSteps.QuitToHome(app);
+            var flat = dc.CurrentFlat;
+            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchDBPage/LayoutContainer/Viewport/Content/SavedBuildingList/" + Path.GetFileNameWithoutExtension(file));
+            app.WaitFor(() => dc.CurrentFlat != flat && dc.CurrentFlat.GetRooms()[0].GetWallList().All(w => DesignTests.Paint(w) == paint), 20, "the saved design");
+            Assert.Equal("LSC-P2-BB-08B", (string)app.Controller<MainController>().SelectedDesignProject.SavedDesignJSON["DesignScene"]);
         }
     }
 }

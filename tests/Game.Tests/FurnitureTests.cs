@@ -1,5 +1,5 @@
 // Issue 7: furniture on the design page — the catalogue, selecting, moving, rotating, locking, removing, replacing and scaling
-// pieces, wall and ceiling pieces and the price list (bathroom fixtures and auto-furnishing are not reached: see the README).
+// pieces, wall and ceiling pieces, the House edition's furnishing and the price list (bathroom fixtures are not reached: see the README).
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -195,6 +195,26 @@ namespace Game.Tests
             Assert.Same(lamp, Furniture.SelectedFurniture);
             app.Run(Drag(lamp.transform.position + Vector3.up * 0.3f, new Vector3(-1.5f, 3.15f, 2)), "wait 0.1");
             Near(new Vector3(-1.5f, underside, 2), lamp.transform.position, 0.01f);
+        }
+
+        [Fact]
+        public void TheHouseEditionFurnishesALibraryFlatFromItsPresetLayout()
+        {
+            using var app = new TestApp(edition: "House");
+            LoginSteps.RegisterAndLogin(app);
+            var dc = DesignSteps.OpenLibraryFlat(app);
+            app.WaitFor(() => dc.AutoDesigner?.bedRmSets.Count == 1, 20, "preset design");
+            Assert.Equal("HVG-P1-T1-12A", app.Controller<HomeController>().SelectedFlatData.FileID);
+            // the flat's preset puts each piece, and nothing else
+            var set = dc.AutoDesigner.LivSet;
+            Near(new Vector3(-2, 0, -3.5f), set.Sofa.transform.position);
+            Near(new Vector3(-2, 0, 2.6f), set.DiningTable.transform.position);
+            Assert.Equal(90f, set.DiningTable.transform.eulerAngles.y, 3);
+            Assert.Null(set.TV);
+            var bedroom = dc.CurrentFlat.GetRooms()[1];
+            app.WaitFor(() => bedroom.GetFurntiureList().Count == 1, 10, "bed");
+            Assert.Equal("F_dd9a10df-506e-4134-b8e5-5b7c9be446ab", bedroom.GetFurntiureList()[0].name);
+            Near(new Vector3(2, 0, -2.9f), bedroom.GetFurntiureList()[0].transform.position);
         }
 
         [Fact]

@@ -45,19 +45,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFinishedBoardsOpenLoadsTheDesignAndOpensItsFlatThroughThePlannerOnTheDesignPage()
+        public void AFinishedBoardsOpenShowsItsDesignWithTheSavedMaterialsAndFurniture()
         {
             using var app = new TestApp();
             LoginSteps.RegisterAndLogin(app);
             var mc = app.Controller<MainController>();
-            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SelectPage/BackBtn", "wait 0.3");
-            Board(app.Get<ProjectView>(Page).ReportList_land, "Lakeside Court 8B").Find("Broad/OpenBtn").GetComponent<Button>().onClick.Invoke();
-            app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat != null, 20, "design page"); // the planner passes its steps itself
-            Assert.Equal("LSC-P2-BB-08B", (string)mc.SelectedDesignProject.SavedDesignJSON["DesignScene"]);
+            var dc = DesignSteps.OpenFinishedBoard(app);
             Assert.Equal("LSC-P2-BB-08B", app.Controller<HomeController>().SelectedFlatData.FileID);
-            Assert.True(app.Find("MainCanvas/SaveArea/DesignPage").activeSelf);
-            Assert.Equal(2, app.Controller<DesignController>().CurrentFlat.GetRooms().Count);
-            Assert.Same(mc.GetSavedDesignProject().Single(p => p.SaveId == "dsg-1002"), mc.SelectedDesignProject); // to be loaded: see the README
+            Assert.Same(mc.GetSavedDesignProject().Single(p => p.SaveId == "dsg-1002"), mc.SelectedDesignProject);
+            var living = dc.CurrentFlat.GetRooms()[0];
+            app.WaitFor(() => living.GetFurntiureList().Count == 1, 10, "the design's furniture");
+            var sofa = living.GetFurntiureList()[0];
+            Assert.Equal("fur-sofa-oslo", sofa.name);
+            Assert.True(Vector3.Distance(new Vector3(-2, 0, -2), sofa.transform.position) < 0.001f);
+            Assert.Equal(90, sofa.transform.eulerAngles.y, 2);
+            var floor = living.GetFloorList()[0];
+            Assert.Equal(("T-MAR-6060", PlaceMethod.staggeredHorizontal), (floor.FloorDataUsing?.id, floor.FloorPattern));
+            var sage = new Color(0x9c / 255f, 0xaf / 255f, 0x88 / 255f);
+            app.WaitFor(() => living.GetWallList().All(w => DesignTests.Paint(w) == sage), 5, "the living room's paint");
+            Assert.All(dc.CurrentFlat.GetRooms()[1].GetWallList().Where(w => w.ByObject.name != "Wall_8"), w => Assert.NotEqual(sage, DesignTests.Paint(w)));
+            Assert.Equal("glass door", dc.GetDesignModle().DoorList.Single().CurrentDoorType);
         }
     }
 }
