@@ -15,6 +15,7 @@ namespace Game.Tests
         /// and the living room's tag has opened that room.</summary>
         public static DesignController EnterDesign(TestApp app, string secondRoom = "bedroom")
         {
+            var earlier = app.Controller<DesignController>()?.CurrentFlat; // of an earlier opening
             DrawSquare(app);
             TwoRoomsToObjectStep(app);
             app.Run(Taps((-2, 4)));
@@ -23,7 +24,7 @@ namespace Game.Tests
             FinishToRoomStep(app);
             TypeRooms(app, "livingroom", secondRoom);
             app.Run("click " + FloorplannerTests.Page + "Finish");
-            app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat != null, 20, "design page");
+            app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat is Flat f && f != earlier, 20, "design page");
             var dc = app.Controller<DesignController>();
             // the doors and windows find their rooms as they start, and the camera turns to look down on the flat (1 s)
             app.Run("wait 1.1");

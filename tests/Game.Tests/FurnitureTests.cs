@@ -198,7 +198,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHouseEditionFurnishesALibraryFlatFromItsPresetLayout()
+        public void TheHouseEditionFurnishesALibraryFlatFromItsPresetLayoutAndADrawnFlatByItsRules()
         {
             using var app = new TestApp(edition: "House");
             LoginSteps.RegisterAndLogin(app);
@@ -215,6 +215,32 @@ namespace Game.Tests
             app.WaitFor(() => bedroom.GetFurntiureList().Count == 1, 10, "bed");
             Assert.Equal("F_dd9a10df-506e-4134-b8e5-5b7c9be446ab", bedroom.GetFurntiureList()[0].name);
             Near(new Vector3(2, 0, -2.9f), bedroom.GetFurntiureList()[0].transform.position);
+
+            // a drawn flat with no preset, a living room and a bathroom: furnished by the rules
+            DesignSteps.QuitToHome(app);
+            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchResultPage/BackBtn", "wait 0.5");
+            DesignSteps.EnterDesign(app, "bathroom");
+            set = dc.AutoDesigner.LivSet;
+            app.WaitFor(() => set.Painting != null && set.TV != null && set.DinningCeilingLight != null && dc.AutoDesigner.bathRmSets.Count == 1, 10, "downloaded pieces");
+            app.Run("wait 0.1");
+            var living = dc.CurrentFlat.GetRooms()[0];
+            // the sofa backs onto the widest plain wall (the inner wall), the TV stand and TV face it across the room, the tea table between
+            Near(new Vector3(-0.05f - 0.45f, 0, 0), set.Sofa.transform.position);
+            Near(Vector3.left, set.Sofa.transform.forward);
+            Near(new Vector3(-3.95f + 0.225f, 0, 0), set.TVStand.transform.position);
+            Assert.InRange(set.TeaTable.transform.position.x, set.TVStand.transform.position.x, set.Sofa.transform.position.x);
+            Assert.IsType<WallObject>(set.Painting.GetComponent<Furniture>());
+            Near(new Vector3(-3.95f, 2, 0), set.TV.transform.position);
+            // the dining table with its four chairs, its pendant above it at the ceiling
+            Assert.Equal(4, set.DiningChair.Count);
+            Assert.IsType<CeilingObject>(set.DinningCeilingLight.GetComponent<Furniture>());
+            Near(new Vector3(set.DiningTable.transform.position.x, 2.85f, set.DiningTable.transform.position.z), set.DinningCeilingLight.transform.position);
+            Assert.All(new[] { set.Sofa, set.TVStand, set.TeaTable, set.Painting, set.TV, set.DiningTable }, p => Assert.Same(living, p.GetComponent<Furniture>().ByRoom));
+            // the bathroom's toilet and shower area, and its basin standing at basin height
+            var bath = dc.AutoDesigner.bathRmSets.Single();
+            Assert.All(new[] { bath.Toilet, bath.Tub, bath.Basin }, p => Assert.Same(dc.CurrentFlat.GetRooms()[1], p.GetComponent<Furniture>().ByRoom));
+            Assert.IsType<BasinFloor>(bath.Basin.GetComponent<Furniture>());
+            Assert.Equal(0.35f, bath.Basin.transform.position.y, 3);
         }
 
         [Fact]
