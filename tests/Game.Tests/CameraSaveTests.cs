@@ -1,4 +1,4 @@
-// Issue 8: render cameras, walking through the flat, the project form and saving a design.
+// Issue 8: render cameras, walking through the flat, the project form, saving a design and the layout export keys.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -161,6 +161,27 @@ namespace Game.Tests
             app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchDBPage/LayoutContainer/Viewport/Content/SavedBuildingList/" + Path.GetFileNameWithoutExtension(file));
             app.WaitFor(() => dc.CurrentFlat != flat && dc.CurrentFlat.GetRooms()[0].GetWallList().All(w => DesignTests.Paint(w) == paint), 20, "the saved design");
             Assert.Equal("LSC-P2-BB-08B", (string)app.Controller<MainController>().SelectedDesignProject.SavedDesignJSON["DesignScene"]);
+        }
+
+        [Fact]
+        public void KeyCWritesTheFurnitureLayoutRecordAndKeySSavesTheProject()
+        {
+            using var app = new TestApp();
+            LoginSteps.RegisterAndLogin(app);
+            var dc = DesignSteps.OpenFinishedBoard(app); // a new flat's layout is not recorded: see the README
+            app.WaitFor(() => dc.CurrentFlat.GetRooms()[0].GetFurntiureList().Count == 1, 10, "the design's sofa");
+            app.Run("key c 0.1");
+            var record = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Record", "LSC-P2-BB-08B.txt")));
+            Assert.Equal("LSC-P2-BB-08B", (string)record["RoomID"]);
+            Assert.Equal(new[] { ("Living Room", "LivingRoom"), ("Bedroom", "Bedroom") }, record["DesignedRoom"].Children.Select(r => ((string)r["RoomName"], (string)r["RoomType"])));
+            var piece = record["DesignedRoom"][0]["FurnitureList"].Children.Single();
+            Assert.Equal("fur-sofa-oslo", (string)piece["ID"]);
+            Assert.Equal(new Vector3(-2, 0, -2), new Vector3(piece["Position"]["x"], piece["Position"]["y"], piece["Position"]["z"]));
+            Assert.Empty(record["DesignedRoom"][1]["FurnitureList"].Children);
+            // S: the project saved (to the JSON it returns, which the key drops)
+            int before = app.Output.Length;
+            app.Run("key s 0.1");
+            Assert.DoesNotContain("[Exception]", app.Output.Substring(before));
         }
     }
 }
