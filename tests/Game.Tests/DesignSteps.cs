@@ -1,7 +1,7 @@
 // Test steps for the design page (for every issue that starts from it): a flat drawn in the floor planner as a guest — an
 // 8 m square split into a living room and a bedroom, a door on the living room's top wall, a window on its left wall —
 // finished into 3D, and the design page open on it (its set-up stops before it picks a room: the living room is opened from its
-// tag; see the README).
+// tag; see the README); and a flat opened twice, for the set-up that runs on at a second opening.
 using System.Linq;
 using static Game.Tests.FloorplannerTests;
 
