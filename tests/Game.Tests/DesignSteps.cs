@@ -2,7 +2,6 @@
 // 8 m square split into a living room and a bedroom, a door on the living room's top wall, a window on its left wall —
 // finished into 3D, and the design page open on it (its set-up stops before it picks a room: the living room is opened from its
 // tag; see the README); and a flat opened twice, for the set-up that runs on at a second opening.
-using System.Linq;
 using static Game.Tests.FloorplannerTests;
 
 namespace Game.Tests
@@ -70,9 +69,7 @@ namespace Game.Tests
         public static DesignController OpenFinishedBoard(TestApp app) => OpenTwice(app, () =>
         {
             app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SelectPage/BackBtn", "wait 0.3");
-            var boards = app.Get<ProjectView>("MainCanvas/SaveArea/ProjectPage").ReportList_land.Find("Viewport/Content");
-            boards.Cast<UnityEngine.Transform>().Single(b => b.Find("Broad/ProjectName").GetComponent<UnityEngine.UI.Text>().text == "Lakeside Court 8B")
-                .Find("Broad/OpenBtn").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            ProjectTests.Board(app.Get<ProjectView>(ProjectTests.Page).ReportList_land, "Lakeside Court 8B").Find("Broad/OpenBtn").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         });
 
         /// <summary>The page's Back, confirmed: to the home page. Opened again, the page's set-up runs on past the room that a tag

@@ -8,10 +8,10 @@ namespace Game.Tests
 {
     public class ProjectTests
     {
-        const string Page = "MainCanvas/SaveArea/ProjectPage";
+        internal const string Page = "MainCanvas/SaveArea/ProjectPage";
 
         static string[] Boards(Transform list) => list.Find("Viewport/Content").Cast<Transform>().Select(b => b.Find("Broad/ProjectName").GetComponent<Text>().text).OrderBy(n => n).ToArray();
-        static Transform Board(Transform list, string name) => list.Find("Viewport/Content").Cast<Transform>().Single(b => b.Find("Broad/ProjectName").GetComponent<Text>().text == name);
+        internal static Transform Board(Transform list, string name) => list.Find("Viewport/Content").Cast<Transform>().Single(b => b.Find("Broad/ProjectName").GetComponent<Text>().text == name);
 
         [Fact]
         public void MyProjectsListsTheSavedDesignsDeletesOneNewProjectGoesHomeAndViewProcessOpensTheFlatInThePlanner()
