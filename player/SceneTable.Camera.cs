@@ -1,6 +1,6 @@
 // Scene 0's design page, its render-camera, walk-through and save parts: the field-of-view sliders (a focal length in mm), the
 // full-screen previews' joysticks (the stick's value is the finger's offset over the joystick's radius; at 300, 300 on the
-// screen, reached by a drag through their own GraphicRaycaster), the hit and quick-save
+// screen, reached by a drag through their own GraphicRaycaster) and the previews' control pads (reached the same way), the hit and quick-save
 // messages (hidden until shown, then gone after 3 s), the save block panel, the render cameras' prefabs (the camera at eye height
 // above the rig, with its render target and gizmos), the app canvas's Canvas, and the layout exporter (FlatSaver).
 using UnityEngine;
@@ -23,6 +23,11 @@ namespace Player
                 t.Find("Group/FullscreenPreviewBroad").gameObject.SetActive(false);
                 // the joystick, at the screen's lower left
                 FingerTarget(t.Find("Group/FullscreenPreviewBroad/PreviewImg/Joystick"), new Vector2(200, 200), new Vector3(300, 300));
+                // the control pads over the previews: the small one at the screen's lower right, the full-screen one over the picture
+                // above the joystick; the full-screen preview's is asked for on the (hidden) preview itself, and gets its pad's drags
+                FingerTarget(t.Find("Group/CameraSet/BotBG/layout/PreviewBroad/PreviewImg/CameraControlPanel"), new Vector2(480, 270), new Vector3(1600, 200));
+                Add<CameraRemoteController>(t.Find("Group/FullscreenPreviewBroad").gameObject);
+                FingerTarget(t.Find("Group/FullscreenPreviewBroad/PreviewImg/CameraControlPanel"), new Vector2(1920, 600), new Vector3(960, 780));
                 foreach (var message in new[] { "HitWallMeg", "HitOuterMeg", "HitWindowMeg", "QuickSaveMeg" })
                 {
                     t.Find(message).gameObject.SetActive(false);

@@ -1577,7 +1577,7 @@ public class Design_LandscapeController : Controller
     {
         CloseFurniturePopup();
 
-        Camera cam = _dc.CameraArray.GetComponentInChildren<Camera>();
+        Camera cam = _dc.CameraArray.GetComponentInChildren<Camera>(true);
         dlv.DollHouseSettingPanel.gameObject.SetActive(false);
         if (dlv.FurnitureControlPanel.gameObject.activeSelf && dlv.FurnitureControlPanel.Find("SnapWallPanel").gameObject.activeSelf)
         {

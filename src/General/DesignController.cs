@@ -550,6 +550,7 @@ public partial class DesignController : Controller {
         }
         else {
             Debug.LogError("No need to Load Design ");
+            AutoDesigner = new FurniturePlaceDesigner(CurrentFlat, this);
             if (VersionSelect.Instance.Version == VersionSelect.VersionEnum.House &&
                 !GetComponent<MainController>().IsTemplateScene) {
                 AutoDesigner = new FurniturePlaceDesigner(CurrentFlat, this);

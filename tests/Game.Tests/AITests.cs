@@ -103,8 +103,8 @@ namespace Game.Tests
         [Fact]
         public void AINowFromTheDesignPageTakesTheScreenshotAsTheRoomPhoto()
         {
-            using var app = new TestApp();
-            DesignSteps.EnterDesign(app); // before any top view, which hides the button for good (see the README)
+            using var app = new TestApp(edition: "House"); // whose set-up stops before its top view, which hides the button for good (see the README)
+            DesignSteps.EnterDesign(app);
             app.Run("click " + DesignSteps.L + "AINowBtn");
             app.WaitFor(() => app.Find("AICanvas/PadLayout").activeSelf && WebPelbeRo.Instance != null, 5, "AI page");
             var shot = app.Get<RawImage>(Out + "Image/RawImage").texture;

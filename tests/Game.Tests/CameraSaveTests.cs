@@ -1,4 +1,5 @@
-// Issue 8: render cameras, walking through the flat, the project form, saving a design and the layout export keys.
+// Issues 8 and 22: render cameras and their previews' pads, walking through the flat, the project form, saving a design and the
+// layout export keys.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,7 +11,8 @@ namespace Game.Tests
     public class CameraSaveTests
     {
         const string G = DesignSteps.L + "Group/", M = G + "MaterialSet/", Flow = G + "FlowBar/Scroll/Viewport/Content/", Cam = G + "CameraSet/",
-            Sel = Cam + "BotBG/layout/", Form = Cam + "ProjectSettingPanel/Viewport/Content/ProjectSettingPanel/";
+            Sel = Cam + "BotBG/layout/", Form = Cam + "ProjectSettingPanel/Viewport/Content/ProjectSettingPanel/",
+            Saved = "MainCanvas/SaveArea/HomePage/Landscape/SearchDBPage/LayoutContainer/Viewport/Content/SavedBuildingList/";
 
         static string[] Names(SetCameraSubController ssc) => ssc.GetCameraList().Select(c => c.CamName).ToArray();
         static bool Shown(TestApp app, string message) => app.Find(DesignSteps.L + message).activeSelf;
@@ -111,77 +113,123 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheProjectFormChecksItsFieldsAndSendsAGuestToLogInFirstButTheSaveStops()
+        public void ALibraryFlatsSetUpRunsToItsEndAndItsQuickSavedDesignReopensInASecondRunWithItsPaintAndTiles()
+        {
+            string data, file;
+            ServerData.Account user;
+            Color paint;
+            using (var app = new TestApp())
+            {
+                user = LoginSteps.RegisterAndLogin(app);
+                int from = app.Output.Length;
+                var dc = DesignSteps.OpenLibraryFlat(app);
+                // the set-up ran to its end: the living room current, the minimap made; AI Now hidden by its top view (see the README)
+                Assert.Same(dc.CurrentFlat.GetRoomByType(Room.RoomTypeEnum.LivingRoom, 0), dc.CurrentRoom);
+                Assert.NotNull(dc.MinimapCamera);
+                Assert.False(app.Find(DesignSteps.L + "AINowBtn").activeSelf);
+                // to 3D and back
+                var cam = dc.CameraArray.GetComponentInChildren<Camera>();
+                app.Run($"click {M}CameraSwitchPanel/3DBtn", "wait 1.5");
+                Assert.False(cam.orthographic);
+                app.Run($"click {M}CameraSwitchPanel/2DBtn", "wait 1.5");
+                Assert.True(cam.orthographic);
+                paint = DesignTests.PaintRoom(app, dc);
+                DesignTests.TileFloor(app, dc, "parallel-horizontal");
+                Assert.DoesNotContain("[Exception]", app.Output.Substring(from));
+
+                // quick save: the design written at once; at home the library lists it
+                app.Run("click " + M + "TopBG/QuickSaveBtn", "wait 0.1");
+                file = Assert.Single(Directory.GetFiles(Path.Combine(app.DataPath, "SavedDesignFloorPlan")));
+                var design = SimpleJSON.JSON.Parse(File.ReadAllText(file));
+                Assert.Equal("HVG-P1-T1-12A", (string)design["TargetSceneId"]);
+                DesignSteps.QuitToHome(app);
+                app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchResultPage/BackBtn", "wait 0.5");
+                Assert.NotNull(app.Find(Saved + Path.GetFileNameWithoutExtension(file)));
+                data = app.DataPath;
+            }
+            // the next start on the same data: logged in, the saved design opened from the library builds the flat with its paint and tiles
+            using (var app = new TestApp(data))
+            {
+                LoginSteps.WaitForLoginPage(app);
+                LoginSteps.Login(app, user.Email, user.Password);
+                LoginSteps.WaitForHome(app);
+                app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SelectPage/BtnList/TL/LibBtn", "wait 0.5", "click " + Saved + Path.GetFileNameWithoutExtension(file));
+                app.WaitFor(() => app.Controller<DesignController>()?.CurrentFlat != null, 20, "the saved design");
+                var dc = app.Controller<DesignController>();
+                var living = dc.CurrentFlat.GetRoomByType(Room.RoomTypeEnum.LivingRoom, 0);
+                app.WaitFor(() => living.GetWallList().All(w => DesignTests.Paint(w) == paint), 10, "the saved paint");
+                Assert.Equal(("T-MAR-6060", PlaceMethod.parallelHorizontal), (living.GetFloorList()[0].FloorDataUsing?.id, living.GetFloorList()[0].FloorPattern));
+            }
+        }
+
+        [Fact]
+        public void ADrawnFlatsDesignIsQuickSavedRecordedByKeysCAndSAndSavedFromTheProjectFormAfterLogin()
         {
             using var app = new TestApp();
-            DesignSteps.EnterDesign(app);
+            var dc = DesignSteps.EnterDesign(app);
             string dir = Path.Combine(app.DataPath, "SavedDesignFloorPlan");
-            bool Written() => Directory.Exists(dir) && Directory.GetFiles(dir).Length > 0;
-            // the camera step's Next opens the project form; each empty field shows its message and nothing is saved
+            DesignTests.PaintRoom(app, dc);
+            DesignTests.TileFloor(app, dc, "staggered_horizontal 6-8");
+            app.Run($"click {M}CameraSwitchPanel/2DBtn", "wait 1.5");
+            FurnitureTests.PlaceOnFloor(app, new Vector3(-2, 0, -2), "Sofa", "Oslo 3-Seat Sofa");
+
+            // quick save: the design written at once with its paint, tiles and sofa; its message hides after 3 s
+            app.Run("click " + M + "TopBG/QuickSaveBtn", "wait 0.1");
+            Assert.True(Shown(app, "QuickSaveMeg"));
+            var file = Assert.Single(Directory.GetFiles(dir));
+            var living = SimpleJSON.JSON.Parse(File.ReadAllText(file))["SaveJson"]["Rooms"][0];
+            Assert.Equal("Draw", (string)SimpleJSON.JSON.Parse(File.ReadAllText(file))["TargetSceneId"]);
+            Assert.Equal(dc.CurrentRoom.GetWallList().Select(w => w.MaterialUsing.FileID).Distinct(), living["WallData"].Children.Select(w => (string)w["MaterialUsing"]).Distinct());
+            Assert.Equal(("T-MAR-6060", "staggeredHorizontal"), ((string)living["FloorDataUsing"], (string)living["FloorPattern"]));
+            Assert.Equal("fur-sofa-oslo", (string)living["FurnitureData"][0]["name"]);
+            app.Run("wait 3.2");
+            Assert.False(Shown(app, "QuickSaveMeg"));
+
+            // C writes the layout record; S saves the project (to the JSON it returns, which the key drops)
+            int before = app.Output.Length;
+            app.Run("key c 0.1", "key s 0.1");
+            var record = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Record", "Draw.txt")));
+            Assert.Equal(new[] { ("Living Room", "LivingRoom"), ("Bedroom", "Bedroom") }, record["DesignedRoom"].Children.Select(r => ((string)r["RoomName"], (string)r["RoomType"])));
+            Assert.Equal("fur-sofa-oslo", (string)record["DesignedRoom"][0]["FurnitureList"][0]["ID"]);
+            Assert.DoesNotContain("[Exception]", app.Output.Substring(before));
+
+            // the camera step's Next opens the project form; each empty field shows its message
+            File.Delete(file);
             app.Run("click " + Flow + "CameraBtn", "wait 0.2", "click " + Cam + "TopBG/NextBtn");
             Assert.True(app.Find(Cam + "ProjectSettingPanel").activeSelf);
             app.Run($"type {Form}ProjectNameField Harbour home", "click " + Cam + "TopBG/NextBtn");
             Assert.Equal((false, true, true), (app.Find(Form + "PNWarning").activeSelf, app.Find(Form + "CNWarning").activeSelf, app.Find(Form + "PHWarning").activeSelf));
-            Assert.False(Written());
-            // filled in by a guest: to the login page first, and back to the design once logged in
+            Assert.Empty(Directory.GetFiles(dir));
+            // filled in by a guest: to the login page first, and back to the design once logged in; Next then saves and goes home
             app.Run($"type {Form}ClientNameField Chan", $"type {Form}ContactField 91234567", "click " + Cam + "TopBG/NextBtn");
             Assert.True(app.Find("MainCanvas/SaveArea/LoginPage").activeSelf && !app.Find("MainCanvas/SaveArea/DesignPage").activeSelf);
             var user = LoginSteps.NewUser();
             LoginSteps.Login(app, user.Email, user.Password);
             app.WaitFor(() => app.Find("MainCanvas/SaveArea/DesignPage").activeSelf && app.Controller<MainController>().IsLogined, 15, "back to the design");
-            Assert.True(app.Find(Cam + "ProjectSettingPanel").activeSelf);
-            // the save reads the auto-furnisher, which a new flat of this edition has not: it stops, nothing written (see the README)
-            app.Run("click " + Cam + "TopBG/NextBtn", "wait 0.1");
-            Assert.False(Written());
-            Assert.Contains("NullReferenceException: Object reference not set to an instance of an object. (at SaveLoader.SaveProject", app.Output);
+            app.Run("click " + Cam + "TopBG/NextBtn", "wait 0.3");
+            Assert.Contains("fur-sofa-oslo", File.ReadAllText(Assert.Single(Directory.GetFiles(dir))));
+            Assert.True(app.Find("MainCanvas/SaveArea/HomePage").activeSelf);
         }
 
         [Fact]
-        public void AQuickSavedDesignIsListedAtHomeAndReopensWithItsPaint()
-        {
-            const string Style = G + "FlatStructureStylePanel/ContainerPhone/";
-            using var app = new TestApp();
-            LoginSteps.RegisterAndLogin(app);
-            var dc = DesignSteps.OpenFinishedBoard(app); // a new flat's design is not saved: see the README
-            DesignTests.TapWall(app, dc, out var wall);
-            app.Run("click " + M + "PopupMenu_Wall_Full/BG/MatBtn", "wait 0.5", "click " + Style + "ResultPanel/List/Applyway/ALL", "click " + Style + "ConfirmBtn", "wait 0.5");
-            var paint = DesignTests.Paint(wall);
-            // quick save: the design written at once, and its message
-            app.Run("click " + M + "TopBG/QuickSaveBtn", "wait 0.1");
-            Assert.True(Shown(app, "QuickSaveMeg"));
-            var file = Assert.Single(Directory.GetFiles(Path.Combine(app.DataPath, "SavedDesignFloorPlan")));
-            var design = SimpleJSON.JSON.Parse(File.ReadAllText(file));
-            Assert.Equal("LSC-P2-BB-08B", (string)design["TargetSceneId"]);
-            Assert.Equal(new[] { "Living Room", "Bedroom" }, design["SaveJson"]["Rooms"].Children.Select(r => (string)r["Name"]));
-            Assert.All(design["SaveJson"]["Rooms"][0]["WallData"].Children, w => Assert.Equal("mat-paint-ivory", (string)w["MaterialUsing"]));
-
-            // at home it is listed; opened, the flat is built again and the paint put back
-            DesignSteps.QuitToHome(app);
-            var flat = dc.CurrentFlat;
-            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchDBPage/LayoutContainer/Viewport/Content/SavedBuildingList/" + Path.GetFileNameWithoutExtension(file));
-            app.WaitFor(() => dc.CurrentFlat != flat && dc.CurrentFlat.GetRooms()[0].GetWallList().All(w => DesignTests.Paint(w) == paint), 20, "the saved design");
-            Assert.Equal("LSC-P2-BB-08B", (string)app.Controller<MainController>().SelectedDesignProject.SavedDesignJSON["DesignScene"]);
-        }
-
-        [Fact]
-        public void KeyCWritesTheFurnitureLayoutRecordAndKeySSavesTheProject()
+        public void ThePreviewsControlPadsTurnTheChosenCameraAndATapBesideThemReachesTheFlat()
         {
             using var app = new TestApp();
-            LoginSteps.RegisterAndLogin(app);
-            var dc = DesignSteps.OpenFinishedBoard(app); // a new flat's layout is not recorded: see the README
-            app.WaitFor(() => dc.CurrentFlat.GetRooms()[0].GetFurntiureList().Count == 1, 10, "the design's sofa");
-            app.Run("key c 0.1");
-            var record = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Record", "LSC-P2-BB-08B.txt")));
-            Assert.Equal("LSC-P2-BB-08B", (string)record["RoomID"]);
-            Assert.Equal(new[] { ("Living Room", "LivingRoom"), ("Bedroom", "Bedroom") }, record["DesignedRoom"].Children.Select(r => ((string)r["RoomName"], (string)r["RoomType"])));
-            var piece = record["DesignedRoom"][0]["FurnitureList"].Children.Single();
-            Assert.Equal("fur-sofa-oslo", (string)piece["ID"]);
-            Assert.Equal(new Vector3(-2, 0, -2), new Vector3(piece["Position"]["x"], piece["Position"]["y"], piece["Position"]["z"]));
-            Assert.Empty(record["DesignedRoom"][1]["FurnitureList"].Children);
-            // S: the project saved (to the JSON it returns, which the key drops)
-            int before = app.Output.Length;
-            app.Run("key s 0.1");
-            Assert.DoesNotContain("[Exception]", app.Output.Substring(before));
+            var dc = DesignSteps.EnterDesign(app);
+            app.Run("click " + Flow + "CameraBtn", "wait 1");
+            var rig = app.Controller<SetCameraSubController>().SelectedCam.transform;
+            // a drag across the small preview's pad (the screen's lower right) turns the camera sideways
+            float y = rig.eulerAngles.y;
+            app.Run("drag 1500 200 1700 200 10", "wait 0.1");
+            Assert.Equal(Mathf.Repeat(y + 40, 360), rig.eulerAngles.y, 1);
+            // and across the full-screen preview's, above its joystick
+            app.Run($"click {Sel}PreviewBroad/FullscreenBtn", "drag 1000 800 800 800 10", "wait 0.1", $"click {G}FullscreenPreviewBroad/CloseBtn");
+            Assert.Equal(Mathf.Repeat(y, 360), rig.eulerAngles.y, 1);
+            // a tap on the bedroom's floor beside the small preview chooses that floor
+            var bedroom = dc.CurrentFlat.GetRooms()[1].GetFloorList()[0];
+            var p = Camera.main.WorldToScreenPoint(bedroom.Center);
+            app.Run($"tap {p.x} {p.y}", "wait 0.3");
+            Assert.Same(bedroom, dc.SelectedFlatStructure);
         }
     }
 }

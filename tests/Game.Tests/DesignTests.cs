@@ -31,7 +31,7 @@ namespace Game.Tests
             Assert.Equal(new[] { door }, rooms[0].GetDoorList());
             Assert.Equal(new[] { window }, rooms[0].GetWindowList());
             Assert.True(door.IsMainDoor);
-            // its tag opens the living room on its floor
+            // the set-up makes the living room current, on its floor
             Assert.Same(rooms[0], dc.CurrentRoom);
             Assert.Same(rooms[0].GetFloorList()[0], dc.SelectedFlatStructure);
         }
@@ -96,6 +96,27 @@ namespace Game.Tests
             app.Run(tap, "wait 0.3");
             Assert.Same(wall, dc.SelectedFlatStructure);
             return tap;
+        }
+
+        /// <summary>Paints every wall of the current room (from its wall tapped in the 3D view) with the first paint itself (the
+        /// saved design keeps a wall's material, not a shade); returns its colour.</summary>
+        internal static Color PaintRoom(TestApp app, DesignController dc)
+        {
+            TapWall(app, dc, out var wall);
+            app.Run("click " + M + "PopupMenu_Wall_Full/BG/MatBtn", "wait 0.5", "click " + Style + "ResultPanel/List/Applyway/ALL", "click " + Style + "ConfirmBtn", "wait 0.5");
+            Assert.All(dc.CurrentRoom.GetWallList(), w => Assert.Equal(Paint(wall), Paint(w)));
+            return Paint(wall);
+        }
+
+        /// <summary>Lays the marble tile on the current room's floor (tapped in the 3D view) in the given pattern.</summary>
+        internal static Floor TileFloor(TestApp app, DesignController dc, string pattern)
+        {
+            var floor = dc.CurrentRoom.GetFloorList()[0];
+            var p = Camera.main.WorldToScreenPoint(floor.Center + new Vector3(0, 0, 2));
+            app.Run($"tap {p.x} {p.y}", "click " + M + "PopupMenu_Floor_Full/BG/MatBtn", "click " + Style + "MaterialPanel/List/Viewport/Content/Stone", "wait 0.2");
+            app.Find(Style + "ResultPanel/List/Viewport/Content").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            app.Run("click " + Style + "ResultPanel/List/PatternBtn", $"click \"{Style}ResultPanel/List/PatternWayBtnPanel/Scroll/Viewport/Content/{pattern}\"", "click " + Style + "ConfirmBtn", "wait 0.3");
+            return floor;
         }
 
         [Fact]

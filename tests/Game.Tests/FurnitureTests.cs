@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         /// <summary>Taps the floor of the living room (the page's top view) at the point and places the catalogue item there.</summary>
-        static Furniture PlaceOnFloor(TestApp app, Vector3 at, string category, string item)
+        internal static Furniture PlaceOnFloor(TestApp app, Vector3 at, string category, string item)
         {
             app.Run(Tap(at), "wait 0.2");
             return Choose(app, "PopupMenu_Floor_Full", category, item);
@@ -45,7 +45,7 @@ namespace Game.Tests
             using var app = new TestApp();
             var dc = DesignSteps.EnterDesign(app);
             var living = dc.CurrentRoom;
-            Assert.True(dc.AutoDesigner == null && Pieces().Length == 0); // the Normal version does not furnish a new flat
+            Assert.True(dc.AutoDesigner != null && Pieces().Length == 0); // the Normal version makes the furnisher but does not furnish a new flat
             app.Run(Tap(new Vector3(-2, 0, -1)), "wait 0.2", $"click {M}PopupMenu_Floor_Full/BG/FuniBtn");
             // the floor pop-up's categories (the language file's), with their names in the page's language
             var cats = app.Find(M + "PopupMenu_Floor_Full/FunitureBG").transform.Cast<Transform>().ToArray();
@@ -198,7 +198,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHouseEditionFurnishesALibraryFlatFromItsPresetLayoutAndADrawnFlatByItsRules()
+        public void TheHouseEditionFurnishesALibraryFlatFromItsPresetLayout()
         {
             using var app = new TestApp(edition: "House");
             LoginSteps.RegisterAndLogin(app);
@@ -215,12 +215,15 @@ namespace Game.Tests
             app.WaitFor(() => bedroom.GetFurntiureList().Count == 1, 10, "bed");
             Assert.Equal("F_dd9a10df-506e-4134-b8e5-5b7c9be446ab", bedroom.GetFurntiureList()[0].name);
             Near(new Vector3(2, 0, -2.9f), bedroom.GetFurntiureList()[0].transform.position);
+        }
 
-            // a drawn flat with no preset, a living room and a bathroom: furnished by the rules
-            DesignSteps.QuitToHome(app);
-            app.Run("click MainCanvas/SaveArea/HomePage/Landscape/SearchResultPage/BackBtn", "wait 0.5");
-            DesignSteps.EnterDesign(app, "bathroom");
-            set = dc.AutoDesigner.LivSet;
+        [Fact]
+        public void TheHouseEditionFurnishesADrawnFlatByItsRules()
+        {
+            // a drawn flat with no preset, a living room and a bathroom
+            using var app = new TestApp(edition: "House");
+            var dc = DesignSteps.EnterDesign(app, "bathroom");
+            var set = dc.AutoDesigner.LivSet;
             app.WaitFor(() => set.Painting != null && set.TV != null && set.DinningCeilingLight != null && dc.AutoDesigner.bathRmSets.Count == 1, 10, "downloaded pieces");
             app.Run("wait 0.1");
             var living = dc.CurrentFlat.GetRooms()[0];

@@ -105,7 +105,7 @@ public partial class DesignController : Controller
         }
         if (DesignStep == DesignStepEnum.Camera || DesignStep == DesignStepEnum.Style)
         {
-            if (VersionSelect.Instance.Version == VersionSelect.VersionEnum.Loft_Condominium)
+            if (VersionSelect.Instance.Version != VersionSelect.VersionEnum.Office)
             {
                 CurrentRoom = CurrentFlat.GetRoomByType(Room.RoomTypeEnum.LivingRoom, CurrentFocusRoom);
             }
