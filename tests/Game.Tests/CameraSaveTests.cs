@@ -177,8 +177,9 @@ namespace Game.Tests
             app.Run("click " + M + "TopBG/QuickSaveBtn", "wait 0.1");
             Assert.True(Shown(app, "QuickSaveMeg"));
             var file = Assert.Single(Directory.GetFiles(dir));
-            var living = SimpleJSON.JSON.Parse(File.ReadAllText(file))["SaveJson"]["Rooms"][0];
-            Assert.Equal("Draw", (string)SimpleJSON.JSON.Parse(File.ReadAllText(file))["TargetSceneId"]);
+            var design = SimpleJSON.JSON.Parse(File.ReadAllText(file));
+            var living = design["SaveJson"]["Rooms"][0];
+            Assert.Equal("Draw", (string)design["TargetSceneId"]);
             Assert.Equal(dc.CurrentRoom.GetWallList().Select(w => w.MaterialUsing.FileID).Distinct(), living["WallData"].Children.Select(w => (string)w["MaterialUsing"]).Distinct());
             Assert.Equal(("T-MAR-6060", "staggeredHorizontal"), ((string)living["FloorDataUsing"], (string)living["FloorPattern"]));
             Assert.Equal("fur-sofa-oslo", (string)living["FurnitureData"][0]["name"]);

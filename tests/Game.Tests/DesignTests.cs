@@ -109,14 +109,12 @@ namespace Game.Tests
         }
 
         /// <summary>Lays the marble tile on the current room's floor (tapped in the 3D view) in the given pattern.</summary>
-        internal static Floor TileFloor(TestApp app, DesignController dc, string pattern)
+        internal static void TileFloor(TestApp app, DesignController dc, string pattern)
         {
-            var floor = dc.CurrentRoom.GetFloorList()[0];
-            var p = Camera.main.WorldToScreenPoint(floor.Center + new Vector3(0, 0, 2));
+            var p = Camera.main.WorldToScreenPoint(dc.CurrentRoom.GetFloorList()[0].Center + new Vector3(0, 0, 2));
             app.Run($"tap {p.x} {p.y}", "click " + M + "PopupMenu_Floor_Full/BG/MatBtn", "click " + Style + "MaterialPanel/List/Viewport/Content/Stone", "wait 0.2");
             app.Find(Style + "ResultPanel/List/Viewport/Content").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
             app.Run("click " + Style + "ResultPanel/List/PatternBtn", $"click \"{Style}ResultPanel/List/PatternWayBtnPanel/Scroll/Viewport/Content/{pattern}\"", "click " + Style + "ConfirmBtn", "wait 0.3");
-            return floor;
         }
 
         [Fact]
