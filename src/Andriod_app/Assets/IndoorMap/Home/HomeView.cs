@@ -273,7 +273,7 @@ public class HomeView : View
         {
             if (RegionDropdown.value != RegionDropdown_land.value) {
                 RegionDropdown_land.value = RegionDropdown.value;
-                hc.ShowResult(SearchByNameInputField_land.text);
+                hc.ShowResult(SearchByNameInputField.text);
             }
         });
 
