@@ -166,6 +166,14 @@ public class FurnitureBtn: MonoBehaviour {
         if (BundleRequest.isNetworkError || BundleRequest.isHttpError)
         {
             Debug.Log("can't download the Prefab " + BtnFurntirueData.FileID);
+            if (ForAR)
+            {
+                GameObject.Find("ControllerContainer").GetComponent<ARSceneController>().SetLoadingPanel(false, "Material", true);
+            }
+            else
+            {
+                GameObject.Find("ControllerContainer").GetComponent<DesignController>().SetLoadingPanel(false, "Material", true);
+            }
             yield break;
         }
 
