@@ -974,7 +974,6 @@ public class Design_LandscapeController : Controller
         if (_dc.CurrentRoom is Bathroom)
         {
             furnitureForWall = FlatStructureStylePanel.Instance.LoadContext("lang - Bathroom_WallFurnitureCat");
-            return;
         }
         if (furnitureForWall.Count == 0) { return; }
         for (int i = 0; i < furnitureForWall.Count; i++)

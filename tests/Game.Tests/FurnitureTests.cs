@@ -43,7 +43,7 @@ namespace Game.Tests
         public void CatalogueCategoriesListTheirItemsWithIconsAndAChosenModelIsPlacedAtTheTouchedPoint()
         {
             using var app = new TestApp();
-            var dc = DesignSteps.EnterDesign(app);
+            var dc = DesignSteps.EnterDesign(app, "bathroom");
             var living = dc.CurrentRoom;
             Assert.True(dc.AutoDesigner != null && Pieces().Length == 0); // the Normal version makes the furnisher but does not furnish a new flat
             app.Run(Tap(new Vector3(-2, 0, -1)), "wait 0.2", $"click {M}PopupMenu_Floor_Full/BG/FuniBtn");
@@ -69,6 +69,12 @@ namespace Game.Tests
             Near(new Vector3(2.1f, 0.85f, 0.95f), sofa.GetComponent<Renderer>().bounds.size);
             app.Run("wait 0.1");
             Assert.Null(GameObject.Find("Carboard(Clone)")); // the cardboard box that stood in for it is gone
+
+            // in the bathroom the wall pop-up offers the bathroom's wall categories
+            dc.CurrentFlat.GetRooms()[1].RoomTag.GetComponentInChildren<Button>().onClick.Invoke();
+            app.Find(M + "PopupMenu_Floor_Full/BG/FuniBtn").GetComponent<Button>().onClick.Invoke();
+            app.Run("wait 0.1");
+            Assert.Equal(new[] { "Basin" }, app.Find(M + "PopupMenu_Wall_Full/FunitureBG").transform.Cast<Transform>().Select(c => c.name));
         }
 
         [Fact]
