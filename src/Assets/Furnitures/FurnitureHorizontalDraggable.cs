@@ -222,7 +222,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                                 {
                                     if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                     {
-                                        transform.position = new Vector3(transform.position.x, transform.position.y, hit.point.z);
+                                        transform.position = new Vector3(transform.position.x, transform.position.y, LimitStep(transform.position.z, hit.point.z, Hit.distance));
                                         break;
                                     }
                                 }
@@ -236,7 +236,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                                 {
                                     if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                     {
-                                        transform.position = new Vector3(transform.position.x, transform.position.y, hit.point.z);
+                                        transform.position = new Vector3(transform.position.x, transform.position.y, LimitStep(transform.position.z, hit.point.z, Hit.distance));
                                         break;
                                     }
                                 }
@@ -254,7 +254,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                                 {
                                     if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                     {
-                                        transform.position = new Vector3(transform.position.x, transform.position.y, hit.point.z);
+                                        transform.position = new Vector3(transform.position.x, transform.position.y, LimitStep(transform.position.z, hit.point.z, Hit.distance));
                                         break;
                                     }
                                 }
@@ -268,7 +268,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                                 {
                                     if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                     {
-                                        transform.position = new Vector3(transform.position.x, transform.position.y, hit.point.z);
+                                        transform.position = new Vector3(transform.position.x, transform.position.y, LimitStep(transform.position.z, hit.point.z, Hit.distance));
                                         break;
                                     }
                                 }
@@ -287,7 +287,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                             {
                                 if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                 {
-                                    transform.position = new Vector3(hit.point.x, transform.position.y, transform.position.z);
+                                    transform.position = new Vector3(LimitStep(transform.position.x, hit.point.x, Hit.distance), transform.position.y, transform.position.z);
                                     break;
                                 }
                             }
@@ -301,7 +301,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                             {
                                 if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                 {
-                                    transform.position = new Vector3(hit.point.x, transform.position.y, transform.position.z);
+                                    transform.position = new Vector3(LimitStep(transform.position.x, hit.point.x, Hit.distance), transform.position.y, transform.position.z);
                                     break;
                                 }
                             }
@@ -318,7 +318,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                             {
                                 if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                 {
-                                    transform.position = new Vector3(hit.point.x, transform.position.y, transform.position.z);
+                                    transform.position = new Vector3(LimitStep(transform.position.x, hit.point.x, Hit.distance), transform.position.y, transform.position.z);
                                     break;
                                 }
                             }
@@ -332,7 +332,7 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
                             {
                                 if (Hit.distance > .1f && Hit.transform.gameObject == item.ByObject)
                                 {
-                                    transform.position = new Vector3(hit.point.x, transform.position.y, transform.position.z);
+                                    transform.position = new Vector3(LimitStep(transform.position.x, hit.point.x, Hit.distance), transform.position.y, transform.position.z);
                                     break;
                                 }
                             }
@@ -344,6 +344,12 @@ public class FurnitureHorizontalDraggable : MonoBehaviour, ITouchable
             }
         }
 
+    }
+
+    private float LimitStep(float from, float to, float gap)
+    {
+        float limit = gap - .1f; // keep the same margin to the wall
+        return from + Mathf.Clamp(to - from, -limit, limit);
     }
 
     public void OnTouchDragEnd(TouchObject touchRaycastHit)
