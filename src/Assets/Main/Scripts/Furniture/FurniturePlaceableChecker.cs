@@ -93,23 +93,23 @@ public class FurniturePlaceableChecker : MonoBehaviour
     {
         if (Center)
         {
-            Destroy(Center);
+            DestroyImmediate(Center);
         }
         if (LeftBackConner)
         {
-            Destroy(LeftBackConner);
+            DestroyImmediate(LeftBackConner);
         }
         if (RightBackConner)
         {
-            Destroy(RightBackConner);
+            DestroyImmediate(RightBackConner);
         }
         if (LeftFrontConner)
         {
-            Destroy(LeftFrontConner);
+            DestroyImmediate(LeftFrontConner);
         }
         if (RightFrontConner)
         {
-            Destroy(RightFrontConner);
+            DestroyImmediate(RightFrontConner);
         }
         if (!Center)
         {
@@ -364,7 +364,7 @@ public class FurniturePlaceableChecker : MonoBehaviour
         if (!float.IsNaN(leftDis))
             floatList.Add(leftDis);
 
-        float minvalue = floatList.Min();
+        float minvalue = floatList.DefaultIfEmpty(float.NaN).Min();
         
         if (minvalue == forwardDis)
         {
@@ -386,7 +386,7 @@ public class FurniturePlaceableChecker : MonoBehaviour
                     }
                 }
 
-                minvalue = floatList.Min();
+                minvalue = floatList.DefaultIfEmpty(float.NaN).Min();
             }
         }
         if (minvalue == backwardDis)
@@ -410,7 +410,7 @@ public class FurniturePlaceableChecker : MonoBehaviour
                 }
                 
             }
-            minvalue = floatList.Min();
+            minvalue = floatList.DefaultIfEmpty(float.NaN).Min();
         }
         if (minvalue == rightDis)
         {
@@ -432,7 +432,7 @@ public class FurniturePlaceableChecker : MonoBehaviour
                     }
                 }
             }
-            minvalue = floatList.Min();
+            minvalue = floatList.DefaultIfEmpty(float.NaN).Min();
         }
         if (minvalue == leftDis)
         {
