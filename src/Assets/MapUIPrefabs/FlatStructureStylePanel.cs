@@ -167,6 +167,8 @@ public class FlatStructureStylePanel : MonoBehaviour
             catList = LoadContext("lang - WallNormal");
         }
 
+        SelectedFloorData = null;
+        SelectedMaterialData = null;
         foreach (Transform child in MaterialContent)
         {
             Destroy(child.gameObject);
