@@ -119,7 +119,7 @@ namespace Game.Tests
             Assert.Equal(L("UserRegistered"), lv.RegisterMsg.text);
             Assert.Equal(L("UserRegistered"), lv.VerifyEmailTitle_land.text);
             var user = StubServer.Current.Accounts[email];
-            Assert.Equal(("New User", "+85261234567", false), (user.Name, user.Phone, user.Verified));
+            Assert.Equal(("New User", "Acme", "+85261234567", false), (user.Name, user.Company, user.Phone, user.Verified));
 
             string first = user.Code;
             app.Run($"click \"{Ver}Resend\"");

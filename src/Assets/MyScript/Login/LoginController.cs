@@ -213,6 +213,12 @@ public class LoginController : Controller
             lv.VerifyEmailTitle_land.text = VersionSelect.Instance.GetLocalizedString("EmailNotVerified","Login");
             lv.VerifyEmailPanel_land.gameObject.SetActive(true);
         }
+        else if (www.result != UnityWebRequest.Result.Success)
+        {
+            lv.LoginBtn_land.interactable = true;
+            lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
+            lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
+        }
         else
         {
             
@@ -293,6 +299,12 @@ public class LoginController : Controller
             lv.LoginSendOTPBtn_land.interactable = true;
             lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("InvalidOTP", "Login");
             lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("InvalidOTP", "Login");
+        }
+        else if (www.result != UnityWebRequest.Result.Success)
+        {
+            lv.LoginSendOTPBtn_land.interactable = true;
+            lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
+            lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
         }
         else
         {
@@ -680,7 +692,7 @@ public class LoginController : Controller
         jparam.Add("password", pw);
         jparam.Add("phone", "+852" + phone.ToString());
         jparam.Add("name", name);
-        jparam.Add("companyName", name);
+        jparam.Add("companyName", companyname);
 
 
         string url = AppConfig.DecoAIAWSAPIRoot + "/auth/register";
