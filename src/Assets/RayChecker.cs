@@ -31,7 +31,7 @@ public class RayChecker : MonoBehaviour
             }
 
             // 물체가 아래로 향했을 때
-            this.transform.localRotation = Quaternion.Euler(80 + internalOffset, 0, 0);
+            this.transform.localRotation = Quaternion.Euler(80 - internalOffset, 0, 0);
             if (Physics.Raycast(this.transform.position, this.transform.forward, out hit, Mathf.Infinity, layerMask))
             {
                 if (target == hit.transform.gameObject)
@@ -43,7 +43,7 @@ public class RayChecker : MonoBehaviour
 
 
             // 물체가 옆으로 향했을 때
-            this.transform.localRotation = Quaternion.Euler(80 + internalOffset, 90, 90);
+            this.transform.localRotation = Quaternion.Euler(80 - internalOffset, 90, 90);
             if (Physics.Raycast(this.transform.position, this.transform.forward, out hit, Mathf.Infinity, layerMask))
             {
                 if (target == hit.transform.gameObject)
