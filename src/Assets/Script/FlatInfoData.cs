@@ -158,13 +158,16 @@ public class FlatInfoData : MonoBehaviour
             }
             else if (LayerMask.LayerToName(floor.layer) == "Wall")
             {
+                if (!floor.GetComponent<MeshRenderer>())
+                    continue;
                 foreach (var wallMat in floor.GetComponent<MeshRenderer>().materials)
                 {
-                    switch (wallMat.name.ToLower())
+                    switch (wallMat.name.ToLower().Replace(" (instance)", ""))
                     {
                         case "livingroom" or "bedroom" or "bathroom" or "kitchen" or "officeroom" or "meetingroom" or "serverroom" or "publictoilet": break;
                         default:
-                            uselessPart.Add(floor);
+                            if (!uselessPart.Contains(floor))
+                                uselessPart.Add(floor);
                             break;
                     }
                 }
