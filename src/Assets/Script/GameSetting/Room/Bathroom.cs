@@ -33,7 +33,7 @@ public class Bathroom : Room
             Debug.Log("Get opside wall " + Hit.transform.name);
             opSideWallReferencePoint.transform.position = Hit.point;
             opSideWallReferencePoint.transform.forward = Hit.normal;
-            opSideWallReferencePoint.transform.Translate(-opSideWallReferencePoint.transform.forward * .3f);
+            opSideWallReferencePoint.transform.Translate(-opSideWallReferencePoint.transform.forward * .3f, Space.World);
             rareReferencePoint.transform.position = Hit.point;
             rareReferencePoint.transform.forward = Hit.normal;
 
@@ -46,7 +46,6 @@ public class Bathroom : Room
         {
             Debug.Log("Get floor " + Hit2.transform.name);
             SetNewFurniture(ref Basin, basin, Hit2);
-            Basin = basin;
             Debug.Log("now Basin is " + basin.name);
         }
         else
@@ -67,20 +66,19 @@ public class Bathroom : Room
         bool isLeftSite = false;
         if (leftDistance > rightDistance)
         {
-            rareReferencePoint.transform.Translate(-opSideWallReferencePoint.transform.right * .75f);
+            rareReferencePoint.transform.Translate(-opSideWallReferencePoint.transform.right * .75f, Space.World);
         }
         else
         {
             isLeftSite = true;
-            rareReferencePoint.transform.Translate(opSideWallReferencePoint.transform.right * .75f);
+            rareReferencePoint.transform.Translate(opSideWallReferencePoint.transform.right * .75f, Space.World);
 
         }
-        rareReferencePoint.transform.Translate(-opSideWallReferencePoint.transform.forward * 0.5f);
+        rareReferencePoint.transform.Translate(-opSideWallReferencePoint.transform.forward * 0.5f, Space.World);
         if (Physics.Raycast(rareReferencePoint.transform.position, -rareReferencePoint.transform.up, out RaycastHit Hit6, Mathf.Infinity, groundlayer))
         {
             Debug.Log("Get floor " + Hit6.transform.name);
             SetNewFurniture(ref Toilet, toilet, Hit6);
-            Toilet = toilet;
             Debug.Log("now Toilet is " + toilet.name);
         }
         else
@@ -94,7 +92,7 @@ public class Bathroom : Room
                 Debug.Log("after Toilet right space " + Hit7.distance);
                 if (Hit7.distance >= 1.2f)
                 {
-                    rareReferencePoint.transform.Translate(rareReferencePoint.transform.right * 1f);
+                    rareReferencePoint.transform.Translate(rareReferencePoint.transform.right * 1f, Space.World);
                 }
             }
         }
@@ -105,7 +103,7 @@ public class Bathroom : Room
                 Debug.Log("after Toilet left space " + Hit8.distance);
                 if (Hit8.distance >= 1.2f)
                 {
-                    rareReferencePoint.transform.Translate(-rareReferencePoint.transform.right * 1f);
+                    rareReferencePoint.transform.Translate(-rareReferencePoint.transform.right * 1f, Space.World);
                 }
             }
         }
@@ -120,17 +118,17 @@ public class Bathroom : Room
             Debug.LogError(" Tub design ERROR " + tub.name);
 
         }
-        if (!tub)
+        if (!Tub && Toilet)
         {
             Debug.Log("place Tub fail");
-            rareReferencePoint.transform.position = new Vector3(toilet.transform.position.x,1f,toilet.transform.position.z);
+            rareReferencePoint.transform.position = new Vector3(Toilet.transform.position.x,1f,Toilet.transform.position.z);
             // ray check
             if (Physics.Raycast(rareReferencePoint.transform.position, rareReferencePoint.transform.forward, out RaycastHit Hit10, Mathf.Infinity, wallandfloorlayer))
             {
                 Debug.Log("after Toilet left space " + Hit10.distance);
                 if (Hit10.distance >= 1.2f)
                 {
-                    rareReferencePoint.transform.Translate(-rareReferencePoint.transform.forward* (Hit10.distance*.9f));
+                    rareReferencePoint.transform.Translate(-rareReferencePoint.transform.forward* (Hit10.distance*.9f), Space.World);
                 }
             }
             if (Physics.Raycast(rareReferencePoint.transform.position, -rareReferencePoint.transform.up, out RaycastHit Hit11, Mathf.Infinity, groundlayer))
