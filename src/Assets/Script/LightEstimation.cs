@@ -37,7 +37,7 @@ public class LightEstimation : MonoBehaviour
 
         if (args.lightEstimation.averageColorTemperature.HasValue)
         {
-            mLight.colorTemperature = args.lightEstimation.averageColorTemperature.Value * 5f;
+            mLight.colorTemperature = args.lightEstimation.averageColorTemperature.Value;
         }
 
         if (args.lightEstimation.colorCorrection.HasValue)
