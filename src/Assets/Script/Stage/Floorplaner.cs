@@ -290,7 +290,7 @@ public class Floorplaner : MonoBehaviour
         }
 
         //RenameFloorslab
-        if (FloorplanerController.Instance == null || (FloorplanerController.Instance != null && FloorplanerController.Instance.NowDrawStep == FloorplanerController.DrawStep.Editing && LoadedJSON["Rooms"] != null))
+        if ((FloorplanerController.Instance == null || (FloorplanerController.Instance != null && FloorplanerController.Instance.NowDrawStep == FloorplanerController.DrawStep.Editing)) && LoadedJSON != null && LoadedJSON["Rooms"] != null)
         {
             List<string> renamedTypeList = new List<string>();
             foreach (JSONObject room in (JSONArray)LoadedJSON["Rooms"])
