@@ -277,7 +277,7 @@ public class Room
         Debug.LogError($"CopyFurnitureList {fuList.Count}");
         foreach(Furniture source in fuList)
         {
-            GameObject newOne = AddNewFurniture(source.FollowFurnitureBtn,null, Furniture.SelectedFurniture, "near");
+            GameObject newOne = AddNewFurniture(source.FollowFurnitureBtn, null, null, "", null, source is WallObject ? "wall" : source is CeilingObject ? "ceiling" : "");
             newOne.transform.localPosition = source.transform.localPosition;
             newOne.transform.localRotation = source.transform.localRotation;
         }
@@ -456,20 +456,30 @@ public class Room
         if (copyBy != null)
         {
             Debug.LogError(copyMethod);
+            Furniture old = f;
             if (copyBy is WallObject)
             {
-                Object.Destroy(copy.GetComponent<Furniture>());
+                Object.Destroy(f);
                 f = copy.AddComponent<WallObject>();
             }
             else if (copyBy is CeilingObject)
             {
-                Object.Destroy(copy.GetComponent<Furniture>());
+                Object.Destroy(f);
                 f = copy.AddComponent<CeilingObject>();
             }
 
-            copy.GetComponent<Furniture>().ByRoom = copyBy.ByRoom;
-            copy.GetComponent<Furniture>().Floors = copyBy.ByRoom.GetFloorList();
-            copy.GetComponent<Furniture>().Walls = copyBy.ByRoom.GetWallList();
+            if (f != old)
+            {
+                FurnitureList.Remove(old);
+                f.box = box;
+                f.FollowFurnitureBtn = fb;
+                f.ForAR = false;
+                FurnitureList.Add(f);
+            }
+
+            f.ByRoom = copyBy.ByRoom;
+            f.Floors = copyBy.ByRoom.GetFloorList();
+            f.Walls = copyBy.ByRoom.GetWallList();
 
 
             copy.transform.position = copyBy.transform.position;
