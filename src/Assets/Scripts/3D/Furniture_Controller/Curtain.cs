@@ -52,6 +52,7 @@ public class Curtain : MonoBehaviour
     public  Bounds GetBounds()
     {
         bound = new Bounds();
+        bool hasBound = false;
         if (GetComponentInChildren<MeshRenderer>())
         {
             foreach (var item in GetComponentsInChildren<MeshRenderer>())
@@ -59,7 +60,7 @@ public class Curtain : MonoBehaviour
                 if (!item.GetComponent<Furniture>()
                     && !item.gameObject.name.ToLower().Contains("shadow")
                     && !item.material.name.ToLower().Contains("shadow"))
-                    bound.Encapsulate(item.bounds);
+                    EncapsulateBound(ref hasBound, item.bounds);
             }
         }
         if (GetComponentInChildren<SkinnedMeshRenderer>())
@@ -74,13 +75,26 @@ public class Curtain : MonoBehaviour
                         _scaled = true;
                         _scaledOffset = item.transform.localScale.x;
                     }
-                    bound.Encapsulate(item.sharedMesh.bounds);
+                    EncapsulateBound(ref hasBound, item.sharedMesh.bounds);
                 }
             }
         }
 
 
         return bound;
+    }
+
+    private void EncapsulateBound(ref bool hasBound, Bounds b)
+    {
+        if (hasBound)
+        {
+            bound.Encapsulate(b);
+        }
+        else
+        {
+            bound = b;
+            hasBound = true;
+        }
     }
 
     public void Interactive()
