@@ -111,7 +111,7 @@ public class Door : MonoBehaviour, ITouchable, ITouchHandler
         {
             CamPoint.position = new Vector3(hit.point.x, 0.2f, hit.point.z);
             CamPoint.LookAt(new Vector3(DoorBounds.center.x,DoorBounds.center.y - 0.2f,DoorBounds.center.z));
-            if (!Physics.Raycast(CamPoint.position, Detector.forward, out hit, Vector3.Distance(CamPoint.position, DoorBounds.center), room))
+            if (!Physics.Raycast(CamPoint.position, DoorBounds.center - CamPoint.position, out hit, Vector3.Distance(CamPoint.position, DoorBounds.center), room))
             {
                 return;
             }
@@ -121,7 +121,7 @@ public class Door : MonoBehaviour, ITouchable, ITouchHandler
         {
             CamPoint.position = new Vector3(hit.point.x, 0.2f, hit.point.z);
             CamPoint.LookAt(new Vector3(DoorBounds.center.x,DoorBounds.center.y - 0.2f,DoorBounds.center.z));
-            if (!Physics.Raycast(CamPoint.position, Detector.forward, out hit, Vector3.Distance(CamPoint.position, DoorBounds.center), room))
+            if (!Physics.Raycast(CamPoint.position, DoorBounds.center - CamPoint.position, out hit, Vector3.Distance(CamPoint.position, DoorBounds.center), room))
             {
                 return;
             }
@@ -204,7 +204,7 @@ public class Door : MonoBehaviour, ITouchable, ITouchHandler
         }
         BoxCollider col = gameObject.AddComponent<BoxCollider>();
         col.size = DoorBounds.size;
-        if(transform.forward.x < 0)
+        if(Mathf.Abs(transform.forward.x) > Mathf.Abs(transform.forward.z))
         {
             col.size =new Vector3( DoorBounds.size.z,DoorBounds.size.y,DoorBounds.size.x);
         }
