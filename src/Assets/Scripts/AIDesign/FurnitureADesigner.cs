@@ -699,7 +699,7 @@ public class FurniturePlaceDesigner
                 linedWall = null;
             }
 
-            if (checkedDinWall == null)
+            if (checkedDinWall == null && !checkLastHalf)
             {
                 Debug.LogError("checkedDinWall == null reCheck");
                 checkLastHalf = true;
@@ -1970,7 +1970,7 @@ public class FurniturePlaceDesigner
             if (Livingroom["DinningSits"])
             {
                 int i = 0;
-                foreach (KeyValuePair<string, JSONNode> DSt in jsonData["DinningSits"].AsArray)
+                foreach (KeyValuePair<string, JSONNode> DSt in Livingroom["DinningSits"].AsArray)
                 {
                     JSONObject DS = (JSONObject)DSt;
 
@@ -2165,12 +2165,15 @@ public class FurniturePlaceDesigner
             JSONObject rm = new JSONObject();
             rm.Add("Name", item.RoomName);
             JSONObject bedroomposit = new JSONObject();
-            bedroomposit.Add("bedPosx", item.Bed.transform.position.x);
-            bedroomposit.Add("bedPosy", item.Bed.transform.position.y);
-            bedroomposit.Add("bedPosz", item.Bed.transform.position.z);
-            bedroomposit.Add("bedRox", item.Bed.transform.rotation.eulerAngles.x);
-            bedroomposit.Add("bedRoy", item.Bed.transform.rotation.eulerAngles.y);
-            bedroomposit.Add("bedRoz", item.Bed.transform.rotation.eulerAngles.z);
+            if (item.Bed != null)
+            {
+                bedroomposit.Add("bedPosx", item.Bed.transform.position.x);
+                bedroomposit.Add("bedPosy", item.Bed.transform.position.y);
+                bedroomposit.Add("bedPosz", item.Bed.transform.position.z);
+                bedroomposit.Add("bedRox", item.Bed.transform.rotation.eulerAngles.x);
+                bedroomposit.Add("bedRoy", item.Bed.transform.rotation.eulerAngles.y);
+                bedroomposit.Add("bedRoz", item.Bed.transform.rotation.eulerAngles.z);
+            }
             if (item.Table != null)
             {
                 bedroomposit.Add("tablePosx", item.Table.transform.position.x);
@@ -2272,20 +2275,20 @@ public class FurniturePlaceDesigner
         {
             LivSet.DiningTable.gameObject.SetActive(state);
         }
-        if (LivSet.DiningChair[0])
+        if (LivSet.DiningChair.Count > 0 && LivSet.DiningChair[0])
         {
 
             LivSet.DiningChair[0].gameObject.SetActive(state);
         }
-        if (LivSet.DiningChair[1])
+        if (LivSet.DiningChair.Count > 1 && LivSet.DiningChair[1])
         {
             LivSet.DiningChair[1].gameObject.SetActive(state);
         }
-        if (LivSet.DiningChair[2])
+        if (LivSet.DiningChair.Count > 2 && LivSet.DiningChair[2])
         {
             LivSet.DiningChair[2].gameObject.SetActive(state);
         }
-        if (LivSet.DiningChair[3])
+        if (LivSet.DiningChair.Count > 3 && LivSet.DiningChair[3])
         {
             LivSet.DiningChair[3].gameObject.SetActive(state);
         }
