@@ -201,7 +201,7 @@ public static class AppConfig
             return "pc";
         }
     }
-    public static Color HomeyGreen { get { return new Color(1, 187, 176); } }
+    public static Color HomeyGreen { get { return new Color32(1, 187, 176, 255); } }
     public static Color HomeyCatSelectedGreen { get { return new Color32(99, 229, 220, 255); } }//#63E5DC
     public static GameObject PointEffect { get { return Resources.Load<GameObject>("UIPrefabs/PointEffect"); } }
     public static string DesignsDir
