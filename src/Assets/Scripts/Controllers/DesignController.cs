@@ -25,7 +25,7 @@ public partial class DesignController : Controller
         }
         else
         {
-            textstr = new string[]{};
+            textstr = new string[]{""};
             pricestr = "";           
         }
 
@@ -43,8 +43,8 @@ public partial class DesignController : Controller
             ((Component)dlc.dlv.FurnitureWindow.Find("Price")).GetComponent<Text>().text = "$ " + pricestr;
         }
         
-        ((Component)dv.FurnitureWindow.Find("Detail")).GetComponent<Text>().text = _fd.detail;
-        ((Component)dlc.dlv.FurnitureWindow.Find("Detail")).GetComponent<Text>().text = _fd.detail;
+        ((Component)dv.FurnitureWindow.Find("Detail")).GetComponent<Text>().text = _fd != null ? _fd.detail : "";
+        ((Component)dlc.dlv.FurnitureWindow.Find("Detail")).GetComponent<Text>().text = _fd != null ? _fd.detail : "";
         
         StartCoroutine(_b.DownloadFurnitureTexture(_fd,((Component)dv.FurnitureWindow.Find("Img")).GetComponent<Image>()));
         StartCoroutine(_b.DownloadFurnitureTexture(_fd,((Component)dlc.dlv.FurnitureWindow.Find("Img")).GetComponent<Image>()));
@@ -196,8 +196,8 @@ public partial class DesignController : Controller
             _ctrlPanel.Find("LockBtn/highlight").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
             Furniture.SelectedFurniture.IsLock = !Furniture.SelectedFurniture.IsLock;
             _ctrlPanel.GetComponentInChildren<Slider>(true).interactable = !Furniture.SelectedFurniture.IsLock;
-            _ctrlPanel.Find("RoRight45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
-            _ctrlPanel.Find("RoLeft45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
+            _ctrlPanel.Find("RoRight45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock && !(Furniture.SelectedFurniture is WallObject));
+            _ctrlPanel.Find("RoLeft45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock && !(Furniture.SelectedFurniture is WallObject));
             _ctrlPanel.Find("RoSlider").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
             
             dv.PopupMenu_Furniture_Full.Find("BG/ReplaceBtn/dim").gameObject.SetActive(Furniture.SelectedFurniture.IsLock);
@@ -243,8 +243,8 @@ public partial class DesignController : Controller
         });
         
         firststuck = true;
-        _ctrlPanel.Find("RoRight45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
-        _ctrlPanel.Find("RoLeft45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
+        _ctrlPanel.Find("RoRight45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock && !(Furniture.SelectedFurniture is WallObject));
+        _ctrlPanel.Find("RoLeft45Btn").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock && !(Furniture.SelectedFurniture is WallObject));
         _ctrlPanel.Find("RoSlider").gameObject.SetActive(!Furniture.SelectedFurniture.IsLock);
         dv.PopupMenu_Furniture_Full.Find("BG/ReplaceBtn/dim").gameObject.SetActive(Furniture.SelectedFurniture.IsLock);
 

@@ -360,7 +360,10 @@ public partial class DesignController : Controller
                 RaycastHit seeSightHit;
                 if (Physics.Raycast(RayReference.position, RayReference.forward, out seeSightHit, float.PositiveInfinity))
                 {
-                    hasSeeDoor = seeSightHit.transform.gameObject == item.transform.gameObject;
+                    if (seeSightHit.transform.gameObject == item.transform.gameObject)
+                    {
+                        hasSeeDoor = true;
+                    }
                 }
             }
             if (hasSeeDoor)
