@@ -163,8 +163,8 @@ public class SetCamera_LandscapeSubController : SubController
 
         if (width > 669)
         {
-            float ratio = 669f / width;
-            dlv.CameraPreview.GetComponent<RectTransform>().sizeDelta = new Vector2(669, height * ratio);
+            float ratio = Mathf.Min(669f / width, 399f / height);
+            dlv.CameraPreview.GetComponent<RectTransform>().sizeDelta = new Vector2(width * ratio, height * ratio);
         }
         else if (height > 399)
         {
