@@ -38,6 +38,10 @@ public class SetCameraSubController : SubController
         {
             Destroy(TopCam.gameObject);
         }
+        foreach (RoomCamera cam in CameraList)
+        {
+            Destroy(cam.gameObject);
+        }
         CameraList.Clear();
         sclm.ClearData();
     }
@@ -86,7 +90,7 @@ public class SetCameraSubController : SubController
             obj.transform.position = new Vector3(float.Parse(item["Position"]["x"]), float.Parse(item["Position"]["y"]), float.Parse(item["Position"]["z"]));
             obj.transform.rotation = Quaternion.Euler(float.Parse(item["Rotation"]["x"]), float.Parse(item["Rotation"]["y"]), float.Parse(item["Rotation"]["z"]));
             obj.GetComponentInChildren<Camera>().transform.rotation = Quaternion.Euler(float.Parse(item["Rotation"]["xin"]), float.Parse(item["Rotation"]["yin"]), float.Parse(item["Rotation"]["zin"]));
-            obj.GetComponentInChildren<Camera>().fieldOfView = float.Parse(item["Fov"]);
+            obj.GetComponentInChildren<Camera>().focalLength = float.Parse(item["Fov"]);
             cam.Fov = int.Parse(item["Fov"]);
             cam.Height = int.Parse(item["Height"]);
             cam.Width = int.Parse(item["Width"]);
