@@ -458,7 +458,15 @@ public class FloorplanerWall : MonoBehaviour, ITouchable, ITouchHandler
 
 		for (int i = 0; i <= WallOpenings.Count; i++)
 		{
-			if (i == 0)
+			if (i == 0 && WallOpenings.Count == 0)
+			{
+				GameObject fragment = CreateWallFragment(
+					transform.position - transform.right * transform.localScale.x / 2,
+					transform.position + transform.right * transform.localScale.x / 2);
+				SetFragmentCornerVertices(fragment, 0, 2);
+				SetFragmentCornerVertices(fragment, 1, 3);
+			}
+			else if (i == 0)
 			{
 				Debug.Log("fragments if : i == 0");
 				SetFragmentCornerVertices(CreateWallFragment(
