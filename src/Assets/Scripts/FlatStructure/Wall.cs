@@ -718,6 +718,8 @@ public class Wall : FlatStructure
 			if (BundleRequest.isNetworkError || BundleRequest.isHttpError)
 			{
 				Debug.Log("can't download the Prefab " + md.FileID);
+				BundleRequest.Dispose();
+				GameObject.Find("ControllerContainer").GetComponent<DesignController>().SetLoadingPanel(false, "Material", true);
 				yield break;
 			}
 
@@ -1157,10 +1159,10 @@ public class Wall : FlatStructure
 					{
 						List<float> templ = new List<float>(randomRange);
 						float tk = 0f;
-						while (true)
+						while (templ.Count > 0)
 						{
 							int randomSeed = UnityEngine.Random.Range(0, templ.Count);
-							tk = randomRange[randomSeed];
+							tk = templ[randomSeed];
 
 
 
@@ -1386,6 +1388,8 @@ public class Wall : FlatStructure
 			if (BundleRequest.isNetworkError || BundleRequest.isHttpError)
 			{
 				Debug.Log("can't download the Prefab " + md.FileID);
+				BundleRequest.Dispose();
+				GameObject.Find("ControllerContainer").GetComponent<DesignController>().SetLoadingPanel(false, "Material", true);
 				yield break;
 			}
 
