@@ -133,6 +133,8 @@ public class FloorplanerWallOpening : MonoBehaviour, ITouchable, ITouchHandler
 
         this.transform.position = new Vector3(this.transform.position.x, elevation, this.transform.position.z);
 
+        Elevation = elevation;
+
         TopWallPiece.localScale = new Vector3(TopWallPiece.localScale.x, ParentWall.transform.localScale.y - Elevation - Height, TopWallPiece.localScale.z);
         TopWallPiece.position = new Vector3(TopWallPiece.position.x, (ParentWall.transform.localScale.y + Elevation + Height) / 2, TopWallPiece.position.z);
 
