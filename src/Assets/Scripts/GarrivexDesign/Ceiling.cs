@@ -46,6 +46,7 @@ public class Ceiling : FlatStructure
             if (BundleRequest.isNetworkError || BundleRequest.isHttpError)
             {
                 Debug.Log("can't download the Prefab " + md.FileID);
+                GameObject.Find("ControllerContainer").GetComponent<DesignController>().SetLoadingPanel(false, "Material", true);
                 yield break;
             }
             else
