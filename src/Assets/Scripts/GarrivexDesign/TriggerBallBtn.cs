@@ -106,6 +106,7 @@ public class TriggerBallBtn : MonoBehaviour
 
     public void OnDisable()
     {
+        if (button != null) { button.interactable = true; }
         if (HoldOn == true) { return; }
         if (isOn)
         {
