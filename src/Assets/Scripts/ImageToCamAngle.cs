@@ -147,8 +147,8 @@ public class ImageToCamAngle : MonoBehaviour
         SimpleJSON.JSONObject cameraData = new SimpleJSON.JSONObject();
         cameraData.Add("presetId", null);
         cameraData.Add("presetData", null);
-        cameraData.Add("customSensorWidth", 36);
-        cameraData.Add("customSensorHeight", 24);
+        cameraData.Add("customSensorWidth", (double)CapCam.sensorSize.x);
+        cameraData.Add("customSensorHeight", (double)CapCam.sensorSize.y);
         calibrationSettingsBase.Add("cameraData", cameraData);
         calibrationSettingsBase.Add("firstVanishingPointAxis", "xNegative");
         calibrationSettingsBase.Add("secondVanishingPointAxis", "zPositive");
@@ -157,7 +157,7 @@ public class ImageToCamAngle : MonoBehaviour
         // calibrationSettings for 1VP
         var calibrationSettings1VP = new SimpleJSON.JSONObject();
         calibrationSettings1VP.Add("principalPointMode", "Default");
-        calibrationSettings1VP.Add("absoluteFocalLength", 24);
+        calibrationSettings1VP.Add("absoluteFocalLength", (double)CapCam.focalLength);
         outputObj.Add("calibrationSettings1VP", calibrationSettings1VP);
         // calibrationSettings for 2VP
         var calibrationSettings2VP = new SimpleJSON.JSONObject();
