@@ -173,6 +173,8 @@ public class ARSceneController : Controller
         FurnitureSelected = fb.BtnFurntirueData.prefab;
         FurnitureSelected.name = fb.BtnFurntirueData.FileID;
         string category = GameObject.Find("ControllerContainer").GetComponent<MainController>().GetFurnitureCategory().Find(x => x.ID == fb.BtnFurntirueData.CategoryId).CategoryName;
+        if (FurnitureSelected.GetComponent<Furniture>() == null)
+        {
         if (category.Contains("Ceiling"))
         {
             FurnitureSelected.AddComponent<CeilingObject>();
@@ -184,6 +186,7 @@ public class ARSceneController : Controller
         else
         {
             FurnitureSelected.AddComponent<Furniture>();
+        }
         }
         Furniture f = FurnitureSelected.GetComponent<Furniture>();
         f.FollowFurnitureBtn = fb;
