@@ -227,8 +227,10 @@ public class Node : MonoBehaviour, ITouchable, ITouchHandler {
 		}
 		if(Floorplaner.Instance.OutsideNode.Contains(target)) {
 			Floorplaner.Instance.OutsideNode.Remove(target);
+			if(!Floorplaner.Instance.OutsideNode.Contains(this)) {
+				Floorplaner.Instance.OutsideNode.Add(this);
+			}
 		}
-        Floorplaner.Instance.OutsideNode.Add(this);
         isOutside = target.isOutside;
 
 		//Destroy merge target
