@@ -226,7 +226,7 @@ public class HomeController : Controller {
                         JSONObject wrapper = new JSONObject();
                         wrapper.Add("List", PlanSaveList);
                         string jsonstring = wrapper.ToString();
-                        byte[] b = System.Text.Encoding.ASCII.GetBytes(jsonstring);
+                        byte[] b = System.Text.Encoding.UTF8.GetBytes(jsonstring);
                         File.WriteAllBytes(SavedPath, b);
                         Destroy(SelectedSaveBtn);
                         HV.DeleteSavePanel_land.gameObject.SetActive(false);
@@ -891,6 +891,8 @@ public class HomeController : Controller {
             yield return new WaitForEndOfFrame();
             if (uwr.result != UnityWebRequest.Result.Success) {
                 Debug.LogError(uwr.error);
+                callback = null;
+                GetComponent<MainController>().GoHomePage();
             }
 
             uwr.downloadHandler.Dispose();
@@ -953,6 +955,8 @@ public class HomeController : Controller {
         www.SetRequestHeader("Authorization", "Bearer " + GetComponent<MainController>().HomeyPlanToken);
         yield return www.SendWebRequest();
         if (www.result != UnityWebRequest.Result.Success) {
+            fail = true;
+            HV.transform.parent.Find("BlockPanel").gameObject.SetActive(false);
         }
         else {
             JSONObject resultjson = (JSONObject)JSON.Parse(www.downloadHandler.text);
@@ -962,6 +966,7 @@ public class HomeController : Controller {
             if (string.IsNullOrEmpty(floorPlanJsonString))
             {
                 fail = true;
+                HV.transform.parent.Find("BlockPanel").gameObject.SetActive(false);
                 yield break;
             }
             JSONObject js = (JSONObject)JSON.Parse(floorPlanJsonString);
@@ -969,6 +974,7 @@ public class HomeController : Controller {
             if(js["Rooms"] == null)
             {
                 fail = true;
+                HV.transform.parent.Find("BlockPanel").gameObject.SetActive(false);
                 yield break;
             }
             fail = true;
