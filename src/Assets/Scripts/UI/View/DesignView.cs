@@ -268,8 +268,8 @@ public class DesignView : View
         DelCamPanel.Find("CancelBtn").GetComponent<Button>().onClick.AddListener(() => { _setCameraController.SetDelCamPanel(false); });
         DelCamPanel.Find("DetelBtn").GetComponent<Button>().onClick.AddListener(() => { _setCameraController.RemoveCamera(); _setCameraController.SetDelCamPanel(false); });
 
-        HeightIF.onEndEdit.AddListener((string a) => { _setCameraController.SetCameraSize(int.Parse(WidthIF.text), int.Parse(HeightIF.text)); });
-        WidthIF.onEndEdit.AddListener((string a) => { _setCameraController.SetCameraSize(int.Parse(WidthIF.text), int.Parse(HeightIF.text)); });
+        HeightIF.onEndEdit.AddListener((string a) => { int w, h; if (int.TryParse(WidthIF.text, out w) && int.TryParse(HeightIF.text, out h)) _setCameraController.SetCameraSize(w, h); });
+        WidthIF.onEndEdit.AddListener((string a) => { int w, h; if (int.TryParse(WidthIF.text, out w) && int.TryParse(HeightIF.text, out h)) _setCameraController.SetCameraSize(w, h); });
 
         FullscreenBtn.onClick.AddListener(() => { _setCameraController.SetFullScene(true); });
         CloseFullscreenBtn.onClick.AddListener(() => { _setCameraController.SetFullScene(false); });
