@@ -396,7 +396,7 @@ public partial class DesignController : Controller
         }
         if (T == 0)
         {
-            T = 1000;
+            T = 0;
         }
         float D;
         if (!float.TryParse(dv.PricingWindow.Find("DiscountPanel/DiscountIF").GetComponent<InputField>().text, out D))
