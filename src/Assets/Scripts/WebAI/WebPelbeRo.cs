@@ -452,6 +452,12 @@ public partial class WebPelbeRo : MonoBehaviour
         AsyncOperation asyncOperation = webRequest.SendWebRequest();
         while (!asyncOperation.isDone) 
             yield return null;
+        if (webRequest.result != UnityWebRequest.Result.Success)
+        {
+            LoadingPanel.gameObject.SetActive(false);
+            webRequest.Dispose();
+            yield break;
+        }
         JSONObject result = (JSONObject)JSON.Parse(webRequest.downloadHandler.text);
         string data = ((string)result["outputedImage"]).Replace("data:image/png;base64,", "");
         webRequest.uploadHandler.Dispose();
