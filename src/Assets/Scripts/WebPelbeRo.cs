@@ -375,14 +375,14 @@ public partial class WebPelbeRo : MonoBehaviour
             }
             DeepDesignStartBtn.onClick.AddListener(() =>
             {
-                DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign/Text").gameObject.SetActive(false);
-                DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign/Processing").gameObject.SetActive(true);
-                DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign").GetComponent<Button>().interactable = false;
                 if (SelectedDeepDesignIndex == 8)
                 {
                     if (DeepDesignTimePanel.GetComponent<ToggleGroup>().GetFirstActiveToggle() == null)
                         return;
                     SelectedTime = DeepDesignTimePanel.GetComponent<ToggleGroup>().GetFirstActiveToggle().gameObject.name;
+                    DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign/Text").gameObject.SetActive(false);
+                    DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign/Processing").gameObject.SetActive(true);
+                    DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign").GetComponent<Button>().interactable = false;
                     StartCoroutine(CheckCredits(AppConfig.AIEditingCost, CallComfyUI(8)));
                 }
                 else if (SelectedDeepDesignIndex == 5)
@@ -410,6 +410,9 @@ public partial class WebPelbeRo : MonoBehaviour
                         return;
                     }
                 }
+                DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign/Text").gameObject.SetActive(false);
+                DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign/Processing").gameObject.SetActive(true);
+                DeepDesignPanel.transform.Find("LeftPanel/AIDeepDesign").GetComponent<Button>().interactable = false;
                 StartCoroutine(CheckCredits(AppConfig.AIEditingCost, CallComfyUI(SelectedDeepDesignIndex)));
             });
 
