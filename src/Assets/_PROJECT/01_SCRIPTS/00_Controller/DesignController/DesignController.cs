@@ -55,7 +55,7 @@ public partial class DesignController : Controller
         fileFullPath = Path.Combine(fileFullPath, fileName);
         if (File.Exists(fileFullPath)) File.Delete(fileFullPath);
         string dataString = json.ToString();
-        byte[] bytebuf = System.Text.Encoding.ASCII.GetBytes(dataString);
+        byte[] bytebuf = System.Text.Encoding.UTF8.GetBytes(dataString);
         File.WriteAllBytes(fileFullPath, bytebuf);
         Debug.Log(fileFullPath);
         Callback.Invoke();
