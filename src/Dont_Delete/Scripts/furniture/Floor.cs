@@ -65,6 +65,8 @@ public class Floor : FlatStructure
             if (BundleRequest.isNetworkError || BundleRequest.isHttpError)
             {
                 Debug.Log("can't download the Prefab " + md.FileID);
+                GameObject.Find("ControllerContainer").
+                    GetComponent<DesignController>().SetLoadingPanel(false, "Material");
                 yield break;
             }
 
@@ -416,8 +418,8 @@ public class Floor : FlatStructure
                     {
                         List<float> list = new List<float>(BlockOffset);
                         float MaxWidth;
-                        float randomNumberX;
-                        while (true)
+                        float randomNumberX = BlockOffset[0];
+                        while (list.Count > 0)
                         {
                             var randomBlos = UnityEngine.Random.Range(0, list.Count);
 
