@@ -342,9 +342,9 @@ public partial class DesignController : Controller
                 RaycastHit seeSightHit;
                 if (Physics.Raycast(RayReference.position, RayReference.forward, out seeSightHit, float.PositiveInfinity))
                 {
-                    hasSeeWindow = seeSightHit.transform.gameObject == item.transform.gameObject;
-                    if (hasSeeWindow)
+                    if (seeSightHit.transform.gameObject == item.transform.gameObject)
                     {
+                        hasSeeWindow = true;
                         seeDuoWindowNum++;
                     }
                 }
