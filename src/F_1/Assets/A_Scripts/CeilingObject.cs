@@ -69,7 +69,7 @@ public class CeilingObject : Furniture
             if (Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, (int)MovementMask)) {
                 Furniture.SnappedInfo snappedPosition = GetSnappedPosition(hitInfo.point);
                 if (snappedPosition.Snapped) {
-                    if (Physics.Raycast(new Vector3(snappedPosition.SnappedPosition.x, snappedPosition.SnappedPosition.y + 0.5f, snappedPosition.SnappedPosition.z), -transform.up, out var floorHitInfo, float.PositiveInfinity, (int)MovementMask)) {
+                    if (Physics.Raycast(new Vector3(snappedPosition.SnappedPosition.x, snappedPosition.SnappedPosition.y + 0.5f, snappedPosition.SnappedPosition.z), -transform.up, out var floorHitInfo, float.PositiveInfinity, (int)(1 << 8))) {
 
                         if (floorHitInfo.transform.gameObject == ByRoom.GetFloorList()[0].ByObject) {
                             transform.position = snappedPosition.SnappedPosition;
@@ -94,7 +94,7 @@ public class CeilingObject : Furniture
                 if (Physics.Raycast(hitInfo.point, Vector3.up, out var roofHit, float.PositiveInfinity, (int)MovementMask)) {
                     Furniture.SnappedInfo snappedPosition = GetSnappedPosition(roofHit.point);
                     if (snappedPosition.Snapped) {
-                        if (Physics.Raycast(new Vector3(snappedPosition.SnappedPosition.x, snappedPosition.SnappedPosition.y + 0.5f, snappedPosition.SnappedPosition.z), -transform.up, out var floorHitInfo, float.PositiveInfinity, (int)MovementMask)) {
+                        if (Physics.Raycast(new Vector3(snappedPosition.SnappedPosition.x, snappedPosition.SnappedPosition.y + 0.5f, snappedPosition.SnappedPosition.z), -transform.up, out var floorHitInfo, float.PositiveInfinity, (int)(1 << 8))) {
                             if (floorHitInfo.transform.gameObject == ByRoom.GetFloorList()[0].ByObject) {
                                 transform.position = snappedPosition.SnappedPosition;
                                 return;
