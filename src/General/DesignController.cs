@@ -269,6 +269,7 @@ public partial class DesignController : Controller {
         ((DesignModel)_myData).DoorList = new List<Door>();
         NoFunctionDoorGiz = new GameObject("NoFunctionDoorGiz");
         foreach (var gameObj in FindObjectsOfType<GameObject>(true)) {
+            if (gameObj == null) continue;
             if (gameObj.GetComponent<ITouchableUI>() == null &&
                 LayerMask.LayerToName(gameObj.layer) != "UI" &&
                 LayerMask.LayerToName(gameObj.layer) != "Mirror" &&
