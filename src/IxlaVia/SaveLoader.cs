@@ -4,6 +4,7 @@ using SimpleJSON;
 using System.Collections;
 using System.Linq;
 using System;
+using System.Globalization;
 using UnityEngine.UI;
 using System.Security.Cryptography;
 using UnityEngine.Rendering;
@@ -387,8 +388,8 @@ public class SaveLoader
             foreach (JSONObject fur in roomjson["FurnitureData"].AsArray)
             {
                 var furgroup = RoomFurnitureSaveSlot.Find(x => x.FileID == fur["name"]);
-                Vector3 pos = new Vector3(float.Parse((string)fur["posx"]), float.Parse((string)fur["posy"]), float.Parse((string)fur["posz"]));
-                Quaternion rot = Quaternion.Euler(float.Parse((string)fur["rox"]), float.Parse((string)fur["roy"]), float.Parse((string)fur["roz"]));
+                Vector3 pos = new Vector3(float.Parse((string)fur["posx"], CultureInfo.InvariantCulture), float.Parse((string)fur["posy"], CultureInfo.InvariantCulture), float.Parse((string)fur["posz"], CultureInfo.InvariantCulture));
+                Quaternion rot = Quaternion.Euler(float.Parse((string)fur["rox"], CultureInfo.InvariantCulture), float.Parse((string)fur["roy"], CultureInfo.InvariantCulture), float.Parse((string)fur["roz"], CultureInfo.InvariantCulture));
                 if (furgroup == null)
                 {
                     var frs = new FurnitureSaveSlot((string)fur["name"]);
@@ -421,10 +422,10 @@ public class SaveLoader
                 Action action = () =>
                 {
                     var window = wid.AddCurtain(btn);
-                    window.transform.position = new Vector3(float.Parse((string)win["posx"]), float.Parse((string)win["posy"]), float.Parse((string)win["posz"]));
-                    window.transform.forward = new Vector3(float.Parse((string)win["forwardx"]), float.Parse((string)win["forwardy"]), float.Parse((string)win["forwardz"]));
-                    window.transform.localScale = new Vector3(float.Parse((string)win["scalex"]), float.Parse((string)win["scaley"]), float.Parse((string)win["scalez"]));
-                    window.transform.rotation = Quaternion.Euler(float.Parse((string)win["rox"]), float.Parse((string)win["roy"]), float.Parse((string)win["roz"]));
+                    window.transform.position = new Vector3(float.Parse((string)win["posx"], CultureInfo.InvariantCulture), float.Parse((string)win["posy"], CultureInfo.InvariantCulture), float.Parse((string)win["posz"], CultureInfo.InvariantCulture));
+                    window.transform.forward = new Vector3(float.Parse((string)win["forwardx"], CultureInfo.InvariantCulture), float.Parse((string)win["forwardy"], CultureInfo.InvariantCulture), float.Parse((string)win["forwardz"], CultureInfo.InvariantCulture));
+                    window.transform.localScale = new Vector3(float.Parse((string)win["scalex"], CultureInfo.InvariantCulture), float.Parse((string)win["scaley"], CultureInfo.InvariantCulture), float.Parse((string)win["scalez"], CultureInfo.InvariantCulture));
+                    window.transform.rotation = Quaternion.Euler(float.Parse((string)win["rox"], CultureInfo.InvariantCulture), float.Parse((string)win["roy"], CultureInfo.InvariantCulture), float.Parse((string)win["roz"], CultureInfo.InvariantCulture));
                 };
                 designController.StartCoroutine(btn.DownloadFurntiure(action, false));
             }
