@@ -21,6 +21,7 @@ public class LinedWalls
     public Vector3 GetCenterPoint()
     {
         Bounds combinedBounds = new Bounds();
+        if (Walllist.Count > 0) combinedBounds = Walllist[0].ByObject.GetComponent<Renderer>().bounds;
         foreach(var wall in Walllist)
         {
             combinedBounds.Encapsulate(wall.ByObject.GetComponent<Renderer>().bounds);
