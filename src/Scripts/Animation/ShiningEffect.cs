@@ -7,7 +7,7 @@ public class ShiningEffect : MonoBehaviour
 {
     private Material[] materials;
     bool adding = false;
-    bool run = false;
+    bool run = true;
 
     void Start()
     {
@@ -17,6 +17,11 @@ public class ShiningEffect : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (!run)
+        {
+            return;
+        }
+
         Color color = gameObject.GetComponent<Image>().color;
 
         float tempVal = color.a;
