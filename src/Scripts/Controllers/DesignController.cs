@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Networking;
@@ -258,10 +259,10 @@ public partial class DesignController : Controller
             JSONObject camRoot = (JSONObject)kvp.Value;
             if (camRoot["Name"].ToString().Contains(roomName))
             {
-                CameraArray.position = new Vector3(float.Parse((string)camRoot["Position"]["x"]), 1.5f, float.Parse((string)camRoot["Position"]["z"]));
-                CameraArray.rotation = Quaternion.Euler(float.Parse((string)camRoot["Rotation"]["x"]), float.Parse((string)camRoot["Rotation"]["y"]), float.Parse((string)camRoot["Rotation"]["z"]));
-                CameraArray.GetComponentInChildren<Camera>().transform.rotation = Quaternion.Euler(float.Parse((string)camRoot["Rotation"]["xin"]), float.Parse((string)camRoot["Rotation"]["yin"]), float.Parse((string)camRoot["Rotation"]["zin"]));
-                CameraArray.GetComponentInChildren<Camera>().fieldOfView = float.Parse((string)camRoot["Fov"]);
+                CameraArray.position = new Vector3(float.Parse((string)camRoot["Position"]["x"], CultureInfo.InvariantCulture), 1.5f, float.Parse((string)camRoot["Position"]["z"], CultureInfo.InvariantCulture));
+                CameraArray.rotation = Quaternion.Euler(float.Parse((string)camRoot["Rotation"]["x"], CultureInfo.InvariantCulture), float.Parse((string)camRoot["Rotation"]["y"], CultureInfo.InvariantCulture), float.Parse((string)camRoot["Rotation"]["z"], CultureInfo.InvariantCulture));
+                CameraArray.GetComponentInChildren<Camera>().transform.rotation = Quaternion.Euler(float.Parse((string)camRoot["Rotation"]["xin"], CultureInfo.InvariantCulture), float.Parse((string)camRoot["Rotation"]["yin"], CultureInfo.InvariantCulture), float.Parse((string)camRoot["Rotation"]["zin"], CultureInfo.InvariantCulture));
+                CameraArray.GetComponentInChildren<Camera>().fieldOfView = float.Parse((string)camRoot["Fov"], CultureInfo.InvariantCulture);
                 break;
             }
         }
