@@ -82,7 +82,7 @@ public class DesignModel : Model
         "Paint","WallPaper"
     };
     public string[] ceilingArray_chit = new string[]{
-        "磁磚", "石材"
+        "油漆","牆紙"
     };
 
     public string[] FloorNormalArray{
