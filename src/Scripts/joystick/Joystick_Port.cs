@@ -291,7 +291,7 @@ public class Joystick_Port : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		{
 			if (Physics.Raycast(camTransform.position, -camTransform.forward, out RaycastHit hit, 0.4f))
 			{
-				if (hit.transform.gameObject.GetComponent<Door>())
+				if (hit.transform.gameObject.GetComponentInParent<Door>())
 				{
 					if (hit.transform.gameObject.GetComponentInParent<Door>().IsMainDoor)
 					{
