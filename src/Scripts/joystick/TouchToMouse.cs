@@ -17,19 +17,21 @@ public class TouchToMouse : MonoBehaviour {
         }
         else if (Input.GetMouseButtonUp(0))
         {
+            var temp = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+            var previous = lastFakeTouch != null ? lastFakeTouch.position : temp;
             lastFakeTouch = new TouchCreator();
             lastFakeTouch.phase = TouchPhase.Ended;
-            var temp = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-            lastFakeTouch.deltaPosition = temp - lastFakeTouch.position;
+            lastFakeTouch.deltaPosition = temp - previous;
             lastFakeTouch.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             lastFakeTouch.fingerId = 1;
         }
         else if (Input.GetMouseButton(0))
         {
+            var temp = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+            var previous = lastFakeTouch != null ? lastFakeTouch.position : temp;
             lastFakeTouch = new TouchCreator();
             lastFakeTouch.phase = TouchPhase.Moved;
-            var temp = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-            lastFakeTouch.deltaPosition = temp;
+            lastFakeTouch.deltaPosition = temp - previous;
             lastFakeTouch.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             lastFakeTouch.fingerId = 1;
         }
