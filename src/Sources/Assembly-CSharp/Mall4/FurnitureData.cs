@@ -46,7 +46,7 @@ public class FurnitureData
         foreach (KeyValuePair<string, SimpleJSON.JSONNode> item in Tagscontent)
         {
             JSONObject tmp = (JSONObject)item.Value;
-            Tags.Add(tmp["text"].ToString());
+            Tags.Add(tmp["text"].Value);
         }
     }
     public void setTexture(Texture2D texture)
