@@ -10,6 +10,7 @@ using UnityEngine.UI;
 public class ProjectController : Controller
 {
     ProjectView pv;
+    Coroutine listRoutine;
 
     // Start is called before the first frame update
     void Start()
@@ -71,11 +72,11 @@ public class ProjectController : Controller
 
         if (VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office)
         {
-            StartCoroutine(ListOfficeProject());
+            listRoutine = StartCoroutine(ListOfficeProject());
         }
         else
         {
-            StartCoroutine(ListProject());
+            listRoutine = StartCoroutine(ListProject());
         }
     }
 
@@ -132,7 +133,18 @@ public class ProjectController : Controller
         pv.SettingPanel.gameObject.SetActive(state);
 
         //update table
-        StartCoroutine(ListProject());
+        if (listRoutine != null)
+        {
+            StopCoroutine(listRoutine);
+        }
+        if (VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office)
+        {
+            listRoutine = StartCoroutine(ListOfficeProject());
+        }
+        else
+        {
+            listRoutine = StartCoroutine(ListProject());
+        }
     }
 
     IEnumerator ListProject()
