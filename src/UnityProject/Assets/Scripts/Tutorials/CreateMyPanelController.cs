@@ -8,7 +8,7 @@ using UnityEngine;
         public static Model Instance {
             get {
                 //データが無かったら新しく作る（一度だけの処理）
-                if (_data == null) _data = new Model();
+                if (_data == null) _data = new GameObject("Model").AddComponent<Model>();
                 return _data;
             }
         }
