@@ -50,6 +50,11 @@ public class FlexibleGridLayout : LayoutGroup
             columns = Mathf.CeilToInt(transform.childCount / (float)rows);
         }
 
+        if (columns <= 0)
+        {
+            return;
+        }
+
         parentWidth = rectTransform.rect.width;
         float width = (parentWidth - padding.left - padding.right - (columns - 1) * spacing.x) / (float)columns;
         float height = width;
