@@ -181,7 +181,9 @@ public class ITC_FloorSelector : MonoBehaviour
                 if (iconRequest.isNetworkError || iconRequest.isHttpError)
                 {
                     Debug.LogError(iconRequest.error);
-                    yield break;
+                    iconRequest.downloadHandler.Dispose();
+                    iconRequest.Dispose();
+                    continue;
                 }
                 Texture2D iconTex = ((DownloadHandlerTexture)iconRequest.downloadHandler).texture;
                 it.BtnFloorData.SetIcon(iconTex);
