@@ -1,4 +1,4 @@
-// Issue 9: the AI page: open it, pick a room and a style, the room photo, generate with credits, the history, deep-design edits,
+// The AI page: open it, pick a room and a style, the room photo, generate with credits, the history, deep-design edits,
 // high-res and download, and the AI server's maintenance warning.
 using System;
 using System.IO;

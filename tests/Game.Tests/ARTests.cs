@@ -1,4 +1,4 @@
-// Issue 10: the AR page — open it from the home page, choose and place catalogue furniture, rotate and remove a piece, occlusion,
+// The AR page — open it from the home page, choose and place catalogue furniture, rotate and remove a piece, occlusion,
 // measurements and back.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issues 8 and 22: render cameras and their previews' pads, walking through the flat, the project form, saving a design and the
+// Render cameras and their previews' pads, walking through the flat, the project form, saving a design and the
 // layout export keys.
 using System.IO;
 using System.Linq;

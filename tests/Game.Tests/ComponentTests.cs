@@ -1,4 +1,4 @@
-// Issue 12: the small components that scenes and prefabs put on objects, each run by the engine as Unity runs them.
+// The small components that scenes and prefabs put on objects, each run by the engine as Unity runs them.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Test steps for the design page (for every issue that starts from it): a flat drawn in the floor planner as a guest — an
+// Test steps for the design page (for every test that starts from it): a flat drawn in the floor planner as a guest — an
 // 8 m square split into a living room and a bedroom, a door on the living room's top wall, a window on its left wall —
 // finished into 3D, and the design page open on it (its set-up makes the living room current); a library flat and My projects'
 // finished board opened on it.

@@ -1,4 +1,4 @@
-// Issue 6: the design studio — enter a built flat, move between rooms and steps, and dress walls, floors and ceilings.
+// The design studio — enter a built flat, move between rooms and steps, and dress walls, floors and ceilings.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

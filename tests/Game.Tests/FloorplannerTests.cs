@@ -1,4 +1,4 @@
-// Issue 5: the floor planner — draw outer and inner walls, edit nodes and walls, doors and windows, room types,
+// The floor planner — draw outer and inner walls, edit nodes and walls, doors and windows, room types,
 // a reference picture, and Finish building the 3D flat that the design page opens on (a named save is not reached: see the README).
 using System.IO;
 using System.Linq;

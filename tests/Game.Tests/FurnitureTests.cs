@@ -1,4 +1,4 @@
-// Issue 7: furniture on the design page — the catalogue, selecting, moving, rotating, locking, removing, replacing and scaling
+// Furniture on the design page — the catalogue, selecting, moving, rotating, locking, removing, replacing and scaling
 // pieces, wall and ceiling pieces, the House edition's furnishing and the price list (bathroom fixtures are not reached: see the README).
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 4: the home page — estate search, opening a flat, language, account and subscription pages, navigation
+// The home page — estate search, opening a flat, language, account and subscription pages, navigation
 // (its saved-plan list is not reached: see the README).
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Test steps for a logged-in app (for every issue that starts from the home page): a verified, unpaid user on the stand-in
+// Test steps for a logged-in app (for every test that starts from the home page): a verified, unpaid user on the stand-in
 // server, logged in through the login page.
 using System;
 using System.Threading;

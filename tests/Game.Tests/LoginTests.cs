@@ -1,4 +1,4 @@
-// Issue 3: login and account — every way in from the login page, the account state after it, and logout.
+// Login and account — every way in from the login page, the account state after it, and logout.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 4: My projects — the user's saved designs from the server: listed as boards, opened, deleted; New project goes home.
+// My projects — the user's saved designs from the server: listed as boards, opened, deleted; New project goes home.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Issue 2: start-up, the catalogue load with its day cache, the flat list, and the version/time checks.
+// Start-up, the catalogue load with its day cache, the flat list, and the version/time checks.
 using System;
 using System.IO;
 using System.Linq;

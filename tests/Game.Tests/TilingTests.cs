@@ -1,4 +1,4 @@
-// Issue 11: the photo tile preview tool (TilingMaster scene): upload a photo, calibrate the camera to it, preview a tile on the sample floor.
+// The photo tile preview tool (TilingMaster scene): upload a photo, calibrate the camera to it, preview a tile on the sample floor.
 using System.IO;
 using System.Linq;
 using EPOOutline;
