@@ -29,29 +29,29 @@ public partial class DesignController : Controller
             pricestr = "";           
         }
 
-        ((Component)dv.FurnitureWindow.Find("Title")).GetComponent<Text>().text = textstr[0];
-        ((Component)dlc.dlv.FurnitureWindow.Find("Title")).GetComponent<Text>().text = textstr[0];
+        dv.FurnitureWindow.Find("Title").GetComponent<Text>().text = textstr[0];
+        dlc.dlv.FurnitureWindow.Find("Title").GetComponent<Text>().text = textstr[0];
 
         if (pricestr == "0")
         {
-            ((Component)dv.FurnitureWindow.Find("Price")).GetComponent<Text>().text = "N/A";
-            ((Component)dlc.dlv.FurnitureWindow.Find("Price")).GetComponent<Text>().text = "N/A";
+            dv.FurnitureWindow.Find("Price").GetComponent<Text>().text = "N/A";
+            dlc.dlv.FurnitureWindow.Find("Price").GetComponent<Text>().text = "N/A";
         }
         else
         {
-            ((Component)dv.FurnitureWindow.Find("Price")).GetComponent<Text>().text = "$ " + pricestr;
-            ((Component)dlc.dlv.FurnitureWindow.Find("Price")).GetComponent<Text>().text = "$ " + pricestr;
+            dv.FurnitureWindow.Find("Price").GetComponent<Text>().text = "$ " + pricestr;
+            dlc.dlv.FurnitureWindow.Find("Price").GetComponent<Text>().text = "$ " + pricestr;
         }
         
-        ((Component)dv.FurnitureWindow.Find("Detail")).GetComponent<Text>().text = _fd != null ? _fd.detail : "";
-        ((Component)dlc.dlv.FurnitureWindow.Find("Detail")).GetComponent<Text>().text = _fd != null ? _fd.detail : "";
+        dv.FurnitureWindow.Find("Detail").GetComponent<Text>().text = _fd != null ? _fd.detail : "";
+        dlc.dlv.FurnitureWindow.Find("Detail").GetComponent<Text>().text = _fd != null ? _fd.detail : "";
         
-        StartCoroutine(_b.DownloadFurnitureTexture(_fd,((Component)dv.FurnitureWindow.Find("Img")).GetComponent<Image>()));
-        StartCoroutine(_b.DownloadFurnitureTexture(_fd,((Component)dlc.dlv.FurnitureWindow.Find("Img")).GetComponent<Image>()));
+        StartCoroutine(_b.DownloadFurnitureTexture(_fd,dv.FurnitureWindow.Find("Img").GetComponent<Image>()));
+        StartCoroutine(_b.DownloadFurnitureTexture(_fd,dlc.dlv.FurnitureWindow.Find("Img").GetComponent<Image>()));
         
         
-        ((Component)dv.FurnitureWindow).gameObject.SetActive(true);
-        ((Component)dlc.dlv.FurnitureWindow).gameObject.SetActive(true);
+        dv.FurnitureWindow.gameObject.SetActive(true);
+        dlc.dlv.FurnitureWindow.gameObject.SetActive(true);
     }
     
     public void SetFurnitureControlPanel(bool state = true)
@@ -255,7 +255,7 @@ public partial class DesignController : Controller
     public void UpdateStyleSlide(bool byOwnUI = true)
     {
         string[] stylename = new string[] {"清水樓","中式風格","北歐風","工業風","日式設計","現代風","美式"};
-        ((Component)dv.StyleBottom.Find("Title")).GetComponent<Text>().text = stylename[dv.StyleScroll.CurrentPanel];
+        dv.StyleBottom.Find("Title").GetComponent<Text>().text = stylename[dv.StyleScroll.CurrentPanel];
         if (dv.StyleScroll.CurrentPanel != dlc.dlv.StyleScroll.CurrentPanel)
         {
             dlc.dlv.StyleScroll.GoToPanel(dv.StyleScroll.CurrentPanel);
@@ -442,42 +442,42 @@ public partial class DesignController : Controller
     {
         if (DesignStep == DesignStepEnum.LivingRoom)
         {
-            ((Component)dv.StyleBtn).transform.Find("highlight").gameObject.SetActive(false);
-            ((Component)dv.DesignBtn).transform.Find("highlight").gameObject.SetActive(true);
-            ((Component)dv.CameraBtn).transform.Find("highlight").gameObject.SetActive(false);
+            dv.StyleBtn.transform.Find("highlight").gameObject.SetActive(false);
+            dv.DesignBtn.transform.Find("highlight").gameObject.SetActive(true);
+            dv.CameraBtn.transform.Find("highlight").gameObject.SetActive(false);
             
-            ((Component)dv.StyleBtn).transform.Find("finish").gameObject.SetActive(true);
-            ((Component)dv.DesignBtn).transform.Find("finish").gameObject.SetActive(false);
-            ((Component)dv.CameraBtn).transform.Find("finish").gameObject.SetActive(false);
+            dv.StyleBtn.transform.Find("finish").gameObject.SetActive(true);
+            dv.DesignBtn.transform.Find("finish").gameObject.SetActive(false);
+            dv.CameraBtn.transform.Find("finish").gameObject.SetActive(false);
             
-            ((Component)dv.DesignBtn).transform.Find("ConnectLeft/highlight").gameObject.SetActive(true);
-            ((Component)dv.CameraBtn).transform.Find("ConnectLeft/highlight").gameObject.SetActive(false);
+            dv.DesignBtn.transform.Find("ConnectLeft/highlight").gameObject.SetActive(true);
+            dv.CameraBtn.transform.Find("ConnectLeft/highlight").gameObject.SetActive(false);
         }
         else if (DesignStep == DesignStepEnum.Camera)
         {
-            ((Component)dv.StyleBtn).transform.Find("highlight").gameObject.SetActive(false);
-            ((Component)dv.DesignBtn).transform.Find("highlight").gameObject.SetActive(false);
-            ((Component)dv.CameraBtn).transform.Find("highlight").gameObject.SetActive(true);
+            dv.StyleBtn.transform.Find("highlight").gameObject.SetActive(false);
+            dv.DesignBtn.transform.Find("highlight").gameObject.SetActive(false);
+            dv.CameraBtn.transform.Find("highlight").gameObject.SetActive(true);
             
-            ((Component)dv.StyleBtn).transform.Find("finish").gameObject.SetActive(true);
-            ((Component)dv.DesignBtn).transform.Find("finish").gameObject.SetActive(true);
-            ((Component)dv.CameraBtn).transform.Find("finish").gameObject.SetActive(false);
+            dv.StyleBtn.transform.Find("finish").gameObject.SetActive(true);
+            dv.DesignBtn.transform.Find("finish").gameObject.SetActive(true);
+            dv.CameraBtn.transform.Find("finish").gameObject.SetActive(false);
             
-            ((Component)dv.DesignBtn).transform.Find("ConnectLeft/highlight").gameObject.SetActive(true);
-            ((Component)dv.CameraBtn).transform.Find("ConnectLeft/highlight").gameObject.SetActive(true);
+            dv.DesignBtn.transform.Find("ConnectLeft/highlight").gameObject.SetActive(true);
+            dv.CameraBtn.transform.Find("ConnectLeft/highlight").gameObject.SetActive(true);
         }
         else if (DesignStep == DesignStepEnum.Style)
         {
-            ((Component)dv.StyleBtn).transform.Find("highlight").gameObject.SetActive(true);
-            ((Component)dv.DesignBtn).transform.Find("highlight").gameObject.SetActive(false);
-            ((Component)dv.CameraBtn).transform.Find("highlight").gameObject.SetActive(false);
+            dv.StyleBtn.transform.Find("highlight").gameObject.SetActive(true);
+            dv.DesignBtn.transform.Find("highlight").gameObject.SetActive(false);
+            dv.CameraBtn.transform.Find("highlight").gameObject.SetActive(false);
             
-            ((Component)dv.StyleBtn).transform.Find("finish").gameObject.SetActive(false);
-            ((Component)dv.DesignBtn).transform.Find("finish").gameObject.SetActive(false);
-            ((Component)dv.CameraBtn).transform.Find("finish").gameObject.SetActive(false);
+            dv.StyleBtn.transform.Find("finish").gameObject.SetActive(false);
+            dv.DesignBtn.transform.Find("finish").gameObject.SetActive(false);
+            dv.CameraBtn.transform.Find("finish").gameObject.SetActive(false);
             
-            ((Component)dv.DesignBtn).transform.Find("ConnectLeft/highlight").gameObject.SetActive(false);
-            ((Component)dv.CameraBtn).transform.Find("ConnectLeft/highlight").gameObject.SetActive(false);
+            dv.DesignBtn.transform.Find("ConnectLeft/highlight").gameObject.SetActive(false);
+            dv.CameraBtn.transform.Find("ConnectLeft/highlight").gameObject.SetActive(false);
         }
 
         dlc.UpdateFlowPanel();

@@ -1637,11 +1637,11 @@ public class FloorplanerController : Controller
     {
         foreach (Node node in Floorplaner.Instance.AllNodes)
         {
-            Destroy(((Component)node).gameObject);
+            Destroy(node.gameObject);
         }
         foreach (FloorplanerWall wall in Floorplaner.Instance.AllWalls)
         {
-            Destroy(((Component)wall).gameObject);
+            Destroy(wall.gameObject);
         }
         foreach (GameObject go in GameObject.FindGameObjectsWithTag("Room").ToList())
         {

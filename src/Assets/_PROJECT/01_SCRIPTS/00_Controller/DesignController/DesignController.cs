@@ -19,14 +19,14 @@ public partial class DesignController : Controller
     public IEnumerator SaveDesign(System.Action Callback, bool finished = false, bool quickSave = false)
     {
 
-        ((Component)dv.BlockPanel).gameObject.SetActive(true);
+        dv.BlockPanel.gameObject.SetActive(true);
         SaveLoader sl;
         if (finished == true)
         {
-            string projectName = ((Component)dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ProjectNameField")).GetComponent<InputField>().text;
-            string address = (((Component)dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/AddressField")).GetComponent<InputField>().text);
-            string clientname = ((Component)dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ClientNameField")).GetComponent<InputField>().text;
-            string contact = ((Component)dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ContactField")).GetComponent<InputField>().text;
+            string projectName = dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ProjectNameField").GetComponent<InputField>().text;
+            string address = dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/AddressField").GetComponent<InputField>().text;
+            string clientname = dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ClientNameField").GetComponent<InputField>().text;
+            string contact = dv.ProjectSettingPanel.Find("Viewport/Content/ProjectSettingPanel/ContactField").GetComponent<InputField>().text;
             sl = new SaveLoader(projectName, address, clientname, contact);
         }
         else
@@ -38,11 +38,11 @@ public partial class DesignController : Controller
         
         JSONObject j = sl.SaveProject();
 
-        ((Component)dv.BlockPanel).gameObject.SetActive(false);
+        dv.BlockPanel.gameObject.SetActive(false);
 
         JSONObject json = new JSONObject();
         json.Add("SaveJson", j);
-        json.Add("TargetSceneId", (((Component)this).GetComponent<HomeController>().SelectedFlatData).FileID);
+        json.Add("TargetSceneId", GetComponent<HomeController>().SelectedFlatData.FileID);
 
         Debug.LogError(json);
         var fileFullPath = Path.Combine(Application.persistentDataPath, "SavedDesignFloorPlan");
