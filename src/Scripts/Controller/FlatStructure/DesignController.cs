@@ -18,7 +18,7 @@ public partial class DesignController : Controller
 			original = null;
 			Material[] list = Resources.LoadAll<Material>("Prefabs/GroudLine/Material");
 			for (int j = 0; j < list.Length; j++) {
-				var furnitureBtn = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).FurnitureBtn, this.dv.GroundLineScroll.Find("BtnScroll/Viewport/Content"));
+				var furnitureBtn = UnityEngine.Object.Instantiate(((DesignModel)_myData).FurnitureBtn, this.dv.GroundLineScroll.Find("BtnScroll/Viewport/Content"));
 				UnityEngine.Object.Destroy(furnitureBtn.GetComponent<FurnitureBtn>());
 				furnitureBtn.name = list[j].name;
 				furnitureBtn.transform.Find("Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("Prefabs/GroudLine/Icon/" + list[j].name);
@@ -70,7 +70,7 @@ public partial class DesignController : Controller
 			}
 		}
 		for (int l = 0; l < langlist.Count; l++) {
-			GameObject catbtn = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).PopupFurnitureCatBtn, popupFurniContent);
+			GameObject catbtn = UnityEngine.Object.Instantiate(((DesignModel)_myData).PopupFurnitureCatBtn, popupFurniContent);
 			catbtn.name = langlist[l][1];
 			catbtn.transform.GetComponentInChildren<Text>().text = langlist[l][VersionSelect.Instance.GetLangIndex()];
 			catbtn.GetComponent<Button>().onClick.AddListener(delegate {
@@ -86,7 +86,7 @@ public partial class DesignController : Controller
 			UnityEngine.Object.Destroy(item3.gameObject);
 		}
 		for (int k = 0; k < langlist.Count; k++) {
-			GameObject catbtn2 = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).PopupFurnitureCatBtn, this.dlc.dlv.PopupMenu_Furniture_Full.Find("FunitureBG"));
+			GameObject catbtn2 = UnityEngine.Object.Instantiate(((DesignModel)_myData).PopupFurnitureCatBtn, this.dlc.dlv.PopupMenu_Furniture_Full.Find("FunitureBG"));
 			catbtn2.name = langlist[k][1];
 			catbtn2.transform.GetComponentInChildren<Text>().text = langlist[k][VersionSelect.Instance.GetLangIndex()];
 			catbtn2.GetComponent<Button>().onClick.AddListener(delegate {
@@ -105,15 +105,15 @@ public partial class DesignController : Controller
 		foreach (Transform item in popupFurniContent) {
 			UnityEngine.Object.Destroy(item.gameObject);
 		}
-		string[] catlist = ((DesignModel)(object)_myData).FloorFurnitureCatArray;
-		string[] transslatecatlist = ((DesignModel)(object)_myData).FloorFurnitureCat_Tranlate_CHT;
+		string[] catlist = ((DesignModel)_myData).FloorFurnitureCatArray;
+		string[] transslatecatlist = ((DesignModel)_myData).FloorFurnitureCat_Tranlate_CHT;
 		if (CurrentRoom is Bathroom) {
-			catlist = ((DesignModel)(object)_myData).Bathroom_FloorFurnitureCatArray;
-			transslatecatlist = ((DesignModel)(object)_myData).Bathroom_FloorFurnitureCat_Tranlate_CHT;
+			catlist = ((DesignModel)_myData).Bathroom_FloorFurnitureCatArray;
+			transslatecatlist = ((DesignModel)_myData).Bathroom_FloorFurnitureCat_Tranlate_CHT;
 		}
 		for (int i = 0; i < catlist.Length; i++) {
 			if (!(this.dv.FurnitureScroll.Find("CatScroll/Viewport/Content/" + catlist[i]) != null)) {
-				GameObject catbtn = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).PopupFurnitureCatBtn, popupFurniContent);
+				GameObject catbtn = UnityEngine.Object.Instantiate(((DesignModel)_myData).PopupFurnitureCatBtn, popupFurniContent);
 				catbtn.name = catlist[i];
 				catbtn.transform.GetComponentInChildren<Text>().text = transslatecatlist[i];
 				catbtn.GetComponent<Button>().onClick.AddListener(delegate {
@@ -129,15 +129,15 @@ public partial class DesignController : Controller
 		foreach (Transform item3 in popupFurniContent) {
 			UnityEngine.Object.Destroy(item3.gameObject);
 		}
-		catlist = ((DesignModel)(object)_myData).WallFurnitureCatArray;
-		transslatecatlist = ((DesignModel)(object)_myData).WallFurnitureCat_Tranlate_CHT;
+		catlist = ((DesignModel)_myData).WallFurnitureCatArray;
+		transslatecatlist = ((DesignModel)_myData).WallFurnitureCat_Tranlate_CHT;
 		if (CurrentRoom is Bathroom) {
-			catlist = ((DesignModel)(object)_myData).Bathroom_WallFurnitureCatArray;
-			transslatecatlist = ((DesignModel)(object)_myData).Bathroom_WallFurnitureCat_Tranlate_CHT;
+			catlist = ((DesignModel)_myData).Bathroom_WallFurnitureCatArray;
+			transslatecatlist = ((DesignModel)_myData).Bathroom_WallFurnitureCat_Tranlate_CHT;
 		}
 		for (int j = 0; j < catlist.Length; j++) {
 			if (!(this.dv.FurnitureScroll.Find("CatScroll/Viewport/Content/" + catlist[j]) != null)) {
-				GameObject catbtn2 = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).PopupFurnitureCatBtn, popupFurniContent);
+				GameObject catbtn2 = UnityEngine.Object.Instantiate(((DesignModel)_myData).PopupFurnitureCatBtn, popupFurniContent);
 				catbtn2.name = catlist[j];
 				catbtn2.transform.GetComponentInChildren<Text>().text = transslatecatlist[j];
 				catbtn2.GetComponent<Button>().onClick.AddListener(delegate {
@@ -153,11 +153,11 @@ public partial class DesignController : Controller
 		foreach (Transform item5 in popupFurniContent) {
 			UnityEngine.Object.Destroy(item5.gameObject);
 		}
-		catlist = ((DesignModel)(object)_myData).CeilingFurnitureCatArray;
-		transslatecatlist = ((DesignModel)(object)_myData).CeilingFurnitureCat_Tranlate_CHT;
+		catlist = ((DesignModel)_myData).CeilingFurnitureCatArray;
+		transslatecatlist = ((DesignModel)_myData).CeilingFurnitureCat_Tranlate_CHT;
 		for (int k = 0; k < catlist.Length; k++) {
 			if (!(this.dv.FurnitureScroll.Find("CatScroll/Viewport/Content/" + catlist[k]) != null)) {
-				GameObject catbtn3 = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).PopupFurnitureCatBtn, popupFurniContent);
+				GameObject catbtn3 = UnityEngine.Object.Instantiate(((DesignModel)_myData).PopupFurnitureCatBtn, popupFurniContent);
 				catbtn3.name = catlist[k];
 				catbtn3.transform.GetComponentInChildren<Text>().text = transslatecatlist[k];
 				catbtn3.GetComponent<Button>().onClick.AddListener(delegate {
@@ -175,34 +175,33 @@ public partial class DesignController : Controller
 	public void UpdateMaterialCat()
 	{
 		Button[] materialBtns = this.dv.MaterialCatConent.GetComponentsInChildren<Button>(includeInactive: true);
-		Button[] array = materialBtns;
-		foreach (Button item in array) {
+		foreach (Button item in materialBtns) {
 			Transform obj = item.transform;
 			obj.SetParent(this.dv.MaterialCatScroll);
 			DestroyImmediate(obj.gameObject);
 		}
 		string[] list = new string[0];
 		if (SelectedFlatStructure is Floor)
-			list = ((DesignModel)(object)_myData).FloorNormalArray;
+			list = ((DesignModel)_myData).FloorNormalArray;
 		else if (selectedFlatStructure is Ceiling)
-			list = ((DesignModel)(object)_myData).CeilingArray;
+			list = ((DesignModel)_myData).CeilingArray;
 		else
-			list = ((DesignModel)(object)_myData).WallNormalArray;
+			list = ((DesignModel)_myData).WallNormalArray;
 
 		if (CurrentRoom.RoomType == Room.RoomTypeEnum.Bathroom) {
 			if (RoomStep == RoomStepEnum.Floor)
-				list = ((DesignModel)(object)_myData).TolietFloorArray;
+				list = ((DesignModel)_myData).TolietFloorArray;
 			else
-				list = ((DesignModel)(object)_myData).TolietWallArray;
+				list = ((DesignModel)_myData).TolietWallArray;
 		} else if (CurrentRoom.RoomType == Room.RoomTypeEnum.Kitchen) {
 			if (RoomStep == RoomStepEnum.Floor)
-				list = ((DesignModel)(object)_myData).KitchenFloorArray;
+				list = ((DesignModel)_myData).KitchenFloorArray;
 			else
-				list = ((DesignModel)(object)_myData).KitchenWallArray;
+				list = ((DesignModel)_myData).KitchenWallArray;
 		}
 		GameObject firstBtn = null;
 		foreach (string str in list) {
-			GameObject catbtn = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(((DesignModel)(object)_myData).MaterailCatResources + str), this.dv.MaterialCatConent);
+			GameObject catbtn = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(((DesignModel)_myData).MaterailCatResources + str), this.dv.MaterialCatConent);
 			catbtn.name = str;
 			catbtn.GetComponent<Button>().onClick.AddListener(delegate {
 				ActiveMaterialCat(catbtn.transform, isFirstSetup: false);
@@ -229,7 +228,7 @@ public partial class DesignController : Controller
 		if ((bool)stepFadeTitle) {
 			UnityEngine.Object.Destroy(stepFadeTitle);
 		}
-		stepFadeTitle = UnityEngine.Object.Instantiate(((DesignModel)(object)_myData).FadeTitle, GameObject.Find("StepPos").transform);
+		stepFadeTitle = UnityEngine.Object.Instantiate(((DesignModel)_myData).FadeTitle, GameObject.Find("StepPos").transform);
 		stepFadeTitle.name = "FadeTitle";
 		stepFadeTitle.GetComponentInChildren<Text>().text = content;
 		if (RoomStep == RoomStepEnum.Floor) {
