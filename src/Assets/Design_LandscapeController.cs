@@ -970,7 +970,7 @@ public class Design_LandscapeController : Controller
         {
             Destroy(button.gameObject);
         }
-        List<string[]> furnitureForWall = furnitureForWall = FlatStructureStylePanel.Instance.LoadContext("lang - WallFurnitureCat");
+        List<string[]> furnitureForWall = FlatStructureStylePanel.Instance.LoadContext("lang - WallFurnitureCat");
         if (_dc.CurrentRoom is Bathroom)
         {
             furnitureForWall = FlatStructureStylePanel.Instance.LoadContext("lang - Bathroom_WallFurnitureCat");

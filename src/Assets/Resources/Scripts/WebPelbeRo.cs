@@ -49,8 +49,7 @@ public partial class WebPelbeRo : MonoBehaviour
 		{
 			UnityEngine.Object.Destroy(item.gameObject);
 		}
-		string[] array = directories;
-		foreach (string filePath in array)
+		foreach (string filePath in directories)
 		{
 			yield return new WaitForEndOfFrame();
 			if (File.Exists(Path.Combine(filePath, "input.png")) && File.Exists(Path.Combine(filePath, "output.png")))

@@ -394,10 +394,6 @@ public partial class DesignController : Controller
         {
             T += p.Accounting();
         }
-        if (T == 0)
-        {
-            T = 0;
-        }
         float D;
         if (!float.TryParse(dv.PricingWindow.Find("DiscountPanel/DiscountIF").GetComponent<InputField>().text, out D))
         {
