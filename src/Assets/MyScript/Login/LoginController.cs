@@ -190,14 +190,7 @@ public class LoginController : Controller
 
         yield return www.SendWebRequest();
 
-        if (www.responseCode == 500)
-        {
-            // Error
-            lv.LoginBtn_land.interactable = true;
-            lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
-            lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
-        }
-        else if (www.responseCode == 403)
+        if (www.responseCode == 403)
         {
             lv.LoginBtn_land.interactable = true;
             lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("InvalidEmailOrPassword", "Login");
@@ -215,6 +208,7 @@ public class LoginController : Controller
         }
         else if (www.result != UnityWebRequest.Result.Success)
         {
+            // Error
             lv.LoginBtn_land.interactable = true;
             lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
             lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
@@ -281,14 +275,7 @@ public class LoginController : Controller
 
         yield return www.SendWebRequest();
 
-        if (www.responseCode == 500)
-        {
-            // Error
-            lv.LoginSendOTPBtn_land.interactable = true;
-            lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
-            lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
-        }
-        else if (www.responseCode == 403)
+        if (www.responseCode == 403)
         {
             lv.LoginSendOTPBtn_land.interactable = true;
             lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NoAccountWithPhone", "Login");
@@ -302,6 +289,7 @@ public class LoginController : Controller
         }
         else if (www.result != UnityWebRequest.Result.Success)
         {
+            // Error
             lv.LoginSendOTPBtn_land.interactable = true;
             lv.LoginMeg.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");
             lv.LoginMeg_land.text = VersionSelect.Instance.GetLocalizedString("NetworkError", "Login");

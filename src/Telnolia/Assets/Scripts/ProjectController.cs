@@ -70,14 +70,7 @@ public class ProjectController : Controller
             pv.HamburgerBtn_land.gameObject.SetActive(false);
         }
 
-        if (VersionSelect.Instance.Version == VersionSelect.VersionEnum.Office)
-        {
-            listRoutine = StartCoroutine(ListOfficeProject());
-        }
-        else
-        {
-            listRoutine = StartCoroutine(ListProject());
-        }
+        ListProjects();
     }
 
     public void NewProject()
@@ -133,6 +126,12 @@ public class ProjectController : Controller
         pv.SettingPanel.gameObject.SetActive(state);
 
         //update table
+        ListProjects();
+    }
+
+    /// <summary>Lists the projects of the edition (the office list in the Office edition), stopping a listing that still runs.</summary>
+    void ListProjects()
+    {
         if (listRoutine != null)
         {
             StopCoroutine(listRoutine);
