@@ -346,6 +346,10 @@ namespace Game.Tests
                 app.Run("click " + M + "CurtainPanel/" + button);
                 Assert.InRange(Vector2.Distance(new Vector2(mount.position.x, mount.position.z), new Vector2(curtain.position.x, curtain.position.z)), 0, 1e-3f);
             }
+            // its height slider scales it, and the panel shows the height it then has (the model is 2.4 m high)
+            app.Run($"slide {M}CurtainPanel/HeightSlider/Slider 0.5");
+            Assert.Equal(0.5f, curtain.localScale.y);
+            Assert.Equal("1200mm", app.Find(M + "CurtainPanel/HeightSlider/value").GetComponent<Text>().text);
             app.Run("click " + M + "CurtainPanel/RemoveBtn", "wait 0.1");
             Assert.Null(window.GetComponentInChildren<Curtain>());
         }

@@ -188,6 +188,12 @@ namespace Game.Tests
             app.Run(Drag(Face(mirror), new Vector3(-0.05f, 1.55f, 2.5f), 20), "wait 0.1");
             Near(inner.HitData.normal, mirror.transform.forward);
             Assert.Equal(-0.05f, mirror.transform.position.x, 3);
+            // turned round, another, asked for where it would stick into the west wall at the corner, is moved along its wall clear of it
+            app.Run("drag 1560 540 360 540 20", "wait 0.2");
+            var corner = OnScreen(new Vector3(-3.8f, 1.5f, -4));
+            app.Run($"tap {corner.x} {corner.y}", "wait 0.2");
+            var second = Choose(app, "PopupMenu_Wall_Full", "Wall Object", "Round Wall Mirror");
+            Near(new Vector3(-3.95f + 0.35f, -3.95f), new Vector3(second.transform.position.x, second.transform.position.z), 0.01f);
 
             // the ceiling, tapped, takes a pendant where it was touched; from the plan view it is dragged along the ceiling
             app.Run("tap 960 1060", "wait 0.2");

@@ -72,12 +72,14 @@ namespace Game.Tests
                 Assert.DoesNotContain("[Exception]", app.Output);
             }
 
-            dir = KeepLogin(TimeSpan.FromSeconds(3), out _);
+            dir = KeepLogin(TimeSpan.FromSeconds(3), out user);
             Thread.Sleep(3500);
             using (var app = new TestApp(dir))
             {
-                LoginSteps.WaitForLoginPage(app);
+                var lv = View(app);
                 app.Run("wait 1.5");
+                // the page remembers the e-mail; the password was not kept on the device
+                Assert.Equal((user.Email, ""), (lv.UserID_land.text, lv.UserPW_land.text));
                 Assert.False(app.Controller<MainController>().IsLogined);
                 Assert.True(app.Find("MainCanvas/SaveArea/LoginPage").activeSelf);
                 Assert.False(app.Find(Home).activeSelf);

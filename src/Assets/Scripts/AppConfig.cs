@@ -26,20 +26,17 @@ public static class AppConfig
             PlayerPrefs.SetString("logid", value);
         }
     }
+    static string _logpw = "";
     public static string Logpw
     {
         get
         {
-            if (PlayerPrefs.HasKey("Logpw"))
-            {
-                return PlayerPrefs.GetString("Logpw");
-            }
-            else
-                return "";
+            return _logpw;
         }
         set
         {
-            PlayerPrefs.SetString("Logpw", value);
+            _logpw = value;
+            PlayerPrefs.DeleteKey("Logpw");
         }
     }
     public static string UserToken

@@ -76,13 +76,13 @@ public class WallObject : Furniture
                         GameObject tempObject = new GameObject("rightRef");
                         tempObject.transform.position = selfHit.point;
                         Debug.Log(selfHit.distance.ToString() + " <right " + TotalRenderersBounds.extents.x.ToString());
-                        transform.Translate(transform.right * ToMove);
+                        transform.Translate(-transform.right * ToMove, Space.World);
                         return;
                     }
                 }
             }
         }
-        else if (Physics.Raycast(transform.Find("Center").position, -transform.right,out selfHit, Mathf.Infinity, MovementMask))
+        if (Physics.Raycast(transform.Find("Center").position, -transform.right,out selfHit, Mathf.Infinity, MovementMask))
         {
             foreach (Wall wall in Walls)
             {
@@ -94,7 +94,7 @@ public class WallObject : Furniture
                         GameObject tempObject = new GameObject("leftRef");
                         tempObject.transform.position = selfHit.point;
                         Debug.LogError(selfHit.distance.ToString() + " <left " + TotalRenderersBounds.extents.x.ToString());
-                        transform.Translate(-transform.right * ToMove);
+                        transform.Translate(transform.right * ToMove, Space.World);
                         return;
                     }
                 }
@@ -140,10 +140,10 @@ public class WallObject : Furniture
                     transform.forward = hit.normal;
                     break;
                 }
-                else
-                {
-                    transform.position = AlignPosition(hit.point);
-                }
+            }
+            if (!found)
+            {
+                transform.position = AlignPosition(hit.point);
             }
         }
     }

@@ -504,7 +504,7 @@ public class FurniturePlaceableChecker : MonoBehaviour
                 if (float.IsNaN(rightDis))
                 {
                     transform.Translate(-Vector3.right * allbounds.extents.x);
-                    CheckConner(false);
+                    CheckConner(true);
                     return;
                 }
                 transform.Translate(Vector3.right * rightDis);
@@ -514,7 +514,7 @@ public class FurniturePlaceableChecker : MonoBehaviour
                 if (float.IsNaN(leftDis))
                 {
                     transform.Translate(Vector3.right * allbounds.extents.x);
-                    CheckConner(false);
+                    CheckConner(true);
                     return;
 
                 }

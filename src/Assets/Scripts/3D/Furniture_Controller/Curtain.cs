@@ -60,7 +60,7 @@ public class Curtain : MonoBehaviour
                 if (!item.GetComponent<Furniture>()
                     && !item.gameObject.name.ToLower().Contains("shadow")
                     && !item.material.name.ToLower().Contains("shadow"))
-                    EncapsulateBound(ref hasBound, item.bounds);
+                    EncapsulateBound(ref hasBound, item.localBounds);
             }
         }
         if (GetComponentInChildren<SkinnedMeshRenderer>())
