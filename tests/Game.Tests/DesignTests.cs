@@ -224,6 +224,7 @@ namespace Game.Tests
             {
                 app.Run($"tap {p.x} {p.y}", "click " + M + "PopupMenu_Floor_Full/BG/MatBtn", "click " + Style + "MaterialPanel/List/Viewport/Content/Stone", "wait 0.2");
                 results.GetChild(0).GetComponent<Button>().onClick.Invoke();
+                Random.InitState(1); // the same draw each run: the random rows are compared by count below
                 app.Run("click " + Style + "ResultPanel/List/PatternBtn", $"click \"{Style}ResultPanel/List/PatternWayBtnPanel/Scroll/Viewport/Content/{button}\"", "click " + Style + "ConfirmBtn", "wait 0.3");
                 Assert.Equal("Carrara Marble HD 60x60", floor.FloorDataUsing.name);
                 Assert.Equal(pattern, floor.FloorPattern);
